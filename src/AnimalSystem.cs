@@ -4,8 +4,6 @@ using System.Linq;
 using I2.Loc;
 using MSLib.Linq;
 using UnityEngine;
-using Delegates;
-using OccupantComponent;
 using Assets.Scripts.HelperStructs;
 
 public static partial class AnimalSystem

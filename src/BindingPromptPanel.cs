@@ -5,7 +5,6 @@ using UnityEngine.UI;
 using Rewired;
 using Rewired.Integration.UnityUI;
 using Rewired.Data;
-using Rewired.UI.ControlMapper;
 using Rewired.UI;
 using Rewired.Utils;
 using Rewired.Utils.Libraries.TinyJson;

@@ -18,7 +18,7 @@ public class BuildingCategoryButton : MonoBehaviour
 
 	public void Init()
 	{
-		Button.Toggle(b: false);
+		Button.Toggle(false);
 		UITooltip tooltip = Button.GetTooltip();
 		if (tooltip != null)
 		{

@@ -158,7 +158,7 @@ public class BuildingDisplay : CloseableUIComponent
 
         // While the camera is in a non-normal mode with a popup open, the menu is frozen for this
         // frame.
-        if (world.CameraMovement.CameraMode != CameraMovement.Mode.Normal
+        if (world.CameraMovement.CameraMode != CameraMode.Strategy
             && PopUpComponent.AnyPopUpOpen())
         {
             return;

@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 
 using System;
-using Assets.Scripts.Data;
 using System.Linq;
 using Assets.Scripts.Systems;
 using Assets.Scripts.Systems.InteractionStates;
@@ -297,7 +296,7 @@ public static class CameraMovementSystem
             
             // Default scroll direction is negated, so scrolling up lowers the zoom target and
             // zooms in.
-            float scrollDir = GameSettings.Instance.ScrollDir == SettingsDisplay.EScrollDirection.Inverted ? 1f : -1f;
+            float scrollDir = GameSettings.Instance.ScrollDir == Assets.Scripts.UI.Components.SettingsDisplay.EScrollDirection.Inverted ? 1f : -1f;
             zoomTargetChange *= scrollDir;
             
             float finalzoomTargetChange = changedValueThroughZoomKeys + zoomTargetChange;
@@ -604,7 +603,7 @@ public static class CameraMovementSystem
     /// Follows an occupant by world position. An EntityID of None means the move stops on arrival;
     /// a worker ID is tracked each frame.
     /// </summary>
-    public static void MoveCameraTowardsOccupantPosition(World world, Vector2 position, EntityID follow)
+    public static void MoveCameraTowardsOccupantPosition(World world, Vector2 position, EntityID follow = default)
     {
         if (world.CameraMovement.CameraMode != CameraMode.Strategy)
         {

@@ -1,6 +1,5 @@
 using UnityEngine.UI;
 using UnityEngine;
-using UnityEngine.SocialPlatforms;
 using Assets.Scripts.Systems.InteractionStates;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Assets.Scripts.World.Components.Time;
 using System;
 using System.Collections.Generic;
 using System.Linq;

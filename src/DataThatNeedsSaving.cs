@@ -848,8 +848,8 @@ public class OccupantParticleEffectData {
 		}
 	}
 
-	public bool ShouldPlay(FieldOccupant occupant) {
-		return occupant.Hot.SpriteState.IsValid(Condition, Mask);
+	public unsafe bool ShouldPlay(FieldOccupant occupant) {
+		return occupant.Hot->SpriteState.IsValid(Condition, Mask);
 	}
 
 	public void Spawn(FieldOccupant occupant) {

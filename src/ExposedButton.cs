@@ -4,7 +4,6 @@ using DG.Tweening.Plugins.Options;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Sprites;
 using Rewired;
 using Assets.Scripts.HelperStructs;
 

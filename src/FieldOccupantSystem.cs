@@ -1393,7 +1393,7 @@ public static unsafe partial class FieldOccupantSystem
 		if (FieldOccupantUtil.HasLimitedCharges(occupant))
 		{
 			var recharge = occupant.Settings.Building.WorkerRecharge;
-			if (recharge.Type == BuildingWorkerRechargeSettings.RechargeType.Resource)
+			if (recharge.Type == ResourceType.Resource)
 			{
 				SetTmpSlot(recharge.Resource, SlotType.Input);
 			}
@@ -2591,7 +2591,7 @@ public static unsafe partial class FieldOccupantSystem
 	/// Only collectable plants can be marked. An already taken job blocks marking. Unmarking also
 	/// stops a collection in progress.
 	/// </summary>
-	public static void MarkForCollection(World world, FieldOccupant occupant, bool mark)
+	public static void MarkForCollection(World world, FieldOccupant occupant, bool mark = true)
 	{
 		if (mark && occupant.Cold->MarkedForCollection == false && occupant.Cold->CollectionJobTaken == false)
 		{

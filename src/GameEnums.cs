@@ -29,7 +29,8 @@ public enum PlantFilterType : ushort
     Tree = 1,
     Stone = 2,
     Crop = 4,
-    Poison = 8
+    Poison = 8,
+    Uninitialized = None
 }
 
 /// <summary>
@@ -46,7 +47,17 @@ public enum PlantFunction : ushort
     Plantable = 32,
     MiningSpot = 64,
     Infectable = 128,
-    Infector = 256
+    Infector = 256,
+    Tool = 8,
+    ExcludeGrowth = 16,
+    Tree = 512,
+    BorderPlant = 1024,
+    FoodPlant = 2048,
+    Growing = LifeCycle,
+    Collection = Collectable,
+    Harvested = Collectable,
+    ResourceOutput = Collectable,
+    Mining = MiningSpot
 }
 
 public enum PoisonType
@@ -82,6 +93,7 @@ public enum Priority : byte
     Disabled,
     Manual,
     No,
+    Low,
     Medium,
     High
 }
@@ -138,6 +150,7 @@ public enum ResourceType
 [Flags]
 public enum SlotType : byte
 {
+    None = 0,
     Input = 1,
     Output = 2,
     InputOutput = Input | Output
@@ -259,7 +272,8 @@ public enum WorkType : byte
     Mining,
     PestControl,
     Infection,
-    Repairing
+    Repairing,
+    ConstructionLifting
 }
 
 public enum WorkUpdateType : byte

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.UI.Components.SettingsDisplay;
 using DG.Tweening;
-using FishNet.Managers;
 using I2.Loc;
 using Rewired;
-using Rewired.Platforms.Steam;
 using Steamworks;
-using TigerForge;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Audio;
@@ -586,7 +583,7 @@ public class GameSettings : MonoBehaviour
         {
             ScreenMode = FullScreenMode.Windowed;
         }
-        if (ScrollDir < EScrollDirection.Normal || ScrollDir > EScrollDirection.Reverse)
+        if (ScrollDir < EScrollDirection.Normal || ScrollDir > EScrollDirection.Inverted)
         {
             ScrollDir = EScrollDirection.Normal;
         }

@@ -1,7 +1,5 @@
 using UnityEngine;
 using UnityEngine.Rendering;
-using Assets.Scripts.InteractableEntity.Facility;
-using Assets.Scripts.InteractableEntity.Livestocks;
 
 using Utilities;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System;
 using UnityEngine;
-using Assets.Scripts.Worker;
 
 [System.Serializable]
 [CreateAssetMenu(fileName = "Global Event Setting", menuName = "Global Events/Global Event Setting")]

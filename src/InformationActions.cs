@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.AssetManagement;
 using Assets.Scripts.Systems.InteractionStates;
 using UnityEngine;
 

@@ -130,7 +130,7 @@ public static class InputSystem
         var input = world.Input;
         input.CanShowPauseMenu = true;
         // During any non-normal camera mode all input is reset and ignored.
-        if (world.CameraMovement.CameraMode != CameraMode.Normal)
+        if (world.CameraMovement.CameraMode != CameraMode.Strategy)
         {
             input.Reset();
             return;
@@ -303,7 +303,7 @@ public static class InputSystem
                 currentTool.StateBeforeWorldReset(world);
                 input.Reset();
                 currentTool.StateAfterReset(world);
-                world.StateManager.ChangeInteractionMode(world);
+                world.StateManager.ChangeInteractionMode(world, InteractionMode.Standard);
             }
         }
 

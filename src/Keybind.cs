@@ -11,12 +11,12 @@ public class Keybind
     public string TranslationKey;
     public string ActionName;
     public int MapCategoryId;
-    public InputAction Action;
+    public Rewired.InputAction Action;
     public AxisRange ActionRange;
     public ExposedButton ChangeButtonPrimary;
     public ExposedButton ChangeButtonSecondary;
 
-    public Keybind(InputAction action, AxisRange range, int categoryId)
+    public Keybind(Rewired.InputAction action, AxisRange range, int categoryId)
     {
         Action = action;
         ActionRange = range;

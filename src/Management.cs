@@ -3,8 +3,6 @@ using Assets.Scripts;
 using TMPro;
 using System.Linq;
 using Assets.Scripts.HelperStructs;
-using Bridge.Data.Occupant;
-using Bridge.Data.World;
 using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
@@ -220,7 +218,7 @@ public class WorkerManagementDisplay : PopUpComponent
 		// and then by order inside it.
 		var occupants =
 			Game.Settings.OccupantSettings
-				.Where(o => o.Type == OccupantType.Building && o.Building.BuildCategory != BuildCategory.None && o.Building.MaxWorkerCount > 0)
+				.Where(o => o.Type == OccupantType.Building && o.Building.BuildCategory != BuildingCategory.None && o.Building.MaxWorkerCount > 0)
 				.OrderBy(b => (ushort)b.Building.BuildCategory)
 				.ThenBy(b => b.Building.OrderInCategory).ToList();
 

@@ -106,9 +106,9 @@ public class MusicPlayer : MonoBehaviour
                     src.volume = 0f;
                     // Intro and loop layers are scheduled on the DSP clock so the loop starts
                     // sample-aligned when the intro ends.
-                    src.PlayScheduled(AudioSettings.dspTime);
+                    src.PlayScheduled(UnityEngine.AudioSettings.dspTime);
                     src.DOFade(layer.Volume, crossfade);
-                    src.SetScheduledEndTime(AudioSettings.dspTime + introDuration + crossfade);
+                    src.SetScheduledEndTime(UnityEngine.AudioSettings.dspTime + introDuration + crossfade);
                     audioSources.Add(src);
                     StartCoroutine(FadeDelayed(src, introDuration, 0f, music.IntroCrossFadeTime));
                 }
@@ -123,7 +123,7 @@ public class MusicPlayer : MonoBehaviour
                 src.volume = 0f;
                 if (music.HasIntro)
                 {
-                    src.PlayScheduled(AudioSettings.dspTime + introDuration);
+                    src.PlayScheduled(UnityEngine.AudioSettings.dspTime + introDuration);
                     // The wait uses real time, which ignores Time.timeScale just as the DSP clock
                     // does, so the fade stays in step with the scheduled start.
                     StartCoroutine(FadeDelayed(src, introDuration, 1f, music.IntroCrossFadeTime));

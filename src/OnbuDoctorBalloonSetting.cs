@@ -1,6 +1,4 @@
 using DG.Tweening;
-using DynamicShadowProject;
-using PelraVo.Utility;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using ZenteTra.TweenExtensions.Runtime;
 using System;
 using UnityEngine;
 using UnityEngine.Serialization;

@@ -5,20 +5,6 @@ using UnityEngine;
 using Sirenix.OdinInspector;
 using Utilities;
 
-/// <summary>
-/// Bit flags. Bit 4 is not used, so the values are not contiguous.
-/// </summary>
-[Flags]
-public enum PlantFunction
-{
-    LifeCycle       = 1 << 0,
-    Reproducible    = 1 << 1,
-    Collectable     = 1 << 2,
-    MiningSpot      = 1 << 3,
-    Infectable      = 1 << 5,
-    Infector        = 1 << 6,
-}
-
 public static class PlantFunctionExtension
 {
     /// <summary>
@@ -28,13 +14,6 @@ public static class PlantFunctionExtension
     {
         return (target & comparison) == comparison;
     }
-}
-
-[Flags]
-public enum PlantFilterType
-{
-    Same = 1 << 0,
-    Alternative = 1 << 1,
 }
 
 public static class PlantFilterTypeExtension

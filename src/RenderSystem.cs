@@ -9,7 +9,6 @@ using UnityEngine;
 using UnityEngine.Rendering;
 using Utilities;
 using Math = System.Math;
-using Unity.Collections.LowLevel.Unsafe;
 using Random = UnityEngine.Random;
 
 /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Global;
 using Assets.Scripts.HelperStructs;
 using I2.Loc;
 using UnityEngine;

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using Core.AssetManagement;
-using Rewired.ComponentControls.Effects;
 using TMPro;
 using UnityEngine;
 

@@ -89,7 +89,7 @@ public class SaveSystem
 
         // Skipped while the map is rebuilding or input is not in its normal state; the check
         // repeats every update until both conditions allow it.
-        if (now - Game.Data.LastAutosaveTime > timeToSave && !world.WorldMap.IsRebuilding && world.Input.State == EInputState.Normal) // do not save during map rebuilding
+        if (now - Game.Data.LastAutosaveTime > timeToSave && !world.WorldMap.IsRebuilding && world.Input.State == InteractionMode.Standard) // do not save during map rebuilding
         {
             try
             {

@@ -34,30 +34,30 @@ public class ScavengingPartyButton : MonoBehaviour
         _scavengingBuildingId = occupant;
     }
     
-    public void UpdateUI(World world)
+    public unsafe void UpdateUI(World world)
     {
         if (WorldUtil.GetFieldOccupant(world, _scavengingBuildingId, out var building))
         {
             string tooltipText = "";
             
-            if (building.Cold.Work.Type == WorkType.Scavenging)
+            if (building.Cold->Work.Type == WorkType.Scavenging)
             {
                 StatusImage.enabled = true;
                 StatusImage.sprite = MissionInProgressSprite;
                 ConstructionProgressBar.fillAmount = 1.0f;
-                MissionProgressBar.fillAmount = building.Cold.Work.Percentage;
+                MissionProgressBar.fillAmount = building.Cold->Work.Percentage;
                 ReadyBorder.enabled = false;
                 // Zero progress means the party is still travelling out, not yet scavenging.
-                tooltipText = building.Cold.Work.Percentage <= 0
+                tooltipText = building.Cold->Work.Percentage <= 0
                     ? LocalizationManager.GetTermTranslation("MainScene/Scavenging/Status/OnTheWay")
                     : LocalizationManager.GetTermTranslation("MainScene/Scavenging/Status/InProgress");
 
 
                 // At full progress, a postponable outcome decision may be waiting; the bar then
                 // shows the time left to decide instead.
-                if (building.Cold.Work.Percentage >= 1)
+                if (building.Cold->Work.Percentage >= 1)
                 {
-                    var missionSettings = Game.Settings.ScavengingMissions[(int) building.Cold.ScavengingMissionId];
+                    var missionSettings = Game.Settings.ScavengingMissions[(int) building.Cold->ScavengingMissionId];
                     if (missionSettings.Outcome.Decision.Enabled && missionSettings.Outcome.Decision.Postponable)
                     {
                         var globalDecision = world.GlobalEvents.ActiveEvents.FirstOrDefault(ed => ed.ScavengingBuildingId == building.ID);
@@ -91,7 +91,7 @@ public class ScavengingPartyButton : MonoBehaviour
                      building.State == FieldOccupantState.CleanConstructionSite || building.State == FieldOccupantState.CleanConstructionSite)
             {
                 StatusImage.enabled = true;
-                ConstructionProgressBar.fillAmount = building.Cold.Work.Percentage;
+                ConstructionProgressBar.fillAmount = building.Cold->Work.Percentage;
                 ReadyBorder.enabled = false;
                 MissionProgressBar.fillAmount = 0;
                 StatusImage.sprite = UnderConstructionSprite;

@@ -277,7 +277,7 @@ public static class UISystem
     /// unaffected by a paused time scale. Hiding deactivates the canvas only after the fade and
     /// then resets the load screen.
     /// </summary>
-    public static IEnumerator ShowLoadingScreen(bool show, bool instantly)
+    public static IEnumerator ShowLoadingScreen(bool show, bool instantly = false)
     {
         if (instantly)
         {
@@ -396,7 +396,7 @@ public static class UISystem
         Game.SceneReferences.UIRoot.SetToolTipText(text, shortcut);
     }
 
-    public static void ShowTechTree(World world, bool show)
+    public static void ShowTechTree(World world, bool show = true)
     {
         Game.SceneReferences.UIRoot.ResearchWindow.Show(world, show);
         if (show)
@@ -538,7 +538,7 @@ public static class UISystem
         return GetActionButtonElementName(action, range, true, first);
     }
 
-    internal static string GetActionButtonElementName(int action, bool checkDisabledMaps)
+    internal static string GetActionButtonElementName(int action, bool checkDisabledMaps = true)
     {
         return GetActionButtonElementName(action, AxisRange.Positive, checkDisabledMaps, true);
     }
@@ -775,7 +775,7 @@ public static class UISystem
             }
         }
 
-        InputAction action = ReInput.mapping.Actions.FirstOrDefault(a => a.name == actionname || a.negativeDescriptiveName == actionname || a.positiveDescriptiveName == actionname);
+        Rewired.InputAction action = ReInput.mapping.Actions.FirstOrDefault(a => a.name == actionname || a.negativeDescriptiveName == actionname || a.positiveDescriptiveName == actionname);
         if (action == null)
             return false;
         

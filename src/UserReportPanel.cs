@@ -7,7 +7,6 @@ using AeLa.EasyFeedback.APIs;
 using AeLa.EasyFeedback.Utility;
 using Assets.Scripts.HelperStructs;
 using I2.Loc;
-using Mivatro.Serialization.Save;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

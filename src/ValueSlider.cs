@@ -64,8 +64,8 @@ public class ValueSlider : Selectable
         _hundredPercent = -1;
     }
 
-    public void Init(string titleTerm, float min, float max, float hundredPercent, float value, bool wholeNumbers,
-        bool showPercentage)
+    public void Init(string titleTerm, float min, float max, float hundredPercent, float value, bool wholeNumbers = false,
+        bool showPercentage = true)
     {
         _titleTerm = titleTerm;
         _wasChanged = false;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FastLinq;
 using UnityEngine;
 using Utilities;
 

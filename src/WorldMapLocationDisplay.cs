@@ -110,7 +110,7 @@ public class WorldMapLocationDisplay : CloseableUIComponent
         if (UISystem.GetCurrentInputDeviceType() == InputDeviceType.Gamepad &&
             _selectedLocation == null &&
             !UISystem.IsAnotherMenuOpen(null,world) &&
-            UISystem.GetButton(Action.UI_Subaction_RB).ReleasedThisFrame())
+            UISystem.GetButton(GameActions.Action.UI_Subaction_RB).ReleasedThisFrame())
         {
             SetFocus(world, true);
         }
@@ -176,7 +176,7 @@ public class WorldMapLocationDisplay : CloseableUIComponent
     private void UpdateSelectedLocation(World world)
     {
         if (_selectedLocation != null &&
-            UISystem.GetButton(Action.Menu_Back).ReleasedThisFrame())
+            UISystem.GetButton(GameActions.Action.Menu_Back).ReleasedThisFrame())
         {
             SetFocus(world, false);
         }
@@ -190,7 +190,7 @@ public class WorldMapLocationDisplay : CloseableUIComponent
                 _selectedLocation = world.WorldMap.SelectedObject;
             }
             else if (_selectedLocation == null &&
-                     UISystem.GetButton(Action.Menu_LB).ReleasedThisFrame())
+                     UISystem.GetButton(GameActions.Action.Menu_LB).ReleasedThisFrame())
             {
                 SetFocus(world, true);
             }

@@ -10,6 +10,20 @@ namespace GameActions
     /// </summary>
     public static class Action
     {
+        // Names the panels use for the actions above.
+        public const int Focus = FocusMenu;
+        public const int InGameMenu = OpenSettingsMenu;
+        public const int ToggleWorkerManagement = OpenWorkerManagement;
+        public const int ToggleTechTree = OpenResearchTree;
+        public const int ToolHarvest = HarvestTool;
+        public const int ToolPriority = PriorityTool;
+        public const int ToolDestroy = DeconstructionTool;
+        public const int ToolDisable = DisableTool;
+        public const int ToolRepair = RepairTool;
+        public const int UI_Subaction_RB = CategoryRight;
+        public const int Menu_LB = CategoryLeft;
+        public const int Menu_Back = Back;
+
         #region General
         /// <summary>
         /// The friendly name differs from the constant name. Rewired matches on the id, so only the

@@ -150,7 +150,7 @@ namespace Assets.Scripts.Systems.InteractionStates
       return _orFilters.Count > 0 || _andFilters.Count > 0;
     }
 
-    public bool IsWithinFilter(FieldOccupant occupant, bool negative, bool singleOccupant)
+    public bool IsWithinFilter(FieldOccupant occupant, bool negative, bool singleOccupant = false)
     {
       //in case of hover we want to make sure that every available occupant is hiefghlighted disregarging other stuff on the same field
         if (singleOccupant)

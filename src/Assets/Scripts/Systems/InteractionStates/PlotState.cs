@@ -1,5 +1,3 @@
-using MSLib.Threading.Parallel_Loops;
-using MSLib.Threading.Parallel_Loops.Iterators;
 using System.Collections.Generic;
 using Assets.Scripts.HelperStructs;
 using MSLib.Linq;

@@ -1,5 +1,3 @@
-using MSLib.Threading.Parallel_Loops;
-using MSLib.Threading.Parallel_Loops.Iterators;
 using UnityEngine;
 
 namespace Assets.Scripts.Systems.InteractionStates

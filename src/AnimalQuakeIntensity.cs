@@ -1,0 +1,6 @@
+public enum AnimalQuakeIntensity : byte
+{
+    Low,
+    Medium,
+    High
+}

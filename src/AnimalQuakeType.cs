@@ -1,0 +1,7 @@
+public enum AnimalQuakeType : byte
+{
+    None,
+    ShakeBiome,
+    ShakeLowTrust,
+    Sneeze
+}

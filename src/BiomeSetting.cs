@@ -1,0 +1,36 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The look of a biome's tile under the creature.
+/// </summary>
+[Serializable]
+public class BiomeTileSetting
+{
+    public GameObject Prefab;
+    public Color StompParticleColor = Color.white;
+}
+
+/// <summary>
+/// A region of the world the creature walks through: its climate, the poison in air and ground,
+/// how much it makes the creature sneeze, its music and what stands on its tile.
+/// </summary>
+[CreateAssetMenu(fileName = "Biome", menuName = "World Map/Biome")]
+public class BiomeSetting : ScriptableObjectGUID
+{
+    public TranslationTerm Name;
+    public TranslationTerm Description;
+    public Sprite Icon;
+
+    public TemperatureType Temperature = TemperatureType.Normal;
+    public HumidityType Humidity;
+    public PoisonType PoisonAmountAir;
+    public PoisonType PoisonAmountGround;
+    public float SneezinessPerSecond;
+
+    public BiomeTileSetting BiomeTile = new BiomeTileSetting();
+    public SpawnGameObjectsInBiome SpawnObjects;
+
+    public MusicSetting Music;
+    public MusicSetting EnvironmentMusic;
+}

@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>
+/// What the world map of a difficulty mode is made of: its biomes, the biome events and
+/// scavenging locations, and how many of each are placed.
+/// </summary>
+[Serializable]
+public class BiomeSpawnSettings
+{
+    public BiomeSetting[] Biomes = new BiomeSetting[0];
+    public BiomeEventSetting[] BiomeEvents = new BiomeEventSetting[0];
+    public ScavengingMission[] ScavengingMissions = new ScavengingMission[0];
+    public RangeInt BiomeEventCount;
+    public RangeInt ScavengingLocationCount;
+}

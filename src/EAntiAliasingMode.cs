@@ -1,0 +1,6 @@
+public enum EAntiAliasingMode
+{
+    Off,
+    Normal,
+    High
+}

@@ -1,0 +1,8 @@
+public enum EAutosaveInterval
+{
+    Off,
+    Slow,
+    Normal,
+    High,
+    VeryHigh
+}

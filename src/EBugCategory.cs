@@ -1,0 +1,8 @@
+public enum EBugCategory
+{
+    Bug,
+    Feedback,
+    Gamepad,
+    GraphicGlitch,
+    PerformanceIssue
+}

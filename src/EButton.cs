@@ -1,0 +1,7 @@
+/// <summary>
+/// Buttons of the menu panels (ids of GameActions.Action).
+/// </summary>
+public static class EButton
+{
+    public const int cancel = GameActions.Action.Cancel;
+}

@@ -1,0 +1,10 @@
+public enum EGamePlatform
+{
+    PC,
+    SteamDeck,
+    Playstation4,
+    Playstation5,
+    XboxOne,
+    XboxSeries,
+    NintendoSwitch
+}

@@ -1,0 +1,8 @@
+public enum EGlobalEventType : byte
+{
+    GlobalEvent,
+    BiomeEvent,
+    AnimalMission,
+    ScavengingMission,
+    ScavengingMissionDecisionOutcome
+}

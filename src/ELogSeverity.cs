@@ -1,0 +1,5 @@
+public enum ELogSeverity
+{
+    Normal,
+    Warning
+}

@@ -1,0 +1,9 @@
+public enum ENumberComparisonType
+{
+    Equal,
+    NotEqual,
+    GreaterThan,
+    SmallerThan,
+    EqualOrGreaterThan,
+    EqualOrSmallerThan
+}

@@ -1,0 +1,5 @@
+public enum EPopupType
+{
+    Info,
+    Decision
+}

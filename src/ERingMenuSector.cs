@@ -1,0 +1,11 @@
+public enum ERingMenuSector
+{
+    Top,
+    TopRight,
+    Right,
+    BottomRight,
+    Bottom,
+    BottomLeft,
+    Left,
+    TopLeft
+}

@@ -1,0 +1,6 @@
+public enum ETextureQuality
+{
+    Low,
+    Medium,
+    High
+}

@@ -1,0 +1,5 @@
+public enum EThresholdType
+{
+    GreaterThan,
+    SmallerThan
+}

@@ -1,0 +1,7 @@
+public enum EWorkerDeathReason : byte
+{
+    None,
+    Starved,
+    Poisoned,
+    Scavenging
+}

@@ -1,0 +1,9 @@
+public enum GlossaryCategoryType
+{
+    General,
+    Buildings,
+    Plants,
+    Resources,
+    Onbu,
+    Events
+}

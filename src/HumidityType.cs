@@ -1,0 +1,6 @@
+public enum HumidityType
+{
+    Dry,
+    Normal,
+    Humid
+}

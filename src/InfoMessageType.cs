@@ -1,0 +1,7 @@
+public enum InfoMessageType
+{
+    None,
+    Info,
+    Warning,
+    Error
+}

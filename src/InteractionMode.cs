@@ -1,0 +1,24 @@
+/// <summary>
+/// The tool or mode the player interacts with the world in (InteractionStateManager holds one
+/// state per mode).
+/// </summary>
+public enum InteractionMode : byte
+{
+    Standard,
+    UI,
+    PlaceBuilding,
+    PlaceRoad,
+    PlacePlot,
+    CollectionTool,
+    DestructionTool,
+    CancelTool,
+    DisableTool,
+    RepairTool,
+    Priority,
+    UI_WorldMapLocation,
+    Game,
+    PlacingBuilding,
+    PlacingRoad,
+    Cheat_PaintGround,
+    Cheat_PlaceWorker
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+/// <summary>
+/// A scavenging trip to a world map location. Without CustomDuration the trip takes the world
+/// map's default duration; either is scaled by the distance. Outcome applies on return.
+/// </summary>
+[CreateAssetMenu(fileName = "Scavenging Mission", menuName = "World Map/Scavenging Mission")]
+public class ScavengingMission : ScriptableObjectGUID
+{
+    public TranslationTerm Title;
+    public TranslationTerm Description;
+    public Sprite Icon;
+
+    public bool CustomDuration;
+    public float Duration;
+
+    public EventConfiguration Outcome;
+}

@@ -1,0 +1,209 @@
+// Stand-in for Steamworks.NET: a running Steam client without overlay, Steam Deck or Big Picture; stats and achievements live in memory.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+namespace Steamworks
+{
+    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
+    public enum EOverlayToStoreFlag { k_EOverlayToStoreFlag_None = 0, k_EOverlayToStoreFlag_AddToCart = 1, k_EOverlayToStoreFlag_AddToCartAndShow = 2 }
+    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0, k_EGamepadTextInputModePassword = 1 }
+    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0, k_EGamepadTextInputLineModeMultipleLines = 1 }
+
+    public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
+
+    public struct AppId_t
+    {
+        public uint m_AppId;
+        public AppId_t(uint value) => m_AppId = value;
+        public static explicit operator AppId_t(uint value) => new AppId_t(value);
+        public static explicit operator uint(AppId_t that) => that.m_AppId;
+        public override string ToString() => m_AppId.ToString();
+    }
+
+    public struct CSteamID
+    {
+        public ulong m_SteamID;
+        public CSteamID(ulong id) => m_SteamID = id;
+        public override string ToString() => m_SteamID.ToString();
+    }
+
+    public struct CGameID
+    {
+        public ulong m_GameID;
+        public CGameID(AppId_t appId) => m_GameID = appId.m_AppId;
+        public static explicit operator ulong(CGameID that) => that.m_GameID;
+    }
+
+    public struct SteamAPICall_t
+    {
+        public ulong m_SteamAPICall;
+    }
+
+    public struct GameOverlayActivated_t { public byte m_bActive; }
+    public struct GamepadTextInputDismissed_t { public bool m_bSubmitted; public uint m_unSubmittedText; }
+    public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
+    public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
+    public struct UserAchievementStored_t { public ulong m_nGameID; public bool m_bGroupAchievement; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
+
+    /// <summary>A registered callback handler; RunCallbacks hands it every queued result of its type.</summary>
+    public class Callback<T> : CallbackDispatcher.IHandler
+    {
+        public delegate void DispatchDelegate(T param);
+        readonly DispatchDelegate _func;
+
+        public Callback(DispatchDelegate func)
+        {
+            _func = func;
+            CallbackDispatcher.Register(typeof(T), this);
+        }
+
+        public static Callback<T> Create(DispatchDelegate func) => new Callback<T>(func);
+
+        void CallbackDispatcher.IHandler.Invoke(object param) => _func((T)param);
+
+        public void Dispose() => CallbackDispatcher.Unregister(typeof(T), this);
+    }
+
+    public static class CallbackDispatcher
+    {
+        public interface IHandler { void Invoke(object param); }
+
+        static readonly Dictionary<Type, List<IHandler>> _handlers = new Dictionary<Type, List<IHandler>>();
+        static readonly Queue<object> _pending = new Queue<object>();
+
+        internal static void Register(Type t, IHandler handler)
+        {
+            if (!_handlers.TryGetValue(t, out var list)) _handlers[t] = list = new List<IHandler>();
+            list.Add(handler);
+        }
+
+        internal static void Unregister(Type t, IHandler handler)
+        {
+            if (_handlers.TryGetValue(t, out var list)) list.Remove(handler);
+        }
+
+        internal static void Post(object result) => _pending.Enqueue(result);
+
+        internal static void Run()
+        {
+            int count = _pending.Count;
+            for (int i = 0; i < count; i++)
+            {
+                object result = _pending.Dequeue();
+                if (!_handlers.TryGetValue(result.GetType(), out var list)) continue;
+                foreach (IHandler handler in list.ToArray()) handler.Invoke(result);
+            }
+        }
+    }
+
+    public static class Packsize
+    {
+        public static bool Test() => true;
+    }
+
+    public static class DllCheck
+    {
+        public static bool Test() => true;
+    }
+
+    public static class SteamAPI
+    {
+        internal static bool Running;
+
+        public static bool Init()
+        {
+            Running = true;
+            return true;
+        }
+
+        public static void Shutdown() => Running = false;
+
+        public static void RunCallbacks()
+        {
+            if (Running) CallbackDispatcher.Run();
+        }
+    }
+
+    public static class SteamClient
+    {
+        internal static SteamAPIWarningMessageHook_t WarningHook;
+        public static void SetWarningMessageHook(SteamAPIWarningMessageHook_t function) => WarningHook = function;
+    }
+
+    public static class SteamUser
+    {
+        public static CSteamID GetSteamID() => new CSteamID(76561197960265728UL + (uint)Environment.UserName.GetHashCode());
+    }
+
+    public static class SteamUtils
+    {
+        /// <summary>The app id from the SteamAppId environment setting, as the Steam client passes it.</summary>
+        public static AppId_t GetAppID() => new AppId_t(uint.TryParse(Environment.GetEnvironmentVariable("SteamAppId"), out uint id) ? id : 0u);
+        public static bool IsOverlayEnabled() => false;
+        public static bool IsSteamRunningOnSteamDeck() => false;
+        public static bool IsSteamInBigPictureMode() => false;
+
+        /// <summary>The gamepad keyboard only opens in Big Picture mode or on a Steam Deck, so it never opens here.</summary>
+        public static bool ShowGamepadTextInput(EGamepadTextInputMode inputMode, EGamepadTextInputLineMode lineInputMode, string description, uint charMax, string existingText)
+            => IsSteamInBigPictureMode() || IsSteamRunningOnSteamDeck();
+
+        public static bool GetEnteredGamepadTextInput(out string text, uint cchText)
+        {
+            text = string.Empty;
+            return false;
+        }
+    }
+
+    public static class SteamFriends
+    {
+        public static void ActivateGameOverlayToWebPage(string url) => Debug.Log("[Steam] overlay web page: " + url);
+        public static void ActivateGameOverlayToStore(AppId_t appID, EOverlayToStoreFlag flag) => Debug.Log("[Steam] overlay store page: " + appID);
+    }
+
+    /// <summary>Stats and achievements of the signed-in user, kept in memory for the session.</summary>
+    public static class SteamUserStats
+    {
+        static readonly Dictionary<string, bool> _achievements = new Dictionary<string, bool>();
+        static readonly List<string> _unstoredAchievements = new List<string>();
+        static bool _received;
+        static ulong _nextCall;
+
+        static ulong GameId => (ulong)new CGameID(SteamUtils.GetAppID());
+
+        public static SteamAPICall_t RequestUserStats(CSteamID steamIDUser)
+        {
+            _received = true;
+            CallbackDispatcher.Post(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK, m_steamIDUser = steamIDUser });
+            return new SteamAPICall_t { m_SteamAPICall = ++_nextCall };
+        }
+
+        public static bool SetAchievement(string pchName)
+        {
+            if (!_received) return false;
+            if (!_achievements.TryGetValue(pchName, out bool done) || !done) _unstoredAchievements.Add(pchName);
+            _achievements[pchName] = true;
+            return true;
+        }
+
+        public static bool GetAchievement(string pchName, out bool pbAchieved)
+        {
+            pbAchieved = _achievements.TryGetValue(pchName, out bool done) && done;
+            return _received;
+        }
+
+        public static bool StoreStats()
+        {
+            if (!_received) return false;
+            CallbackDispatcher.Post(new UserStatsStored_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
+            foreach (string name in _unstoredAchievements)
+            {
+                Debug.Log("[Steam] achievement unlocked: " + name);
+                CallbackDispatcher.Post(new UserAchievementStored_t { m_nGameID = GameId, m_rgchAchievementName = name });
+            }
+            _unstoredAchievements.Clear();
+            return true;
+        }
+    }
+}

@@ -1,0 +1,88 @@
+// Stand-in for Unity's UnityEngine.Camera: holds its settings and computes its matrices and rays from its transform,
+// projection and the screen size; it renders nothing (the real engine is not available here).
+using System;
+
+namespace UnityEngine
+{
+    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+
+    public class Camera : Behaviour
+    {
+        public float fieldOfView { get; set; } = 60f;
+        public bool orthographic { get; set; }
+        public float orthographicSize { get; set; } = 5f;
+        public float nearClipPlane { get; set; } = 0.3f;
+        public float farClipPlane { get; set; } = 1000f;
+        public int cullingMask { get; set; } = -1;
+        public DepthTextureMode depthTextureMode { get; set; }
+        public bool clearStencilAfterLightingPass { get; set; }
+        public RenderTexture targetTexture { get; set; }
+
+        private float? _aspect;
+        public float aspect { get => _aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => _aspect = value; }
+
+        public int pixelWidth => targetTexture != null ? targetTexture.width : Screen.width;
+        public int pixelHeight => targetTexture != null ? targetTexture.height : Screen.height;
+
+        // The enabled camera tagged "MainCamera"; else the first enabled camera.
+        public static Camera main
+        {
+            get
+            {
+                Camera first = null;
+                foreach (var c in FindObjectsOfType<Camera>())
+                {
+                    if (!c.isActiveAndEnabled) continue;
+                    if (c.CompareTag("MainCamera")) return c;
+                    first ??= c;
+                }
+                return first;
+            }
+        }
+
+        // View space looks down -z, as in Unity (scale of the transform is ignored).
+        public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
+        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
+
+        public Matrix4x4 projectionMatrix
+        {
+            get
+            {
+                if (!orthographic) return Matrix4x4.Perspective(fieldOfView, aspect, nearClipPlane, farClipPlane);
+                float h = orthographicSize, w = h * aspect;
+                return Matrix4x4.Ortho(-w, w, -h, h, nearClipPlane, farClipPlane);
+            }
+        }
+
+        public Ray ViewportPointToRay(Vector3 p)
+        {
+            var inv = (projectionMatrix * worldToCameraMatrix).inverse;
+            float nx = p.x * 2f - 1f, ny = p.y * 2f - 1f;
+            var near = inv.MultiplyPoint(new Vector3(nx, ny, -1f));
+            var far = inv.MultiplyPoint(new Vector3(nx, ny, 1f));
+            return new Ray(near, far - near);
+        }
+        public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
+
+        // z of the argument/result: distance in front of the camera in world units.
+        public Vector3 ViewportToWorldPoint(Vector3 p)
+        {
+            var proj = projectionMatrix;
+            var ndcZ = proj.MultiplyPoint(new Vector3(0, 0, -p.z)).z;
+            var view = proj.inverse.MultiplyPoint(new Vector3(p.x * 2f - 1f, p.y * 2f - 1f, ndcZ));
+            return cameraToWorldMatrix.MultiplyPoint(view);
+        }
+        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
+
+        public Vector3 WorldToViewportPoint(Vector3 p)
+        {
+            var view = worldToCameraMatrix.MultiplyPoint(p);
+            var clip = projectionMatrix * new Vector4(view.x, view.y, view.z, 1f);
+            return new Vector3((clip.x / clip.w + 1f) * 0.5f, (clip.y / clip.w + 1f) * 0.5f, -view.z);
+        }
+        public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));
+
+        public Vector3 ScreenToViewportPoint(Vector3 p) => new Vector3(p.x / pixelWidth, p.y / pixelHeight, p.z);
+        public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * pixelWidth, p.y * pixelHeight, p.z);
+    }
+}

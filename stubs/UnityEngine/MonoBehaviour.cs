@@ -1,0 +1,72 @@
+// Stand-in for Unity's UnityEngine.Component, Behaviour and MonoBehaviour (the real engine is not available here).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Component : Object
+    {
+        internal GameObject m_GameObject;
+        internal bool m_Awoken;
+        internal bool m_Filled;
+
+        public GameObject gameObject => m_GameObject;
+        public Transform transform => m_GameObject?.transform;
+        public override string name { get => m_GameObject?.name; set { if (m_GameObject != null) m_GameObject.name = value; } }
+        public string tag { get => m_GameObject.tag; set => m_GameObject.tag = value; }
+        public bool CompareTag(string t) => m_GameObject.CompareTag(t);
+
+        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
+        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+        public void GetComponents<T>(List<T> results) => m_GameObject.GetComponents(results);
+        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>();
+        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>();
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_GameObject.GetComponentsInChildren(includeInactive, results);
+        public void GetComponentsInChildren<T>(List<T> results) => m_GameObject.GetComponentsInChildren(results);
+        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
+        public T GetComponentInParent<T>(bool includeInactive) => m_GameObject.GetComponentInParent<T>(includeInactive);
+        public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_GameObject.GetComponentsInParent<T>(includeInactive);
+        public void SendMessage(string methodName) => m_GameObject.SendMessage(methodName);
+        public void SendMessage(string methodName, object value) => m_GameObject.SendMessage(methodName, value);
+    }
+
+    public class Behaviour : Component
+    {
+        internal bool m_Enabled = true;
+        // True while OnEnable has been delivered and OnDisable not yet.
+        internal bool m_EnabledState;
+
+        public bool enabled
+        {
+            get => m_Enabled;
+            set { if (m_Enabled == value) return; m_Enabled = value; if (m_GameObject != null) Engine.Refresh(this); }
+        }
+        public bool isActiveAndEnabled => m_EnabledState;
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool m_Started;
+        public bool useGUILayout { get; set; }
+
+        public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
+        public Coroutine StartCoroutine(string methodName) => Engine.StartCoroutine(this, (IEnumerator)Engine.CallMethod(this, methodName, null));
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(this, routine, null);
+        public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutine(this, null, routine);
+        public void StopAllCoroutines() => Engine.StopCoroutine(this, null, null);
+
+        public void Invoke(string methodName, float time) => Engine.Invoke(this, methodName, time, -1f);
+        public void InvokeRepeating(string methodName, float time, float repeatRate) => Engine.Invoke(this, methodName, time, repeatRate);
+        public void CancelInvoke() => Engine.CancelInvoke(this, null);
+        public void CancelInvoke(string methodName) => Engine.CancelInvoke(this, methodName);
+        public bool IsInvoking() => Engine.IsInvoking(this, null);
+        public bool IsInvoking(string methodName) => Engine.IsInvoking(this, methodName);
+
+        public static void print(object message) => Debug.Log(message);
+    }
+}

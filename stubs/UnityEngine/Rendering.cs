@@ -1,0 +1,126 @@
+// Stand-in for Unity's renderers, materials, shaders, lights and render settings: they keep what is set on them and
+// draw nothing (the real engine is not available here).
+using System;
+using System.Collections.Generic;
+using UnityEngine.Rendering;
+
+namespace UnityEngine
+{
+    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
+    public enum ShadowQuality { Disable = 0, HardOnly = 1, All = 2 }
+    public enum ShadowProjection { CloseFit = 0, StableFit = 1 }
+
+    public class Shader : Object
+    {
+        private static readonly Dictionary<string, int> _ids = new Dictionary<string, int>();
+        internal static readonly Dictionary<int, object> Globals = new Dictionary<int, object>();
+
+        public static int PropertyToID(string name)
+        {
+            lock (_ids)
+            {
+                if (!_ids.TryGetValue(name, out var id)) _ids[name] = id = _ids.Count + 1;
+                return id;
+            }
+        }
+        public static void SetGlobalFloat(string name, float value) => Globals[PropertyToID(name)] = value;
+        public static void SetGlobalFloat(int id, float value) => Globals[id] = value;
+        public static void SetGlobalInt(string name, int value) => Globals[PropertyToID(name)] = value;
+        public static void SetGlobalTexture(string name, Texture value) => Globals[PropertyToID(name)] = value;
+        public static float GetGlobalFloat(string name) => Globals.TryGetValue(PropertyToID(name), out var v) ? Convert.ToSingle(v) : 0f;
+    }
+
+    // Named properties of a material or property block.
+    internal class PropertySheet
+    {
+        private readonly Dictionary<int, object> _values = new Dictionary<int, object>();
+        internal void Set(int id, object value) => _values[id] = value;
+        internal T Get<T>(int id) => _values.TryGetValue(id, out var v) && v is T t ? t : default;
+        internal void CopyFrom(PropertySheet other) { foreach (var kv in other._values) _values[kv.Key] = kv.Value; }
+    }
+
+    public class Material : Object
+    {
+        internal readonly PropertySheet Properties = new PropertySheet();
+        public Shader shader { get; set; }
+        public Material(Shader shader) { this.shader = shader; }
+        public Material(Material source) { shader = source.shader; name = source.name; Properties.CopyFrom(source.Properties); }
+        internal Material() { }
+
+        public void SetFloat(string name, float value) => Properties.Set(Shader.PropertyToID(name), value);
+        public void SetFloat(int id, float value) => Properties.Set(id, value);
+        public float GetFloat(string name) => Properties.Get<float>(Shader.PropertyToID(name));
+        public float GetFloat(int id) => Properties.Get<float>(id);
+        public void SetTexture(string name, Texture value) => Properties.Set(Shader.PropertyToID(name), value);
+        public Texture GetTexture(string name) => Properties.Get<Texture>(Shader.PropertyToID(name));
+    }
+
+    public sealed class MaterialPropertyBlock
+    {
+        internal readonly PropertySheet Properties = new PropertySheet();
+        public void SetTexture(int id, Texture value) => Properties.Set(id, value);
+        public void SetBuffer(int id, ComputeBuffer value) => Properties.Set(id, value);
+        public void SetBuffer(string name, ComputeBuffer value) => Properties.Set(Shader.PropertyToID(name), value);
+        public Texture GetTexture(int id) => Properties.Get<Texture>(id);
+    }
+
+    public static class Graphics
+    {
+        // Nothing is drawn: the passes' data stays in their buffers.
+        public static void DrawProcedural(Material material, Bounds bounds, MeshTopology topology, GraphicsBuffer indexBuffer, int indexCount,
+            int instanceCount = 1, Camera camera = null, MaterialPropertyBlock properties = null,
+            ShadowCastingMode castShadows = ShadowCastingMode.On, bool receiveShadows = true, int layer = 0) { }
+    }
+
+    public struct LayerMask
+    {
+        private static readonly string[] _names = new string[32];
+        static LayerMask() { _names[0] = "Default"; _names[1] = "TransparentFX"; _names[2] = "Ignore Raycast"; _names[4] = "Water"; _names[5] = "UI"; }
+
+        // Built-in layers keep Unity's numbers; a project layer gets the next free user layer (8..31) when first named.
+        public static int NameToLayer(string layerName)
+        {
+            lock (_names)
+            {
+                int i = Array.IndexOf(_names, layerName);
+                if (i >= 0) return i;
+                for (i = 8; i < 32; i++) if (_names[i] == null) { _names[i] = layerName; return i; }
+                return -1;
+            }
+        }
+    }
+
+    public static class RenderSettings
+    {
+        public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
+        public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static float fogStartDistance { get; set; }
+        public static float fogEndDistance { get; set; } = 300f;
+    }
+
+    public class Renderer : Component
+    {
+        private Material _material;
+        public bool enabled { get; set; } = true;
+        public Material sharedMaterial { get; set; }
+        // As Unity: the first access gives this renderer its own copy of the shared material.
+        public Material material
+        {
+            get => _material ??= sharedMaterial != null ? new Material(sharedMaterial) : new Material((Shader)null);
+            set { _material = value; sharedMaterial = value; }
+        }
+    }
+
+    public class LineRenderer : Renderer { }
+
+    public class Light : Behaviour
+    {
+        public float intensity { get; set; } = 1f;
+        public Color color { get; set; } = Color.white;
+    }
+}
+
+namespace UnityEngine.Rendering
+{
+    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+}
