@@ -1,4 +1,7 @@
+using System.Linq;
+using AeLa.EasyFeedback;
 using Assets.Scripts.Components.StartScreen;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -24,13 +27,49 @@ namespace Player
             BuildServices();
             GameObject canvas = new GameObject("StartScreen");
             canvas.SetActive(false);
-            canvas.AddComponent<StartScreenUi>();
-            BuildGame(true, null, canvas);
+            StartScreenUi startScreenUi = canvas.AddComponent<StartScreenUi>();
+            EngineHost.SetField(startScreenUi, "SettingsPanel", Panels.BuildSettingsPanel(canvas.transform));
+            EngineHost.SetField(startScreenUi, "CreditsPanel", Panels.BuildCreditsPanel(canvas.transform));
+            ArrangeStartScreen(EngineHost.Fill(startScreenUi));
+            BuildGame(EngineHost.LoadAsset<Settings>("Settings"), true, null, canvas);
+        }
+
+        /// <summary>
+        /// The start screen's screens as the scene has them: the NDA screens (with their confirm
+        /// buttons) and the loading screen start hidden; the new-game panel has a page for the game
+        /// mode and one for the difficulty options; its toggles flip on click and show a mark when on.
+        /// </summary>
+        private static void ArrangeStartScreen(StartScreenUi ui)
+        {
+            ui.ConfirmNdaButton.transform.SetParent(ui.NdaScreen.transform, false);
+            ui.ConfirmStreamerNdaButton.transform.SetParent(ui.StreamerNdaScreen.transform, false);
+            ui.NdaScreen.SetActive(false);
+            ui.StreamerNdaScreen.SetActive(false);
+            ui.LoadingScreen.SetActive(false);
+
+            StartGamePanel panel = EngineHost.Fill(ui.StartGamePanel);
+            foreach (Component c in new Component[] { panel.BackButton, panel.DifficultyButton, panel.StartButton, panel.NameInputField, panel.DifficultyModesParent, panel.TutorialToggle })
+                c.transform.SetParent(panel.GameModePanel.transform, false);
+            foreach (Component c in new Component[] { panel.DifficultyBackButton, panel.NoSavesToggle, panel.NoVillagerDeathToggle, panel.NoOnbuDeathToggle, panel.AchievementsDisabledLabel })
+                c.transform.SetParent(panel.DifficultyPanel.transform, false);
+            foreach (ExposedButton toggle in new[] { panel.TutorialToggle, panel.NoSavesToggle, panel.NoVillagerDeathToggle, panel.NoOnbuDeathToggle })
+            {
+                ToggleMark(toggle);
+                toggle.onClick.AddListener(toggle.Toggle);
+            }
+            ToggleMark(EngineHost.Fill(panel.ModeButtonPrefab).Button);
+        }
+
+        /// <summary>The image a toggled button shows, as a text mark on the screen listing.</summary>
+        private static void ToggleMark(ExposedButton button)
+        {
+            EngineHost.Fill(button).ToggledImage.AddComponent<TextMeshProUGUI>().text = "on";
         }
 
         public static void BuildMain()
         {
             BuildServices();
+            Settings settings = EngineHost.LoadAsset<Settings>("Settings");
 
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
@@ -39,14 +78,64 @@ namespace Player
             GameObject ui = new GameObject("UIRoot");
             ui.SetActive(false);
             UIRoot uiRoot = ui.AddComponent<UIRoot>();
+            EngineHost.SetField(uiRoot, "BuildingDisplay", BuildBuildingDisplay(ui.transform, settings));
+            EngineHost.SetField(uiRoot, "WorldMapLocationDisplay", BuildWorldMapLocationDisplay(ui.transform));
+            EngineHost.SetField(uiRoot, "UserReportPanel", Child<UserReportPanel>(ui.transform, "UserReportPanel"));
+            EngineHost.SetField(uiRoot.UserReportPanel, "Config", EngineHost.LoadAsset<EFConfig>("EFConfig"));
+            // The loading screen shows the tips of the language file while it is up.
+            EngineHost.SetField(uiRoot, "LoadScreen", Child<LoadScreen>(ui.transform, "LoadScreen"));
+            uiRoot.LoadScreen.ShowTips = true;
+            uiRoot.LoadScreen.TipIdentifier = "LoadingScreen/Tips";
+            uiRoot.LoadScreen.MinimumTimeForTipVisibility = 5f;
+            // The glossary opens on the first entry of data/.
+            EngineHost.SetField(uiRoot, "Glossary", Child<GlossaryDisplay>(ui.transform, "Glossary"));
+            uiRoot.Glossary.StartEntry = settings.GlossaryEntries[0];
+            // The notification log keeps the last 50 entries.
+            EngineHost.SetField(uiRoot, "LogPanel", Child<NotificationLogPanel>(ui.transform, "LogPanel"));
+            uiRoot.LogPanel.MaxCount = 50;
 
             GameObject scene = new GameObject("SceneReferences");
             SceneReferences references = scene.AddComponent<SceneReferences>();
             references.Camera = camera.GetComponent<Camera>();
+            references.AnimalAnimator = Child<Animator>(scene.transform, "AnimalAnimator");
+            references.AnimalAnimator.runtimeAnimatorController = CreatureAnimator.Build();
             references.UIRoot = uiRoot;
             references.MusicPlayer = new GameObject("MusicPlayer").AddComponent<MusicPlayer>();
 
-            BuildGame(false, references, ui);
+            BuildGame(settings, false, references, ui);
+        }
+
+        /// <summary>The building menu lists one category tab for each category a building of the data has.</summary>
+        private static BuildingDisplay BuildBuildingDisplay(Transform parent, Settings settings)
+        {
+            BuildingDisplay display = Child<BuildingDisplay>(parent, "BuildingDisplay");
+            RectTransform container = Child<RectTransform>(display.transform, "CategoryButtonContainer");
+            EngineHost.SetField(display, "CategoryButtonContainer", container);
+            foreach (BuildingCategory category in settings.OccupantSettings
+                         .Where(o => o.Type == OccupantType.Building && o.Building.BuildCategory != BuildingCategory.None)
+                         .Select(o => o.Building.BuildCategory).Distinct().OrderBy(c => c))
+            {
+                Child<BuildingCategoryButton>(container, category + "CategoryButton").Category = category;
+            }
+            return display;
+        }
+
+        /// <summary>The route buttons at a crossroad give the creature the two commands of data/.</summary>
+        private static WorldMapLocationDisplay BuildWorldMapLocationDisplay(Transform parent)
+        {
+            WorldMapLocationDisplay display = Child<WorldMapLocationDisplay>(parent, "WorldMapLocationDisplay");
+            DirectionCommandButton direction = Child<DirectionCommandButton>(display.transform, "DirectionButton");
+            direction.CommandNorth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadNorth");
+            direction.CommandSouth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadSouth");
+            EngineHost.SetField(display, "DirectionButton", direction);
+            return display;
+        }
+
+        private static T Child<T>(Transform parent, string name) where T : Component
+        {
+            GameObject gameObject = new GameObject(name);
+            gameObject.transform.SetParent(parent, false);
+            return gameObject.GetComponent<T>() ?? gameObject.AddComponent<T>();
         }
 
         /// <summary>The singletons both scenes hold; a second copy removes itself, as in the game.</summary>
@@ -57,16 +146,16 @@ namespace Player
             new GameObject("EventSystem").AddComponent<EventSystem>();
         }
 
-        private static void BuildGame(bool provideSettingsOnly, SceneReferences references, GameObject uiRoot)
+        private static void BuildGame(Settings settings, bool provideSettingsOnly, SceneReferences references, GameObject uiRoot)
         {
             GameObject gameObject = new GameObject("Game");
             gameObject.SetActive(false);
             Game game = gameObject.AddComponent<Game>();
-            EngineHost.SetField(game, "settings", EngineHost.LoadAsset<Settings>("Settings"));
+            EngineHost.SetField(game, "settings", settings);
             EngineHost.SetField(game, "provideSettingsOnly", provideSettingsOnly);
             EngineHost.SetField(game, "UIRootTransform", uiRoot);
-            if (references != null)
-                EngineHost.SetField(game, "sceneReferences", references);
+            // Set even when null: the start screen has no scene references.
+            EngineHost.SetField(game, "sceneReferences", references);
             gameObject.SetActive(true);
         }
     }

@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// A command the player gives the creature. The creature obeys when a value drawn from the trust
 /// check range is at most its trust.
@@ -8,7 +6,6 @@ public abstract class AnimalCommand : ScriptableObjectGUID
 {
     public TranslationTerm Name;
     public TranslationTerm Description;
-    public Sprite Icon;
     public float Cooldown;
     public Range TrustCheckRange;
 

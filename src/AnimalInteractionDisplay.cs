@@ -21,7 +21,8 @@ public class AnimalInteractionDisplay : UIComponent
     public Transform MissionButtonParent;
     public ExposedButton CategoryButtonPrefab;
     public Transform CategoryButtonParent;
-    public GameObject NoHornTowerHint;
+    public TMPro.TextMeshProUGUI NoHornTowerHint;
+    public TranslationTerm NoHornTowerTerm = new TranslationTerm("MainScene/AnimalInteraction/NoHornTower");
     public SelectableNavigator Navigator;
 
     private readonly List<AnimalHornCommandButton> _hornButtons = new List<AnimalHornCommandButton>();
@@ -117,7 +118,11 @@ public class AnimalInteractionDisplay : UIComponent
 
         _hasHornTower = WorldUtil.GetFieldOccupantCount(world,
             o => o.HasFunction(BuildingFunction.HornTower) && o.State == FieldOccupantState.Complete) > 0;
-        NoHornTowerHint.SetActive(!_hasHornTower);
+        if (NoHornTowerHint.gameObject.activeSelf == _hasHornTower)
+        {
+            NoHornTowerHint.gameObject.SetActive(!_hasHornTower);
+            HelperMethods.SetLocalizedString(NoHornTowerHint, NoHornTowerTerm.ToString());
+        }
         foreach (var button in _hornButtons)
         {
             button.gameObject.SetActive(_hasHornTower);

@@ -21,7 +21,6 @@ public class AnimalMission : ScriptableObjectGUID
 {
     public TranslationTerm Title;
     public TranslationTerm Description;
-    public Sprite Icon;
     public AnimalMissionCategory Category;
 
     public ResourceAmount[] RequiredResources = new ResourceAmount[0];

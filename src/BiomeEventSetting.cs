@@ -9,12 +9,7 @@ public class BiomeEventSetting : ScriptableObjectGUID
 {
     public TranslationTerm Name;
     public TranslationTerm Description;
-    public Sprite Icon;
-    public WorldMapModelSetting Model;
 
     public EventConfiguration Event;
     public AnimalStatResources AnimalStatResources;
-
-    public OverrideMusic Music;
-    public OverrideEnvironmentMusic EnvironmentMusic;
 }

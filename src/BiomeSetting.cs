@@ -13,14 +13,12 @@ public class BiomeTileSetting
 
 /// <summary>
 /// A region of the world the creature walks through: its climate, the poison in air and ground,
-/// how much it makes the creature sneeze, its music and what stands on its tile.
+/// how much it makes the creature sneeze and the look of its tile.
 /// </summary>
 [CreateAssetMenu(fileName = "Biome", menuName = "World Map/Biome")]
 public class BiomeSetting : ScriptableObjectGUID
 {
     public TranslationTerm Name;
-    public TranslationTerm Description;
-    public Sprite Icon;
 
     public TemperatureType Temperature = TemperatureType.Normal;
     public HumidityType Humidity;
@@ -29,8 +27,4 @@ public class BiomeSetting : ScriptableObjectGUID
     public float SneezinessPerSecond;
 
     public BiomeTileSetting BiomeTile = new BiomeTileSetting();
-    public SpawnGameObjectsInBiome SpawnObjects;
-
-    public MusicSetting Music;
-    public MusicSetting EnvironmentMusic;
 }

@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// What the world map of a difficulty mode is made of: its biomes, the biome events and
-/// scavenging locations, and how many of each are placed.
+/// What the world map of a difficulty mode is made of: its biomes, the biome events and the
+/// scavenging missions of its locations.
 /// </summary>
 [Serializable]
 public class BiomeSpawnSettings
@@ -10,6 +10,4 @@ public class BiomeSpawnSettings
     public BiomeSetting[] Biomes = new BiomeSetting[0];
     public BiomeEventSetting[] BiomeEvents = new BiomeEventSetting[0];
     public ScavengingMission[] ScavengingMissions = new ScavengingMission[0];
-    public RangeInt BiomeEventCount;
-    public RangeInt ScavengingLocationCount;
 }

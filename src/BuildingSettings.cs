@@ -476,7 +476,6 @@ public class BuildingWorkerRechargeSettings
     public ResourceType Type;
     public ResourceSetting Resource;
     public ResourceGroupSetting ResourceGroup;
-    public int ChargesPerResource = 5;
 
     public bool Validate(OccupantSettings occupant, ref string message)
     {

@@ -1383,9 +1383,9 @@ public static unsafe partial class FieldOccupantSystem
 				}
 				else
 				{
-					// Priority.No on storage slots means the final loop clears them when empty or
-					// turns them into high-priority output.
-					_tmpSlots[resources[i].ID] = new ResourceSlotPrototype() {Type = SlotType.InputOutput, Priority = Priority.No};
+					// Storage slots take Low priority, so the final loop keeps them and they take
+					// deliveries; a filled storage ranks its fuller slots first.
+					_tmpSlots[resources[i].ID] = new ResourceSlotPrototype() {Type = SlotType.InputOutput, Priority = Priority.Low};
 				}
 			}
 		}

@@ -34,8 +34,8 @@ public enum PlantFilterType : ushort
 }
 
 /// <summary>
-/// Each member is a single bit, so a plant can have several functions at once. The values 8 and 16
-/// are unused.
+/// Each member is a single bit, so a plant can have several functions at once. The names after
+/// Infector that repeat a value are the other names the code uses for the same function.
 /// </summary>
 [Flags]
 public enum PlantFunction : ushort

@@ -2,13 +2,10 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Objects placed on a biome's tile, Count of them within Radius around the tile's centre.
+/// An object placed on a biome's tile.
 /// </summary>
 [Serializable]
 public class GameObjectSpawnSettings
 {
     public GameObject Prefab;
-    public RangeInt Count;
-    public float Radius = 1f;
-    public Range Scale;
 }

@@ -63,7 +63,18 @@ public static class GlobalEventSystem
 
     private static GlobalEventData Add(World world, GlobalEventData data)
     {
-        // Settings read without these parts leave them null; an absent part is a disabled one.
+        FillMissingParts(data);
+        world.GlobalEvents.ActiveEvents.Add(data);
+        return data;
+    }
+
+    /// <summary>
+    /// Settings read without the decision or occupant spawn part leave it null; an absent part
+    /// is a disabled one. Also needed after loading, which takes the configuration from the
+    /// settings again.
+    /// </summary>
+    private static void FillMissingParts(GlobalEventData data)
+    {
         if (data.Config.Decision == null)
         {
             data.Config.Decision = new DecidableEvent();
@@ -72,8 +83,6 @@ public static class GlobalEventSystem
         {
             data.Config.SpawnOccupants = new SpawnOccupantsEffect();
         }
-        world.GlobalEvents.ActiveEvents.Add(data);
-        return data;
     }
 
     private static int NewSeed()
@@ -96,6 +105,7 @@ public static class GlobalEventSystem
         GlobalEventData[] running = events.ToArray();
         foreach (GlobalEventData data in running)
         {
+            FillMissingParts(data);
             UpdateEvent(world, data);
             if (data.HasFinished(world))
             {

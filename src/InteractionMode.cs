@@ -17,8 +17,9 @@ public enum InteractionMode : byte
     Priority,
     UI_WorldMapLocation,
     Game,
-    PlacingBuilding,
-    PlacingRoad,
     Cheat_PaintGround,
-    Cheat_PlaceWorker
+    Cheat_PlaceWorker,
+    // The building menu's names for the two placement modes.
+    PlacingBuilding = PlaceBuilding,
+    PlacingRoad = PlaceRoad
 }

@@ -8,5 +8,4 @@ using UnityEngine;
 public class ResourceGroupSetting : ScriptableObjectGUID
 {
     public TranslationTerm Name;
-    public SpriteData Image;
 }

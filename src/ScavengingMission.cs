@@ -7,10 +7,6 @@ using UnityEngine;
 [CreateAssetMenu(fileName = "Scavenging Mission", menuName = "World Map/Scavenging Mission")]
 public class ScavengingMission : ScriptableObjectGUID
 {
-    public TranslationTerm Title;
-    public TranslationTerm Description;
-    public Sprite Icon;
-
     public bool CustomDuration;
     public float Duration;
 

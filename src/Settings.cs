@@ -131,18 +131,14 @@ public class Settings : ScriptableObject
     }
 
     /// <summary>
-    /// A gamepad draws its own cursor in the UI, so the system cursor is hidden; mouse and keyboard
-    /// get the cursor of the interaction mode.
+    /// A gamepad draws its own cursor in the UI, so the system cursor is left alone; with mouse and
+    /// keyboard it becomes the cursor of the interaction mode.
     /// </summary>
     public void UpdateCursorDeviceSpecific(InteractionMode mode = InteractionMode.Standard, bool hover = false, bool negative = false)
     {
         if (UISystem.GetCurrentInputDeviceType() == InputDeviceType.Gamepad)
-        {
-            Cursor.visible = false;
             return;
-        }
 
-        Cursor.visible = true;
         CursorSettings.SetCursor(mode, hover, negative);
     }
 }

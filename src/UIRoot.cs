@@ -139,20 +139,55 @@ public class UIRoot : MonoBehaviour
             ErrorPopup.gameObject.SetActive(false);
         }
 
+        // Dialogs inside the panels open only when asked.
+        foreach (var dialog in GetComponentsInChildren<ConfirmationDialog>(true))
+        {
+            dialog.gameObject.SetActive(false);
+        }
+        foreach (var dialog in GetComponentsInChildren<InputDialog>(true))
+        {
+            dialog.gameObject.SetActive(false);
+        }
+
         foreach (var panel in Panels())
         {
-            if (panel != null)
+            Run(panel, p => p.Init(world));
+        }
+
+        // Pop-ups start closed, as they are kept in the scene; their Init then only registers
+        // them, since a pop-up refuses to close again within moments of another one closing.
+        foreach (var popUp in PopUps())
+        {
+            if (popUp != null)
             {
-                panel.Init(world);
+                popUp.gameObject.SetActive(false);
             }
         }
 
         foreach (var popUp in PopUps())
         {
-            if (popUp != null)
-            {
-                popUp.Init(world);
-            }
+            Run(popUp, p => p.Init(world));
+        }
+    }
+
+    /// <summary>
+    /// Each panel runs on its own, as separate components would: an error in one is logged and the
+    /// others (and the rest of the world's frame) still run.
+    /// </summary>
+    private static void Run(UIComponent component, System.Action<UIComponent> action)
+    {
+        if (component == null)
+        {
+            return;
+        }
+
+        try
+        {
+            action(component);
+        }
+        catch (System.Exception e)
+        {
+            Debug.LogException(e);
         }
     }
 
@@ -172,18 +207,17 @@ public class UIRoot : MonoBehaviour
 
         foreach (var popUp in PopUps())
         {
-            if (popUp != null)
+            // The ring menu reads the action set it builds when it opens, so it runs only while open.
+            if (popUp == RingMenu && !RingMenu.IsShown())
             {
-                popUp.UpdateUi(world);
+                continue;
             }
+            Run(popUp, p => p.UpdateUi(world));
         }
 
         foreach (var panel in Panels())
         {
-            if (panel != null)
-            {
-                panel.UpdateUi(world);
-            }
+            Run(panel, p => p.UpdateUi(world));
         }
 
         // A new game with the tutorial opens with its start slides once loading is done; the

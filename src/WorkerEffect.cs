@@ -1,13 +1,10 @@
 using System;
-using UnityEngine;
 
 /// <summary>
-/// An effect played with a frame of a worker animation, such as a step sound or a puff of dust.
+/// A sound played with a frame of a worker animation, such as a step.
 /// </summary>
 [Serializable]
 public class WorkerEffect
 {
     public SoundEffectSetting SoundEffect;
-    public GameObject ParticlePrefab;
-    public Vector3 Offset;
 }

@@ -59,6 +59,68 @@ public static unsafe class WorkerSystem
         if (deltaTime > 0f)
         {
             UpdateUpkeepAndProductivity(world);
+            if (System.Math.Floor(world.Time.Time) != System.Math.Floor(world.Time.Time - deltaTime))
+            {
+                AssignHomes(world);
+            }
+        }
+    }
+
+    private static readonly Dictionary<FieldOccupantID, int> _residents = new Dictionary<FieldOccupantID, int>();
+
+    /// <summary>
+    /// Keeps every living worker in a home while beds are free: a worker whose home is gone (or
+    /// no longer a finished house) moves out, and homeless workers move into the house with the
+    /// most free beds.
+    /// </summary>
+    private static void AssignHomes(World world)
+    {
+        _residents.Clear();
+        foreach (Worker worker in world.Workers.Values)
+        {
+            if (worker.Residence == FieldOccupantID.None)
+            {
+                continue;
+            }
+            if (worker.IsDead || !world.GetFieldOccupant(worker.Residence, out FieldOccupant home)
+                || !home.HasFunction(BuildingFunction.Housing) || home.State != FieldOccupantState.Complete)
+            {
+                worker.Residence = FieldOccupantID.None;
+                continue;
+            }
+            _residents.TryGetValue(worker.Residence, out int count);
+            _residents[worker.Residence] = count + 1;
+        }
+        foreach (Worker worker in world.Workers.Values)
+        {
+            if (worker.IsDead || worker.Residence != FieldOccupantID.None)
+            {
+                continue;
+            }
+            FieldOccupantID best = FieldOccupantID.None;
+            int bestFree = 0;
+            for (int i = 0; i < world.FieldOccupants.Count; i++)
+            {
+                FieldOccupant house = world.FieldOccupants.GetByIndex(i);
+                if (house.Type != OccupantType.Building || !house.HasFunction(BuildingFunction.Housing) || house.State != FieldOccupantState.Complete)
+                {
+                    continue;
+                }
+                _residents.TryGetValue(house.ID, out int residents);
+                int free = house.Cold->Housing.Positions - residents;
+                if (free > bestFree)
+                {
+                    bestFree = free;
+                    best = house.ID;
+                }
+            }
+            if (best == FieldOccupantID.None)
+            {
+                return;
+            }
+            worker.Residence = best;
+            _residents.TryGetValue(best, out int taken);
+            _residents[best] = taken + 1;
         }
     }
 

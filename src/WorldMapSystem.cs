@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public static class WorldMapSystem
 {
-    public const float SectionLength = 100f;
+    private const float SectionLength = 100f;
     private const int SectionsAhead = 4;
     /// <summary>Sections of the same biome in a row.</summary>
     private const int BiomeRunLength = 3;

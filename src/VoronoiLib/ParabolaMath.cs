@@ -7,7 +7,7 @@ namespace VoronoiLib
 	/// </summary>
 	public static class ParabolaMath
 	{
-		public const float Epsilon = 1e-5f;
+		private const float Epsilon = 1e-5f;
 
 		public static bool ApproxEqual(float value1, float value2)
 		{

@@ -48,6 +48,7 @@ namespace Rewired
         }
 
         public Options options { get; } = new Options();
+        /// <summary>Time left of the listening session; 0 when not listening.</summary>
         public float timeRemaining { get; private set; }
 
         public event Action<InputMappedEventData> InputMappedEvent;
@@ -58,6 +59,7 @@ namespace Rewired
         bool _running;
         int _pendingElement = -1;
         List<ElementAssignmentConflictInfo> _pendingConflicts;
+        ConflictResponse? _response;
 
         public void Start(Context mappingContext)
         {
@@ -75,6 +77,8 @@ namespace Rewired
             if (!_running) return;
             _running = false;
             _pendingElement = -1;
+            // Not listening: nothing remains (the callers close their prompt on it).
+            timeRemaining = 0f;
             InputManagerUpdater.Tick -= Update;
             StoppedEvent?.Invoke(new StoppedEventData());
         }
@@ -88,7 +92,13 @@ namespace Rewired
 
         void Update()
         {
-            if (!_running || _pendingElement >= 0) return;
+            if (!_running) return;
+            if (_pendingElement >= 0)
+            {
+                // The answer to a conflict is acted on in the mapper's next update.
+                if (_response.HasValue) Resolve();
+                return;
+            }
             timeRemaining = Mathf.Max(0f, timeRemaining - Time.unscaledDeltaTime);
             if (timeRemaining <= 0f)
             {
@@ -108,6 +118,7 @@ namespace Rewired
 
             _pendingElement = element;
             _pendingConflicts = conflicts;
+            _response = null;
             ConflictFoundEvent?.Invoke(new ConflictFoundEventData
             {
                 conflicts = conflicts,
@@ -164,8 +175,15 @@ namespace Rewired
         void Respond(ConflictResponse response)
         {
             if (!_running || _pendingElement < 0) return;
+            _response = response;
+        }
+
+        void Resolve()
+        {
             int element = _pendingElement;
+            ConflictResponse response = _response.Value;
             _pendingElement = -1;
+            _response = null;
             switch (response)
             {
                 case ConflictResponse.Cancel:

@@ -57,7 +57,8 @@ namespace UnityEngine
         private int _lastFrame = -1;
         private float _lastTime;
 
-        public float speed { get; set; } = 1f;
+        [SerializeField] private float m_Speed = 1f;
+        public float speed { get => m_Speed; set => m_Speed = value; }
         public RuntimeAnimatorController runtimeAnimatorController
         {
             get => _controller;

@@ -23,9 +23,11 @@ namespace UnityEngine
         private double _start = double.NaN, _end = double.PositiveInfinity;
         public AudioClip clip { get; set; }
         public AudioMixerGroup outputAudioMixerGroup { get; set; }
-        public bool loop { get; set; }
-        public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
+        [SerializeField] private bool m_Loop;
+        [SerializeField] private float m_Volume = 1f, m_Pitch = 1f;
+        public bool loop { get => m_Loop; set => m_Loop = value; }
+        public float volume { get => m_Volume; set => m_Volume = value; }
+        public float pitch { get => m_Pitch; set => m_Pitch = value; }
 
         public void Play() => PlayScheduled(AudioSettings.dspTime);
         public void PlayScheduled(double time) { _start = time; _end = double.PositiveInfinity; }

@@ -8,12 +8,16 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
-        public int cullingMask { get; set; } = -1;
+        // Serialized so that Instantiate copies them, as Unity does.
+        [SerializeField] private float m_FieldOfView = 60f, m_OrthographicSize = 5f, m_NearClipPlane = 0.3f, m_FarClipPlane = 1000f;
+        [SerializeField] private bool m_Orthographic;
+        [SerializeField] private int m_CullingMask = -1;
+        public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
+        public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
+        public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
+        public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
+        public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
+        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public DepthTextureMode depthTextureMode { get; set; }
         public bool clearStencilAfterLightingPass { get; set; }
         public RenderTexture targetTexture { get; set; }

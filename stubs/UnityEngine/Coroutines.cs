@@ -25,7 +25,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -64,16 +63,5 @@ namespace UnityEngine
         readonly Func<bool> _predicate;
         public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
         public override bool keepWaiting => _predicate();
-    }
-
-    public class AsyncOperation : YieldInstruction
-    {
-        internal bool m_Done;
-        public bool isDone => m_Done;
-        public float progress => m_Done ? 1f : 0.9f;
-        public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { m_Done = true; completed?.Invoke(this); }
     }
 }

@@ -19,7 +19,7 @@ namespace UnityEngine
         static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         static readonly Dictionary<(Type, string), MethodInfo> magic = new Dictionary<(Type, string), MethodInfo>();
         static readonly Dictionary<Type, FieldInfo[]> serialized = new Dictionary<Type, FieldInfo[]>();
-        internal static (string name, LoadSceneMode mode, AsyncOperation op)? pendingScene;
+        internal static (string name, LoadSceneMode mode)? pendingScene;
 
         class InvokeEntry { public MonoBehaviour mb; public string method; public float at; public float rate; }
 
@@ -50,7 +50,7 @@ namespace UnityEngine
                 if (pendingScene == null) break;
                 var s = pendingScene.Value;
                 pendingScene = null;
-                SceneManager.DoLoad(s.name, s.mode, s.op);
+                SceneManager.DoLoad(s.name, s.mode);
             }
             objects.RemoveAll(g => g.m_Destroyed);
         }
@@ -81,39 +81,26 @@ namespace UnityEngine
         }
 
         // ---------- magic methods ----------
-        static MethodInfo Magic(Type t, string name, Type[] args)
+        static MethodInfo Magic(Type t, string name)
         {
-            var key = (t, args.Length == 0 ? name : name + "/" + args.Length);
+            var key = (t, name);
             if (magic.TryGetValue(key, out var m)) return m;
             for (var x = t; x != null && x != typeof(Object); x = x.BaseType)
             {
-                m = x.GetMethod(name, InstanceAll, null, args, null);
+                m = x.GetMethod(name, InstanceAll, null, Type.EmptyTypes, null);
                 if (m != null) break;
             }
             magic[key] = m;
             return m;
         }
 
-        internal static object Call(object target, string name) => CallMethod(target, name, null);
-
-        internal static object CallMethod(object target, string name, object arg)
+        internal static object Call(object target, string name)
         {
-            var m = Magic(target.GetType(), name, Type.EmptyTypes);
-            object[] args = null;
-            if (arg != null)
-            {
-                var m1 = Magic(target.GetType(), name, new[] { arg.GetType() });
-                if (m1 != null) { m = m1; args = new[] { arg }; }
-            }
+            var m = Magic(target.GetType(), name);
             if (m == null) return null;
-            try { return m.Invoke(target, args); }
+            try { return m.Invoke(target, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
             return null;
-        }
-
-        internal static void SendMessage(GameObject go, string name, object value)
-        {
-            foreach (var c in go.components.ToList()) if (!c.m_Destroyed) CallMethod(c, name, value);
         }
 
         // ---------- activation ----------
@@ -225,27 +212,40 @@ namespace UnityEngine
             }
         }
 
+        // A path segment is an object's name, or name[i] for the i-th of active siblings sharing that name.
         internal static GameObject FindByPath(string path)
         {
             var parts = path.Split('/');
-            foreach (var root in LiveObjects().Where(g => g.transform.parent == null && g.activeInHierarchy && g.name == parts[0]))
-            {
-                var t = root.transform;
-                for (int i = 1; i < parts.Length && t != null; i++)
-                {
-                    Transform next = null;
-                    foreach (var c in t.m_Children) if (c.gameObject.activeInHierarchy && c.gameObject.name == parts[i]) { next = c; break; }
-                    t = next;
-                }
-                if (t != null) return t.gameObject;
-            }
-            return null;
+            var t = Pick(ActiveRoots(), parts[0]);
+            for (int i = 1; i < parts.Length && t != null; i++) t = Pick(t.m_Children.Where(c => c.gameObject.activeInHierarchy).ToList(), parts[i]);
+            return t?.gameObject;
         }
 
+        static List<Transform> ActiveRoots() => LiveObjects().Where(g => g.transform.parent == null && g.activeInHierarchy).Select(g => g.transform).ToList();
+
+        static Transform Pick(List<Transform> list, string part)
+        {
+            string name = part;
+            int index = 0, open = part.LastIndexOf('[');
+            if (part.EndsWith("]") && open > 0 && int.TryParse(part.Substring(open + 1, part.Length - open - 2), out int n) && !list.Any(x => x.gameObject.name == part))
+            {
+                name = part.Substring(0, open);
+                index = n;
+            }
+            return list.Where(x => x.gameObject.name == name).Skip(index).FirstOrDefault();
+        }
+
+        // The path FindByPath reads back.
         internal static string PathOf(GameObject g)
         {
-            var s = g.name;
-            for (var t = g.transform.parent; t != null; t = t.parent) s = t.gameObject.name + "/" + s;
+            string s = null;
+            for (var t = g.transform; t != null; t = t.parent)
+            {
+                var same = (t.parent == null ? ActiveRoots() : t.parent.m_Children.Where(c => c.gameObject.activeInHierarchy))
+                    .Where(x => x.gameObject.name == t.gameObject.name).ToList();
+                var segment = same.Count > 1 ? t.gameObject.name + "[" + same.IndexOf(t) + "]" : t.gameObject.name;
+                s = s == null ? segment : segment + "/" + s;
+            }
             return s;
         }
 
@@ -311,7 +311,6 @@ namespace UnityEngine
                     case WaitForEndOfFrame _: ready = endOfFrame; break;
                     case WaitForSeconds _: ready = !endOfFrame && Time.time >= c.resumeAt && Time.frameCount > c.waitFrame; break;
                     case Coroutine other: ready = !endOfFrame && other.done; break;
-                    case AsyncOperation op: ready = !endOfFrame && op.isDone; break;
                     default: ready = !endOfFrame && Time.frameCount > c.waitFrame; break;
                 }
                 if (ready) Advance(c);
@@ -322,7 +321,6 @@ namespace UnityEngine
         internal static void Invoke(MonoBehaviour mb, string method, float time, float rate) =>
             invokes.Add(new InvokeEntry { mb = mb, method = method, at = Time.time + time, rate = rate });
         internal static void CancelInvoke(MonoBehaviour mb, string method) => invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour mb, string method) => invokes.Any(i => i.mb == (object)mb && (method == null || i.method == method));
 
         static void RunInvokes()
         {
@@ -355,10 +353,18 @@ namespace UnityEngine
         // Fields the host set on purpose (EngineHost.SetField), even to null: they are left alone.
         internal static readonly HashSet<(object, string)> setByHost = new HashSet<(object, string)>();
 
+        // A loaded scene has the references of all its objects, the builder's own ones included,
+        // before any of them wakes.
+        internal static void FillTree(GameObject go)
+        {
+            foreach (var c in go.components.ToList()) if (!(c is Transform)) AutoFill(c);
+            foreach (var t in go.transform.m_Children.ToList()) FillTree(t.gameObject);
+        }
+
         // Serialized references as a loaded scene has them (see shared/DESIGN.md). The objects made
         // for them are filled the same way at once, so a whole subtree exists before any of it wakes;
         // returns the objects made for c's own fields.
-        static List<GameObject> AutoFill(Component c)
+        internal static List<GameObject> AutoFill(Component c)
         {
             var created = new List<GameObject>();
             if (c.m_Filled) return created;
@@ -465,7 +471,7 @@ namespace UnityEngine
         // ---------- scenes ----------
         internal static void UnloadScene()
         {
-            foreach (var g in LiveObjects().Where(g => g.transform.parent == null && g.m_Scene.handle != SceneManager.DontDestroyScene.handle))
+            foreach (var g in LiveObjects().Where(g => g.transform.parent == null && g.m_Scene.m_Handle != SceneManager.DontDestroyScene.m_Handle))
                 DestroyNow(g);
             objects.RemoveAll(g => g.m_Destroyed);
         }

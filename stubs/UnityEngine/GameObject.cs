@@ -37,7 +37,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public bool isStatic { get; set; }
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
         public Scene scene => m_Scene;
@@ -145,11 +144,5 @@ namespace UnityEngine
             if (name.Contains('/')) return Engine.FindByPath(name.TrimStart('/'));
             return Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
-        public static GameObject FindWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
-
-        public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null);
-        public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value);
     }
 }

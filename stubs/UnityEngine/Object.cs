@@ -14,8 +14,6 @@ namespace UnityEngine
         string _name = "";
 
         public virtual string name { get => _name; set => _name = value; }
-        public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => _id;
         public override string ToString() => name + " (" + GetType().Name + ")";
         public override int GetHashCode() => _id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && IsNull(this);
@@ -58,7 +56,4 @@ namespace UnityEngine
 
         internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o._id = ++_nextId; return o; }
     }
-
-    [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 }

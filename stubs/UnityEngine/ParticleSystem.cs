@@ -9,11 +9,12 @@ namespace UnityEngine
         private bool _playing;
         private float _startTime;
         private float _stoppedAt;
-        private Color _startColor = Color.white;
-        private float _duration = 5f;
-        private bool _loop = true;
-        private int _maxParticles = 1000;
-        private bool _emissionEnabled = true;
+        // Serialized so that Instantiate copies them, as Unity does.
+        [SerializeField] private Color _startColor = Color.white;
+        [SerializeField] private float _duration = 5f;
+        [SerializeField] private bool _loop = true;
+        [SerializeField] private int _maxParticles = 1000;
+        [SerializeField] private bool _emissionEnabled = true;
 
         public struct MinMaxGradient
         {

@@ -11,7 +11,7 @@ namespace UnityEngine
         public static Quaternion identity => new Quaternion(0, 0, 0, 1);
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-        public Quaternion normalized { get { var m = MathF.Sqrt(Dot(this, this)); return m < Mathf.Epsilon ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
+        [Newtonsoft.Json.JsonIgnore] public Quaternion normalized { get { var m = MathF.Sqrt(Dot(this, this)); return m < Mathf.Epsilon ? identity : new Quaternion(x / m, y / m, z / m, w / m); } }
         public static Quaternion Inverse(Quaternion q) { var n = Dot(q, q); return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
 
         public static Quaternion AngleAxis(float angle, Vector3 axis)
@@ -26,7 +26,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public Vector3 eulerAngles
+        [Newtonsoft.Json.JsonIgnore] public Vector3 eulerAngles
         {
             get
             {

@@ -115,8 +115,10 @@ namespace UnityEngine
 
     public class Light : Behaviour
     {
-        public float intensity { get; set; } = 1f;
-        public Color color { get; set; } = Color.white;
+        [SerializeField] private float m_Intensity = 1f;
+        [SerializeField] private Color m_Color = Color.white;
+        public float intensity { get => m_Intensity; set => m_Intensity = value; }
+        public Color color { get => m_Color; set => m_Color = value; }
     }
 }
 

@@ -11,12 +11,7 @@ namespace UnityEngine.SceneManagement
     {
         internal int m_Handle;
         internal string m_Name;
-        public int handle => m_Handle;
         public string name => m_Name;
-        public string path => m_Name;
-        public bool isLoaded => m_Handle != 0;
-        public bool IsValid() => m_Handle != 0;
-        public GameObject[] GetRootGameObjects() { int h = m_Handle; return Engine.LiveObjects().Where(g => g.transform.parent == null && g.m_Scene.m_Handle == h).ToArray(); }
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public override bool Equals(object o) => o is Scene s && s.m_Handle == m_Handle;
@@ -30,20 +25,13 @@ namespace UnityEngine.SceneManagement
         internal static readonly Scene DontDestroyScene = new Scene { m_Handle = -1, m_Name = "DontDestroyOnLoad" };
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
 
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
         public static Scene GetActiveScene() => _active;
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.pendingScene = (sceneName, mode, null);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            var op = new AsyncOperation();
-            Engine.pendingScene = (sceneName, mode, op);
-            return op;
-        }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Engine.pendingScene = (sceneName, mode);
 
         // Runs at the end of the frame: unload the old scene (not DontDestroyOnLoad objects) and build the new one.
-        internal static void DoLoad(string name, LoadSceneMode mode, AsyncOperation op)
+        internal static void DoLoad(string name, LoadSceneMode mode)
         {
             if (!builders.TryGetValue(name, out var build))
             {
@@ -54,15 +42,13 @@ namespace UnityEngine.SceneManagement
             var scene = new Scene { m_Handle = _nextHandle++, m_Name = name };
             var previous = _active;
             _active = scene;
-            Time.LevelLoadTime = Time.time;
             Engine.suspended++;
             try { build(); }
             catch (Exception e) { Debug.LogException(e); }
             finally { Engine.suspended--; }
+            foreach (var root in Engine.LiveObjects().Where(g => g.transform.parent == null)) Engine.FillTree(root);
             foreach (var root in Engine.LiveObjects().Where(g => g.transform.parent == null)) Engine.Refresh(root);
             if (mode == LoadSceneMode.Additive) _active = previous;
-            op?.Complete();
-            sceneLoaded?.Invoke(scene, mode);
         }
     }
 }

@@ -20,28 +20,17 @@ namespace UnityEngine.UI
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => m_RendererColor = targetColor;
     }
 
-    public abstract class MaskableGraphic : Graphic
-    {
-        [SerializeField] bool m_Maskable = true;
-        public bool maskable { get => m_Maskable; set => m_Maskable = value; }
-    }
+    public abstract class MaskableGraphic : Graphic { }
 
     public class Image : MaskableGraphic
     {
-        public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
-        public enum FillMethod { Horizontal = 0, Vertical = 1, Radial90 = 2, Radial180 = 3, Radial360 = 4 }
-
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] Type m_Type;
-        [SerializeField] FillMethod m_FillMethod = FillMethod.Radial360;
         [SerializeField] float m_FillAmount = 1f;
         [SerializeField] bool m_PreserveAspect;
         Sprite m_OverrideSprite;
 
         public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
         public Sprite overrideSprite { get => m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; set => m_OverrideSprite = value; }
-        public Type type { get => m_Type; set => m_Type = value; }
-        public FillMethod fillMethod { get => m_FillMethod; set => m_FillMethod = value; }
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool preserveAspect { get => m_PreserveAspect; set => m_PreserveAspect = value; }
         public float alphaHitTestMinimumThreshold { get; set; }
@@ -65,22 +54,11 @@ namespace UnityEngine.UI
         string IScreenText.ScreenText => m_Text;
     }
 
-    public class Mask : UIBehaviour
-    {
-        [SerializeField] bool m_ShowMaskGraphic = true;
-        public bool showMaskGraphic { get => m_ShowMaskGraphic; set => m_ShowMaskGraphic = value; }
-        public Graphic graphic => GetComponent<Graphic>();
-    }
+    public class Mask : UIBehaviour { }
 
     public abstract class BaseMeshEffect : UIBehaviour { }
 
-    public class Shadow : BaseMeshEffect
-    {
-        [SerializeField] Color m_EffectColor = new Color(0f, 0f, 0f, 0.5f);
-        [SerializeField] Vector2 m_EffectDistance = new Vector2(1f, -1f);
-        public Color effectColor { get => m_EffectColor; set => m_EffectColor = value; }
-        public Vector2 effectDistance { get => m_EffectDistance; set => m_EffectDistance = value; }
-    }
+    public class Shadow : BaseMeshEffect { }
 
     public class Outline : Shadow { }
 }

@@ -10,30 +10,21 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour, IScrollHandler
     {
-        [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
-        public enum MovementType { Unrestricted = 0, Elastic = 1, Clamped = 2 }
 
         [SerializeField] RectTransform m_Content;
         [SerializeField] RectTransform m_Viewport;
         [SerializeField] Scrollbar m_VerticalScrollbar;
-        [SerializeField] Scrollbar m_HorizontalScrollbar;
         [SerializeField] bool m_Horizontal = true;
         [SerializeField] bool m_Vertical = true;
         [SerializeField] float m_ScrollSensitivity = 1f;
-        [SerializeField] MovementType m_MovementType = MovementType.Elastic;
-        [SerializeField] ScrollRectEvent m_OnValueChanged = new ScrollRectEvent();
         float m_H, m_V = 1f;
 
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public Scrollbar verticalScrollbar { get => m_VerticalScrollbar; set => m_VerticalScrollbar = value; }
-        public Scrollbar horizontalScrollbar { get => m_HorizontalScrollbar; set => m_HorizontalScrollbar = value; }
         public bool horizontal { get => m_Horizontal; set => m_Horizontal = value; }
         public bool vertical { get => m_Vertical; set => m_Vertical = value; }
         public float scrollSensitivity { get => m_ScrollSensitivity; set => m_ScrollSensitivity = value; }
-        public MovementType movementType { get => m_MovementType; set => m_MovementType = value; }
-        public Vector2 velocity { get; set; }
-        public ScrollRectEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
 
         RectTransform ViewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
         // How far the content reaches past the view along an axis (0 when it fits).
@@ -66,14 +57,11 @@ namespace UnityEngine.UI
                 if (axis == 0) p.x = -value * h; else p.y = (1f - value) * h;
                 m_Content.anchoredPosition = p;
             }
-            var bar = axis == 0 ? m_HorizontalScrollbar : m_VerticalScrollbar;
-            if (bar != null) bar.SetValueWithoutNotify(value);
-            m_OnValueChanged.Invoke(normalizedPosition);
+            if (axis == 1 && m_VerticalScrollbar != null) m_VerticalScrollbar.SetValueWithoutNotify(value);
         }
 
         // Layout is not computed here; a rebuild re-applies the scroll position to the content.
         public virtual void Rebuild(CanvasUpdate executing) { if (executing == CanvasUpdate.PostLayout) normalizedPosition = new Vector2(m_H, m_V); }
-        public virtual void StopMovement() => velocity = Vector2.zero;
 
         public virtual void OnScroll(PointerEventData data)
         {
@@ -89,14 +77,7 @@ namespace UnityEngine.UI
 
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible = 0, FixedColumnCount = 1, FixedRowCount = 2 }
-        [SerializeField] Vector2 m_CellSize = new Vector2(100f, 100f);
-        [SerializeField] Vector2 m_Spacing;
-        [SerializeField] Constraint m_Constraint;
         [SerializeField] int m_ConstraintCount = 2;
-        public Vector2 cellSize { get => m_CellSize; set => m_CellSize = value; }
-        public Vector2 spacing { get => m_Spacing; set => m_Spacing = value; }
-        public Constraint constraint { get => m_Constraint; set => m_Constraint = value; }
         public int constraintCount { get => m_ConstraintCount; set => m_ConstraintCount = Mathf.Max(1, value); }
     }
 
@@ -107,13 +88,10 @@ namespace UnityEngine.UI
         {
             foreach (var s in layoutRoot.GetComponentsInParent<ScrollRect>()) s.Rebuild(CanvasUpdate.PostLayout);
         }
-        public static void MarkLayoutForRebuild(RectTransform rect) => ForceRebuildLayoutImmediate(rect);
     }
 
     public class GraphicRaycaster : BaseRaycaster
     {
-        public bool ignoreReversedGraphics { get; set; } = true;
-
         // Hits are the UI object the host's pointer is over (EngineHost.Click/Hover) and its
         // ancestors below this raycaster that carry a raycast-target Graphic, nearest first.
         public override void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList)

@@ -12,12 +12,10 @@ namespace UnityEngine.UI
     {
         [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
-        public bool wrapAround { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
         public Selectable selectOnLeft { get; set; }
         public Selectable selectOnRight { get; set; }
-        public static Navigation defaultNavigation => new Navigation { mode = Mode.Automatic };
     }
 
     [Serializable]
@@ -46,15 +44,12 @@ namespace UnityEngine.UI
         public Sprite disabledSprite { get; set; }
     }
 
-    public class Selectable : UIBehaviour, IMoveHandler, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
         public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
         protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Selected = 3, Disabled = 4 }
 
-        static readonly List<Selectable> s_Selectables = new List<Selectable>();
-        public static Selectable[] allSelectablesArray => s_Selectables.ToArray();
-
-        [SerializeField] Navigation m_Navigation = Navigation.defaultNavigation;
+        [SerializeField] Navigation m_Navigation = new Navigation { mode = Navigation.Mode.Automatic };
         [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
         [SerializeField] SpriteState m_SpriteState;
@@ -66,7 +61,6 @@ namespace UnityEngine.UI
         public Transition transition { get => m_Transition; set => m_Transition = value; }
         public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
         public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
         public bool interactable
         {
@@ -102,14 +96,12 @@ namespace UnityEngine.UI
         protected override void Awake() { if (m_TargetGraphic == null) m_TargetGraphic = GetComponent<Graphic>(); }
         protected override void OnEnable()
         {
-            s_Selectables.Add(this);
             if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject == gameObject) hasSelection = true;
             isPointerDown = false;
             DoStateTransition(currentSelectionState, true);
         }
         protected override void OnDisable()
         {
-            s_Selectables.Remove(this);
             isPointerInside = isPointerDown = hasSelection = false;
             DoStateTransition(currentSelectionState, true);
         }
@@ -138,8 +130,6 @@ namespace UnityEngine.UI
         }
 
         void Evaluate() { if (IsActive() && IsInteractable()) DoStateTransition(currentSelectionState, false); }
-        protected bool IsHighlighted() => IsActive() && IsInteractable() && isPointerInside && !isPointerDown && !hasSelection;
-        protected bool IsPressed() => IsActive() && IsInteractable() && isPointerDown;
 
         public virtual void Select()
         {
@@ -164,46 +154,6 @@ namespace UnityEngine.UI
         public virtual void OnPointerExit(PointerEventData eventData) { isPointerInside = false; Evaluate(); }
         public virtual void OnSelect(BaseEventData eventData) { hasSelection = true; Evaluate(); }
         public virtual void OnDeselect(BaseEventData eventData) { hasSelection = false; Evaluate(); }
-
-        public virtual void OnMove(AxisEventData eventData)
-        {
-            var next = eventData.moveDir switch
-            {
-                MoveDirection.Up => FindSelectableOnUp(), MoveDirection.Down => FindSelectableOnDown(),
-                MoveDirection.Left => FindSelectableOnLeft(), MoveDirection.Right => FindSelectableOnRight(), _ => null
-            };
-            if (next != null && next.IsActive()) { eventData.selectedObject = next.gameObject; }
-        }
-
-        public virtual Selectable FindSelectableOnUp() => Find(m_Navigation.selectOnUp, Vector3.up, Navigation.Mode.Vertical);
-        public virtual Selectable FindSelectableOnDown() => Find(m_Navigation.selectOnDown, Vector3.down, Navigation.Mode.Vertical);
-        public virtual Selectable FindSelectableOnLeft() => Find(m_Navigation.selectOnLeft, Vector3.left, Navigation.Mode.Horizontal);
-        public virtual Selectable FindSelectableOnRight() => Find(m_Navigation.selectOnRight, Vector3.right, Navigation.Mode.Horizontal);
-
-        Selectable Find(Selectable explicitTarget, Vector3 dir, Navigation.Mode axis)
-        {
-            if (m_Navigation.mode == Navigation.Mode.Explicit) return explicitTarget;
-            if ((m_Navigation.mode & axis) == 0) return null;
-            return FindSelectable(dir);
-        }
-
-        // Nearest interactable selectable whose position lies in the given direction.
-        public Selectable FindSelectable(Vector3 dir)
-        {
-            Vector3 pos = transform.position;
-            Selectable best = null;
-            float bestScore = float.NegativeInfinity;
-            foreach (var s in s_Selectables)
-            {
-                if (s == this || !s.IsInteractable() || s.navigation.mode == Navigation.Mode.None) continue;
-                var v = s.transform.position - pos;
-                float dot = Vector3.Dot(dir, v);
-                if (dot <= 0) continue;
-                float score = dot / v.sqrMagnitude;
-                if (score > bestScore) { bestScore = score; best = s; }
-            }
-            return best;
-        }
     }
 
     public class Button : Selectable, IPointerClickHandler, ISubmitHandler
@@ -229,20 +179,17 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
-        [SerializeField] Graphic m_Graphic;
         ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public Graphic graphic { get => m_Graphic; set => m_Graphic = value; }
         public bool isOn { get => m_IsOn; set => Set(value, true); }
         public ToggleGroup group
         {
             get => m_Group;
             set { m_Group?.UnregisterToggle(this); m_Group = value; if (value != null && IsActive()) value.RegisterToggle(this); if (value != null && m_IsOn && IsActive()) value.NotifyToggleOn(this); }
         }
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
 
-        void Set(bool value, bool send)
+        internal void Set(bool value, bool send)
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
@@ -254,7 +201,6 @@ namespace UnityEngine.UI
                     m_Group.NotifyToggleOn(this, send);
                 }
             }
-            if (m_Graphic != null) m_Graphic.enabled = m_IsOn;
             if (send) onValueChanged.Invoke(m_IsOn);
         }
 
@@ -282,42 +228,25 @@ namespace UnityEngine.UI
             foreach (var t in m_Toggles.ToList())
             {
                 if (t == toggle) continue;
-                if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
+                t.Set(false, sendCallback);
             }
         }
         public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
-        public IEnumerable<Toggle> ActiveToggles() => m_Toggles.Where(t => t.isOn);
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool old = m_AllowSwitchOff;
-            m_AllowSwitchOff = true;
-            foreach (var t in m_Toggles.ToList()) if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false);
-            m_AllowSwitchOff = old;
-        }
     }
 
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
-        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
-
         [SerializeField] float m_MinValue;
         [SerializeField] float m_MaxValue = 1f;
         [SerializeField] bool m_WholeNumbers;
         [SerializeField] float m_Value;
-        [SerializeField] Direction m_Direction;
         [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
 
         public float minValue { get => m_MinValue; set { m_MinValue = value; Set(m_Value, true); } }
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value, true); } }
         public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value, true); } }
-        public Direction direction { get => m_Direction; set => m_Direction = value; }
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
@@ -334,21 +263,15 @@ namespace UnityEngine.UI
     public class Scrollbar : Selectable
     {
         [Serializable] public class ScrollEvent : UnityEvent<float> { }
-        public enum Direction { LeftToRight = 0, RightToLeft = 1, BottomToTop = 2, TopToBottom = 3 }
-
         [SerializeField] float m_Value;
         [SerializeField] float m_Size = 0.2f;
-        [SerializeField] int m_NumberOfSteps;
-        [SerializeField] Direction m_Direction;
         [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public Direction direction { get => m_Direction; set => m_Direction = value; }
         public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public int numberOfSteps { get => m_NumberOfSteps; set => m_NumberOfSteps = value; }
         public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public float value
         {
-            get { float v = m_Value; if (m_NumberOfSteps > 1) v = Mathf.Round(v * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1); return v; }
+            get => m_Value;
             set => Set(value, true);
         }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
@@ -365,12 +288,9 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-        public enum ContentType { Standard = 0, Autocorrected = 1, IntegerNumber = 2, DecimalNumber = 3, Alphanumeric = 4, Name = 5, EmailAddress = 6, Password = 7, Pin = 8, Custom = 9 }
 
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
-        [SerializeField] bool m_ReadOnly;
-        [SerializeField] ContentType m_ContentType;
         [SerializeField] Text m_TextComponent;
         [SerializeField] Graphic m_Placeholder;
         [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
@@ -379,8 +299,6 @@ namespace UnityEngine.UI
 
         public string text { get => m_Text; set => SetText(value, true); }
         public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
-        public bool readOnly { get => m_ReadOnly; set => m_ReadOnly = value; }
-        public ContentType contentType { get => m_ContentType; set => m_ContentType = value; }
         public Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
         public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
         public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
@@ -388,7 +306,6 @@ namespace UnityEngine.UI
         public bool isFocused => m_Focused;
         string IScreenText.ScreenText => m_Text;
 
-        public void SetTextWithoutNotify(string value) => SetText(value, false);
         void SetText(string value, bool send)
         {
             value ??= "";
@@ -400,7 +317,7 @@ namespace UnityEngine.UI
             if (send) m_OnValueChanged.Invoke(value);
         }
 
-        public void ActivateInputField() { if (!m_ReadOnly && IsActive() && IsInteractable()) { m_Focused = true; EngineHost.FocusedInput = this; } }
+        public void ActivateInputField() { if (IsActive() && IsInteractable()) { m_Focused = true; EngineHost.FocusedInput = this; } }
         public void DeactivateInputField()
         {
             if (!m_Focused) return;
@@ -416,16 +333,9 @@ namespace UnityEngine.UI
             {
                 if (ch == '\b') { if (m_Text.Length > 0) SetText(m_Text.Substring(0, m_Text.Length - 1), true); }
                 else if (ch == '\n' || ch == '\r') { DeactivateInputField(); return; }
-                else if (!char.IsControl(ch) && Accepts(ch)) SetText(m_Text + ch, true);
+                else if (!char.IsControl(ch)) SetText(m_Text + ch, true);
             }
         }
-        bool Accepts(char ch) => m_ContentType switch
-        {
-            ContentType.IntegerNumber => char.IsDigit(ch) || ch == '-',
-            ContentType.DecimalNumber => char.IsDigit(ch) || ch == '-' || ch == '.',
-            ContentType.Alphanumeric => char.IsLetterOrDigit(ch),
-            _ => true
-        };
 
         public override void OnSelect(BaseEventData eventData) { base.OnSelect(eventData); ActivateInputField(); }
         public override void OnDeselect(BaseEventData eventData) { DeactivateInputField(); base.OnDeselect(eventData); }

@@ -43,6 +43,8 @@ namespace Assets.Scripts.Components.StartScreen
             DeleteButton.interactable = false;
             LoadButton.interactable = false;
             DeleteButton.gameObject.SetActive(showDeleteButton);
+            // The confirmation opens only when a save is to be deleted.
+            ConfirmationDialog.gameObject.SetActive(false);
         }
 
         public override void Init(World world)

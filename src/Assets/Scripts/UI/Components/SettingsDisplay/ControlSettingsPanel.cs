@@ -43,6 +43,7 @@ namespace Assets.Scripts.UI.Components.SettingsDisplay
             foreach (var keybind in keybinds.KeyBinds)
             {
                 var row = Instantiate(BindingsContainerPrefab, BindingsParent);
+                row.name = keybind.ActionName;
                 row.Init(keybind, this);
                 _containers.Add(row);
             }
