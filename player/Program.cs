@@ -17,7 +17,11 @@ namespace Player
   mouse X Y                        move the mouse to a screen point
   mousedown N | mouseup N | mouseclick N   mouse button N (0 left, 1 right, 2 middle)
   scroll D                         scroll wheel by D for one frame
-  type TEXT                        type TEXT into the focused input field
+  type TEXT                        type TEXT into the focused input field (\b backspace, \n return)
+  gamepad connect [NAME] | gamepad disconnect       plug in / unplug a gamepad
+  gamepad tap|press|release BUTTON  a gamepad button (A, B, X, Y, Start, Back, D-Pad Up, Left Shoulder...)
+  gamepad axis ELEMENT VALUE       a stick or trigger value (Left Stick X, Right Trigger...; -1..1)
+  chat NICK TEXT                   a viewer's line in the Twitch chat
   wait N | waitsec S               run N frames / S seconds of frames
   screen                           print what the screen shows
   quit                             end the program";
@@ -43,8 +47,9 @@ namespace Player
             string line;
             while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
             {
-                line = line.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
+                // Only the line's start is trimmed: typed text may end in spaces.
+                line = line.TrimStart().TrimEnd('\r', '\n');
+                if (line.Trim().Length == 0 || line.StartsWith("#"))
                     continue;
 
                 try
@@ -104,7 +109,15 @@ namespace Player
                     EngineHost.Scroll(ParseFloat(rest));
                     break;
                 case "type":
-                    EngineHost.TypeText(rest);
+                    EngineHost.TypeText((space < 0 ? string.Empty : line.Substring(space + 1)).Replace("\\b", "\b").Replace("\\n", "\n"));
+                    break;
+                case "gamepad":
+                    Gamepad(rest, output);
+                    break;
+                case "chat":
+                    int nickEnd = rest.IndexOf(' ');
+                    if (nickEnd < 0 || !Twitch.TwitchService.HostChat(rest.Substring(0, nickEnd), rest.Substring(nickEnd + 1)))
+                        output.WriteLine($"[player] the chat line was not read: {line}");
                     break;
                 case "wait":
                     for (int i = 1; i < int.Parse(rest); i++)
@@ -126,6 +139,43 @@ namespace Player
                     output.WriteLine($"[player] unknown command: {line}");
                     break;
             }
+        }
+
+        private static void Gamepad(string rest, TextWriter output)
+        {
+            int space = rest.IndexOf(' ');
+            string verb = space < 0 ? rest : rest.Substring(0, space);
+            string element = space < 0 ? string.Empty : rest.Substring(space + 1).Trim();
+            bool done;
+            switch (verb.ToLowerInvariant())
+            {
+                case "connect":
+                    done = Rewired.ReInput.ConnectJoystick(element.Length > 0 ? element : "Gamepad") != null;
+                    break;
+                case "disconnect":
+                    done = Rewired.ReInput.DisconnectJoystick();
+                    break;
+                case "press":
+                    done = Rewired.ReInput.JoystickButton(element, true);
+                    break;
+                case "release":
+                    done = Rewired.ReInput.JoystickButton(element, false);
+                    break;
+                case "tap":
+                    done = Rewired.ReInput.JoystickButton(element, true);
+                    EngineHost.Step();
+                    done &= Rewired.ReInput.JoystickButton(element, false);
+                    break;
+                case "axis":
+                    int last = element.LastIndexOf(' ');
+                    done = last > 0 && Rewired.ReInput.JoystickAxis(element.Substring(0, last), ParseFloat(element.Substring(last + 1)));
+                    break;
+                default:
+                    done = false;
+                    break;
+            }
+            if (!done)
+                output.WriteLine($"[player] no gamepad or no such element: gamepad {rest}");
         }
 
         private static KeyCode ParseKey(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);

@@ -31,6 +31,7 @@ namespace Player
             EngineHost.SetField(startScreenUi, "SettingsPanel", Panels.BuildSettingsPanel(canvas.transform));
             EngineHost.SetField(startScreenUi, "CreditsPanel", Panels.BuildCreditsPanel(canvas.transform));
             ArrangeStartScreen(EngineHost.Fill(startScreenUi));
+            SaveLists.Build(startScreenUi.LoadGamePanel);
             BuildGame(EngineHost.LoadAsset<Settings>("Settings"), true, null, canvas);
         }
 
@@ -74,10 +75,22 @@ namespace Player
             GameObject camera = new GameObject("Main Camera");
             camera.tag = "MainCamera";
             camera.AddComponent<Camera>();
+            // The ID camera beside it renders the entity ids that GetID reads back under the mouse.
+            GameObject idCamera = new GameObject("IDCamera");
+            idCamera.transform.SetParent(camera.transform, false);
+            idCamera.AddComponent<Camera>();
+            idCamera.AddComponent<GetID>();
 
             GameObject ui = new GameObject("UIRoot");
             ui.SetActive(false);
             UIRoot uiRoot = ui.AddComponent<UIRoot>();
+            // The UI's canvases hit-test the pointer (tooltips, IsOverUI) with one raycaster on the root,
+            // whose group the game switches while dragging; the views' and the loading screen's groups are
+            // canvases of their own below it.
+            foreach (string group in new[] { "StrategyUi", "AnimalUi", "WorldMapUi", "HudCanvas", "LoadingScreenCanvas" })
+                EngineHost.SetField(uiRoot, group, Child<CanvasGroup>(ui.transform, group));
+            ui.AddComponent<CanvasGroup>().enabled = false;
+            uiRoot.GraphicRaycasters.Add(ui.AddComponent<UnityEngine.UI.GraphicRaycaster>());
             EngineHost.SetField(uiRoot, "BuildingDisplay", BuildBuildingDisplay(ui.transform, settings));
             EngineHost.SetField(uiRoot, "WorldMapLocationDisplay", BuildWorldMapLocationDisplay(ui.transform));
             EngineHost.SetField(uiRoot, "UserReportPanel", Child<UserReportPanel>(ui.transform, "UserReportPanel"));
@@ -93,6 +106,14 @@ namespace Player
             // The notification log keeps the last 50 entries.
             EngineHost.SetField(uiRoot, "LogPanel", Child<NotificationLogPanel>(ui.transform, "LogPanel"));
             uiRoot.LogPanel.MaxCount = 50;
+            Story.Build(uiRoot, settings);
+            // The pause menu's settings panel holds a tab panel per category, as the start screen's.
+            EngineHost.SetField(uiRoot, "PauseMenu", Child<PauseMenu>(ui.transform, "PauseMenu"));
+            EngineHost.SetField(uiRoot.PauseMenu, "SettingsPanel", Panels.BuildSettingsPanel(uiRoot.PauseMenu.transform));
+
+            CreatureUi.Build(uiRoot, settings);
+            DetailUi.Build(uiRoot);
+            SaveLists.Build(uiRoot.PauseMenu);
 
             GameObject scene = new GameObject("SceneReferences");
             SceneReferences references = scene.AddComponent<SceneReferences>();
@@ -102,7 +123,30 @@ namespace Player
             references.UIRoot = uiRoot;
             references.MusicPlayer = new GameObject("MusicPlayer").AddComponent<MusicPlayer>();
 
+            PlaceCameraTargets(EngineHost.Fill(references));
+            // The ring menu's sectors follow the menu stick (and D-pad); B backs out of it.
+            RingMenuDisplay ring = EngineHost.Fill(uiRoot).RingMenu;
+            ring.NavigationActionX = GameActions.Action.SelectionHorizontal;
+            ring.NavigationActionY = GameActions.Action.SelectionVertical;
+            ring.ResetAction = GameActions.Action.Cancel;
+
             BuildGame(settings, false, references, ui);
+        }
+
+        /// <summary>
+        /// Where the scene puts the views' camera places: the creature seen from the side, the
+        /// overview high above it, and the world map camera's near and far ends.
+        /// </summary>
+        private static void PlaceCameraTargets(SceneReferences references)
+        {
+            references.AnimalViewCameraTarget.position = new Vector3(32f, 40f, -60f);
+            references.AnimalViewCameraTarget.rotation = Quaternion.Euler(20f, 0f, 0f);
+            references.OverviewCameraTarget.position = new Vector3(32f, 200f, -100f);
+            references.OverviewCameraTarget.rotation = Quaternion.Euler(60f, 0f, 0f);
+            references.WorldMapCameraCloseTarget.position = new Vector3(32f, 40f, -60f);
+            references.WorldMapCameraFarTarget.position = new Vector3(32f, 300f, -300f);
+            // The game switches between the two cameras; either is the main camera while it renders.
+            references.WorldMapCamera.tag = "MainCamera";
         }
 
         /// <summary>The building menu lists one category tab for each category a building of the data has.</summary>
@@ -115,8 +159,17 @@ namespace Player
                          .Where(o => o.Type == OccupantType.Building && o.Building.BuildCategory != BuildingCategory.None)
                          .Select(o => o.Building.BuildCategory).Distinct().OrderBy(c => c))
             {
-                Child<BuildingCategoryButton>(container, category + "CategoryButton").Category = category;
+                BuildingCategoryButton button = Child<BuildingCategoryButton>(container, category + "CategoryButton");
+                button.Category = category;
+                // The category navigator steps through the tabs, as the scene lists them.
+                EngineHost.Fill(display).CategoryNavigator.Children.Add(EngineHost.Fill(button).Button);
             }
+            // The gamepad's shoulder buttons step through the tabs.
+            EngineHost.Fill(display).CategoryNavigator.LeftAction = GameActions.Action.CategoryLeft;
+            display.CategoryNavigator.RightAction = GameActions.Action.CategoryRight;
+            // The strip's layout puts each building button right of the strip's start, where the
+            // menu shows the hovered building's tooltip (description, durability, costs).
+            display.BuildingButtonPrefab.transform.localPosition = new Vector3(1f, 0f, 0f);
             return display;
         }
 
@@ -127,6 +180,8 @@ namespace Player
             DirectionCommandButton direction = Child<DirectionCommandButton>(display.transform, "DirectionButton");
             direction.CommandNorth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadNorth");
             direction.CommandSouth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadSouth");
+            // With viewer polls the chat is asked this question (the streamer's name filled in).
+            direction.DirectionPollQuestion = new TranslationTerm("MainScene/Scavenging/OnbuChoosePath");
             EngineHost.SetField(display, "DirectionButton", direction);
             return display;
         }

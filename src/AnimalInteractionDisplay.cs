@@ -118,9 +118,9 @@ public class AnimalInteractionDisplay : UIComponent
 
         _hasHornTower = WorldUtil.GetFieldOccupantCount(world,
             o => o.HasFunction(BuildingFunction.HornTower) && o.State == FieldOccupantState.Complete) > 0;
-        if (NoHornTowerHint.gameObject.activeSelf == _hasHornTower)
+        NoHornTowerHint.gameObject.SetActive(!_hasHornTower);
+        if (!_hasHornTower)
         {
-            NoHornTowerHint.gameObject.SetActive(!_hasHornTower);
             HelperMethods.SetLocalizedString(NoHornTowerHint, NoHornTowerTerm.ToString());
         }
         foreach (var button in _hornButtons)

@@ -27,4 +27,8 @@ public class BiomeSetting : ScriptableObjectGUID
     public float SneezinessPerSecond;
 
     public BiomeTileSetting BiomeTile = new BiomeTileSetting();
+
+    /// <summary>The music and the environment loop the music player plays while the creature is in the biome.</summary>
+    public MusicSetting Music;
+    public MusicSetting EnvironmentLoop;
 }

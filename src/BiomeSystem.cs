@@ -11,6 +11,11 @@ public static class BiomeSystem
     {
         BiomeTrack track = world.BiomeTrack;
         track.CurrentBiome = GetCurrentBiome(world);
+        // The music player keeps a biome's music playing and fades over when the biome changes.
+        if (track.CurrentBiome != null && Game.SceneReferences != null && Game.SceneReferences.MusicPlayer != null)
+        {
+            Game.SceneReferences.MusicPlayer.PlayBiomeMusic(track.CurrentBiome.Music, track.CurrentBiome.EnvironmentLoop);
+        }
 
         MapTile tile = world.WorldMap.CurrentTile;
         BiomeEventSetting sectionEvent = tile != null && tile.Section != null ? tile.Section.Event : null;

@@ -38,7 +38,7 @@ public class ButtonData
     /// Consuming a true result clears all three flags, so later reads return false until the next
     /// Update refills them.
     /// </summary>
-    public bool Pressed(bool consume = true)
+    public bool Pressed(bool consume = false)
     {
         bool pressed = _pressed;
 
@@ -48,7 +48,7 @@ public class ButtonData
         return pressed;
     }
 
-    public bool ReleasedThisFrame(bool consume = true)
+    public bool ReleasedThisFrame(bool consume = false)
     {
         bool releasedThisFrame = _releasedThisFrame;
 
@@ -58,7 +58,7 @@ public class ButtonData
         return releasedThisFrame;
     }
 
-    public bool PressedThisFrame(bool consume = true)
+    public bool PressedThisFrame(bool consume = false)
     {
         bool pressedThisFrame = _pressedThisFrame;
 

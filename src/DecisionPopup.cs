@@ -79,21 +79,32 @@ public class DecisionPopup : PopUpComponent
 
     public override void UpdateUi(World world)
     {
-        if (!IsShown() || _eventData == null)
+        if (!IsShown())
         {
             return;
         }
 
-        base.UpdateUi(world);
-
-        var decision = _eventData.Config.Decision;
-        float remaining = decision.DecisionDuration - _eventData.GetRuntime(world);
-        if (_eventData.DecisionMade || remaining <= 0)
+        // Decided elsewhere or timed out (the event system then takes an answer): the pop-up goes.
+        // A close refused right after another pop-up closed is tried again the next frame.
+        if (_eventData == null || _eventData.DecisionMade ||
+            _eventData.GetRuntime(world) >= _eventData.Config.Decision.DecisionDuration)
         {
             Close(world);
             return;
         }
 
+        var decision = _eventData.Config.Decision;
+        if (decision.Postponable)
+        {
+            // Includes closing with the cancel input, which only postpones.
+            base.UpdateUi(world);
+        }
+        else if (UISystem.GetCurrentInputDeviceType() == InputDeviceType.Gamepad && Navigator != null)
+        {
+            Navigator.UpdateUI();
+        }
+
+        float remaining = decision.DecisionDuration - _eventData.GetRuntime(world);
         TimeFill.fillAmount = decision.DecisionDuration > 0 ? Mathf.Clamp01(remaining / decision.DecisionDuration) : 0;
         TimeLabel.text = TimeSystem.GetTimeString(remaining);
 
@@ -131,6 +142,9 @@ public class DecisionPopup : PopUpComponent
     {
         InitPopUp(-1, PopUpWindowOption.AutoPause | PopUpWindowOption.AutoCloseOther);
         Show(world, false);
-        _eventData = null;
+        if (!IsShown())
+        {
+            _eventData = null;
+        }
     }
 }

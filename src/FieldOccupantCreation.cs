@@ -18,4 +18,8 @@ public class FieldOccupantCreation
     public bool CollectionJobTaken;
     public byte Priority;
     public int PeerAmount;
+    /// <summary>For a resource stack: what it holds, how much, and its slot priority.</summary>
+    public ResourceID StackedResource;
+    public int StackAmount;
+    public Priority StackPriority;
 }

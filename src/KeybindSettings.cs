@@ -26,7 +26,7 @@ public class KeybindSettings
         try
         {
             var filePath = Path.Combine(Application.persistentDataPath, KeyBindFileName);
-            if (File.Exists(filePath))
+            if (Directory.Exists(Application.persistentDataPath))
             {
                 using var writer = new StreamWriter(filePath, false);
                 writer.WriteLine(Version);

@@ -28,6 +28,6 @@ public class PopulationDetailsDisplay : CloseableUIComponent
         TotalLabel.text = total.ToString();
         WorkingLabel.text = Mathf.Max(0, total - idle).ToString();
         IdleLabel.text = idle.ToString();
-        ProductivityLabel.text = $"{world.Productivity.TrueProductivity:F0}%";
+        ProductivityLabel.text = $"{world.Productivity.TrueProductivity * 100f:F0}%";
     }
 }

@@ -32,9 +32,11 @@ public static class ResearchSystem
     public static void Update(World world)
     {
         ResearchState state = world.Research;
-        if (state.CurrentResearch == null && state.FutureResearch.Count > 0)
+        // A queued research starts once its required research is done.
+        ResearchSetting queued = state.CurrentResearch == null ? state.FutureResearch.Find(state.IsReadyToBeResearched) : null;
+        if (queued != null)
         {
-            StartResearch(world, state.FutureResearch[0]);
+            StartResearch(world, queued);
         }
         if (state.CurrentResearch != null && !state.CurrentResearchStarted)
         {
@@ -118,11 +120,12 @@ public static class ResearchSystem
         state.CurrentResearchStarted = false;
         state.ResearchProgress = 0f;
         state.FutureResearch.Remove(done);
-        // With nothing queued the player is asked to choose the next research.
-        state.ShouldShowPopup = state.FutureResearch.Count == 0;
-        if (state.FutureResearch.Count > 0)
+        // With nothing queued that can start, the player is asked to choose the next research.
+        ResearchSetting next = state.FutureResearch.Find(state.IsReadyToBeResearched);
+        state.ShouldShowPopup = next == null;
+        if (next != null)
         {
-            StartResearch(world, state.FutureResearch[0]);
+            StartResearch(world, next);
         }
     }
 

@@ -276,7 +276,7 @@ public class SaveSystem
 
             SaveFileInformation[] saves = GetAllSaveFiles().Where(s => s.Id == saveFile.Id && s.AutoSave).ToList().ToArray();
 
-            if (saves.Count() <= maxAutoSaves)
+            if (saves.Count() < maxAutoSaves)
             {
                 Save(SaveFileInformation.GenerateAutoSave(saveFile, world.Time.Days));
             }

@@ -11,4 +11,6 @@ public class ScavengingMission : ScriptableObjectGUID
     public float Duration;
 
     public EventConfiguration Outcome;
+    /// <summary>The place on the world map the mission goes to (its name, description and model).</summary>
+    public WorldMapLocationSetting Location;
 }

@@ -205,6 +205,12 @@ public class UIRoot : MonoBehaviour
             HudCanvas.alpha = UIHidden ? 0 : 1;
         }
 
+        // The ring menu button opens it while held (a release over a sector picks that sector).
+        if (UISystem.GetButton(GameActions.Action.OpenRingMenu).PressedThisFrame() && !RingMenu.IsShown())
+        {
+            RingMenu.Show(world, true);
+        }
+
         foreach (var popUp in PopUps())
         {
             // The ring menu reads the action set it builds when it opens, so it runs only while open.

@@ -234,6 +234,7 @@ public unsafe partial class World
         TimeSystem.Init(this);
         JobSystem.Init(this);
         StatusEffectSystem.Init(this);
+        AnimalSystem.Init(this, !newWorld);
         VegetationSystem.Init(this);
         AchievementSystem.Init(this);
         CameraMovementSystem.Init(this);

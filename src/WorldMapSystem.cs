@@ -26,6 +26,7 @@ public static class WorldMapSystem
             map.DistanceTravelled += Mathf.Max(0f, speed) * world.Time.DeltaTime;
         }
         UpdateRoute(world);
+        WorldMapView.Update(world);
     }
 
     /// <summary>
@@ -65,12 +66,16 @@ public static class WorldMapSystem
 
         int offset = Mathf.Max(0, current - 1);
         MapTile currentTile = tiles[current - offset];
-        // A scavenging location keeps its state while the creature is at it.
-        if (previousTile != null && previousTile.Section != null && Mathf.RoundToInt(previousTile.Position.x / SectionLength) == current)
+        // A scavenging location keeps its state while it stays on the path.
+        foreach (MapTile tile in tiles)
         {
-            currentTile.MissionStarted = previousTile.MissionStarted;
-            currentTile.ScavengingBuilding = previousTile.ScavengingBuilding;
-            currentTile.TimesVisited = previousTile.TimesVisited;
+            MapTile old = map.CurrentPath != null ? map.CurrentPath.Find(t => t.Position == tile.Position) : null;
+            if (old != null)
+            {
+                tile.MissionStarted = old.MissionStarted;
+                tile.ScavengingBuilding = old.ScavengingBuilding;
+                tile.TimesVisited = old.TimesVisited;
+            }
         }
         currentTile.Section.Visited = true;
 

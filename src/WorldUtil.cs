@@ -865,14 +865,19 @@ public static unsafe class WorldUtil
 			return;
 		}
 
-		var id = world.FieldOccupants.ReserveEntityID();
-		var occupant = CreateOccupant(world, id, stackSettings, target, null);
-		occupant.Cold->StackedResource = resource;
-		occupant.Cold->InitialResourceStackAmount = amount;
-		occupant.Cold->ResourceStackPriority = priority;
-		occupant.Cold->Priority = occupantPriority;
-		SetOccupantIDInGridRegion(world, target, stackSettings.Size, id);
-		ApplyStartState(world, occupant, FieldOccupantState.Complete);
+		// Queued like other creations: the stack (and its slot) is made at the next occupant
+		// update, after the caller has cleared the slots of what stood here.
+		CreateFieldOccupant(world, new FieldOccupantCreation
+		{
+			Settings = stackSettings,
+			Position = target,
+			State = FieldOccupantState.Complete,
+			SeedFromId = true,
+			Priority = occupantPriority,
+			StackedResource = resource,
+			StackAmount = amount,
+			StackPriority = priority,
+		});
 	}
 
 	/// <summary>
@@ -938,6 +943,9 @@ public static unsafe class WorldUtil
 			cold->Priority = creation.Priority;
 			cold->GrowthModifier = creation.GrowthModifier;
 			cold->PeerAmount = creation.PeerAmount;
+			cold->StackedResource = creation.StackedResource;
+			cold->InitialResourceStackAmount = creation.StackAmount;
+			cold->ResourceStackPriority = creation.StackPriority;
 		}
 
 		return occupant;

@@ -14,7 +14,9 @@ namespace UnityEngine
 
     public sealed class AudioClip : Object
     {
-        [Newtonsoft.Json.JsonProperty] public float length { get; internal set; }
+        // Serialized as the data gives it (assets are read field by field).
+        [SerializeField] private float m_Length;
+        public float length => m_Length;
         internal AudioClip() { }
     }
 

@@ -115,9 +115,14 @@ namespace UnityEngine
         public static float dpi => 96f;
         public static bool fullScreen => fullScreenMode != FullScreenMode.Windowed;
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static Resolution currentResolution => new Resolution { width = _width, height = _height, refreshRate = 60 };
-        // The one display mode there is: the current one.
-        public static Resolution[] resolutions => new[] { currentResolution };
+        // The display (as Unity: the desktop's mode, whatever the window's size) and the modes it offers.
+        public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution[] resolutions => new[]
+        {
+            new Resolution { width = 1280, height = 720, refreshRate = 60 },
+            new Resolution { width = 1600, height = 900, refreshRate = 60 },
+            currentResolution,
+        };
         public static void SetResolution(int width, int height, FullScreenMode mode) { _width = width; _height = height; fullScreenMode = mode; }
     }
 

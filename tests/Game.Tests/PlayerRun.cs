@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace Game.Tests
 {
@@ -53,9 +54,13 @@ namespace Game.Tests
             return start < 0 || end < 0 ? string.Empty : output.Substring(start, end - start);
         }
 
-        private static string DataDirectory()
+        private static string DataDirectory([CallerFilePath] string source = "")
         {
             DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (dir != null && !File.Exists(Path.Combine(dir.FullName, "data", "Settings.json")))
+                dir = dir.Parent;
+            // Built elsewhere (--artifacts-path): the data beside this source file.
+            dir ??= new DirectoryInfo(Path.GetDirectoryName(source));
             while (dir != null && !File.Exists(Path.Combine(dir.FullName, "data", "Settings.json")))
                 dir = dir.Parent;
             return Path.Combine(dir?.FullName ?? ".", "data");

@@ -54,6 +54,15 @@ namespace UnityEngine.EventSystems
             finally { alreadySelecting = false; }
         }
 
+        // The input module's part: an arrow key moves the selected UI object (a slider steps its value).
+        void Update()
+        {
+            if (_selected == null) return;
+            MoveDirection dir = Input.GetKeyDown(KeyCode.LeftArrow) ? MoveDirection.Left : Input.GetKeyDown(KeyCode.RightArrow) ? MoveDirection.Right
+                : Input.GetKeyDown(KeyCode.UpArrow) ? MoveDirection.Up : Input.GetKeyDown(KeyCode.DownArrow) ? MoveDirection.Down : MoveDirection.None;
+            if (dir != MoveDirection.None) ExecuteEvents.Execute(_selected, new AxisEventData(this) { moveDir = dir }, ExecuteEvents.moveHandler);
+        }
+
         public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
         public bool IsPointerOverGameObject(int pointerId) => s_Hovered != null && s_Hovered.activeInHierarchy;
     }
@@ -82,7 +91,10 @@ namespace UnityEngine.EventSystems
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 moveVector { get; set; }
+        public MoveDirection moveDir { get; set; }
     }
+
+    public enum MoveDirection { Left, Up, Right, Down, None }
 
     public class PointerEventData : BaseEventData
     {
@@ -121,6 +133,7 @@ namespace UnityEngine.EventSystems
     public interface ISelectHandler : IEventSystemHandler { void OnSelect(BaseEventData eventData); }
     public interface IDeselectHandler : IEventSystemHandler { void OnDeselect(BaseEventData eventData); }
     public interface ISubmitHandler : IEventSystemHandler { void OnSubmit(BaseEventData eventData); }
+    public interface IMoveHandler : IEventSystemHandler { void OnMove(AxisEventData eventData); }
 
     public static class ExecuteEvents
     {
@@ -140,6 +153,7 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IScrollHandler> scrollHandler { get; } = (h, d) => h.OnScroll(ValidateEventData<PointerEventData>(d));
         public static EventFunction<ISelectHandler> selectHandler { get; } = (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler { get; } = (h, d) => h.OnDeselect(d);
+        public static EventFunction<IMoveHandler> moveHandler { get; } = (h, d) => h.OnMove(ValidateEventData<AxisEventData>(d));
 
         static List<T> Handlers<T>(GameObject go) where T : IEventSystemHandler =>
             go == null || !go.activeInHierarchy ? new List<T>() : go.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)).Cast<T>().ToList();

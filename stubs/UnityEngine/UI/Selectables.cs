@@ -234,7 +234,7 @@ namespace UnityEngine.UI
         public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IMoveHandler
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] float m_MinValue;
@@ -249,6 +249,15 @@ namespace UnityEngine.UI
         public virtual float value { get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value; set => Set(value, true); }
         public SliderEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
+
+        // Left and right step a horizontal slider by one whole number, or a tenth of its range.
+        public virtual void OnMove(AxisEventData eventData)
+        {
+            if (!IsActive() || !IsInteractable()) return;
+            float step = m_WholeNumbers ? 1f : (m_MaxValue - m_MinValue) * 0.1f;
+            if (eventData.moveDir == MoveDirection.Left) Set(value - step, true);
+            else if (eventData.moveDir == MoveDirection.Right) Set(value + step, true);
+        }
 
         protected virtual void Set(float input, bool sendCallback)
         {

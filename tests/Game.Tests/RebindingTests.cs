@@ -1,0 +1,76 @@
+using System.IO;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class RebindingTests
+    {
+        private const string Panel = "StartScreen/SettingsPanel/";
+        private const string Rows = Panel + "ControlSettingsPanel/BindingsParent/";
+        private const string Prompt = Panel + "ControlSettingsPanel/BindingPrompt/";
+
+        private static readonly string[] OpenControls = { "wait 3", "click StartScreen/SettingsButton", "click " + Panel + "ControlsButton", "wait 1" };
+
+        [Fact]
+        public void AKeyReboundInThePauseMenuTriggersItsActionInTheGame()
+        {
+            const string Settings = "UIRoot/PauseMenu/SettingsPanel/";
+            using var run = new PlayerRun();
+            string output = run.Run(Play.Then("click " + Play.TopBar + "SettingsButton", "wait 1", "click UIRoot/PauseMenu/SettingsButton",
+                "click " + Settings + "ControlsButton", "click " + Settings + "ControlSettingsPanel/BindingsParent/MoreSpeed/OverrideButtonPrimary",
+                "wait 1", "key K", "wait 2", "screen", "click " + Settings + "ApplyButton", "click UIRoot/PauseMenu/ResumeButton", "wait 2",
+                "key Alpha2", "wait 2", "screen", "key K", "wait 2", "screen"));
+
+            var screens = Play.Screens(output);
+            Assert.Equal("K", Play.Text(screens[0], "BindingsParent/MoreSpeed/PrimaryBinding"));
+            Assert.Equal("1x", Play.Text(screens[1], "TimeScaleLabel"));
+            Assert.Equal("2x", Play.Text(screens[2], "TimeScaleLabel"));
+        }
+
+        [Fact]
+        public void ANewKeyIsKeptInControlsJsonAcrossARestartAndResetRestoresTheDefault()
+        {
+            using var run = new PlayerRun();
+            string controls = Path.Combine(run.PersistentDataPath, "controls.json");
+            string output = run.Run(Concat(OpenControls, "screen", "click " + Rows + "Pause/OverrideButtonPrimary", "wait 1", "key K", "wait 2", "screen",
+                "click " + Panel + "ApplyButton", "wait 1"));
+            Assert.Contains(Rows + "Pause/PrimaryBinding: Space", output);
+            Assert.Contains(Rows + "Pause/PrimaryBinding: K", PlayerRun.LastScreen(output));
+            Assert.Contains("\"actionId\":4,\"elementIdentifierId\":107", File.ReadAllText(controls));
+
+            output = run.Run(Concat(OpenControls, "screen", "click " + Panel + "DefaultButton", "click " + Panel + "ConfirmationDialog/YesButton",
+                "wait 1", "screen", "click " + Panel + "ApplyButton", "wait 1"));
+            Assert.Contains(Rows + "Pause/PrimaryBinding: K", output);
+            Assert.Contains(Rows + "Pause/PrimaryBinding: Space", PlayerRun.LastScreen(output));
+            Assert.Contains("\"actionId\":4,\"elementIdentifierId\":32", File.ReadAllText(controls));
+        }
+
+        [Fact]
+        public void AKeyInUseAsksToOverwriteAndThePromptTimesOutWithoutAKey()
+        {
+            using var run = new PlayerRun();
+            string output = run.Run(Concat(OpenControls,
+                "click " + Rows + "NormalSpeed/OverrideButtonPrimary", "wait 1", "key T", "wait 1", "screen",
+                "click " + Prompt + "Buttons/OverwriteButton", "wait 2", "screen",
+                "click " + Rows + "MoreSpeed/OverrideButtonPrimary", "waitsec 9", "screen", "waitsec 1.5", "screen",
+                "click " + Panel + "ApplyButton", "wait 1"));
+
+            string[] screens = output.Split("[/screen]");
+            Assert.Contains(Prompt + "Title: This key is used by OpenResearchTree. Overwrite?", screens[0]);
+            Assert.Contains(Rows + "NormalSpeed/PrimaryBinding: 1", screens[0]);
+            Assert.Contains(Rows + "NormalSpeed/PrimaryBinding: T", screens[1]);
+            Assert.DoesNotContain(Prompt, screens[1]);
+            Assert.Contains(Prompt + "TimeoutLabel: 0", screens[2]);
+            Assert.DoesNotContain(Prompt, screens[3]);
+            Assert.Contains(Rows + "MoreSpeed/PrimaryBinding: 2", screens[3]);
+        }
+
+        private static string[] Concat(string[] first, params string[] rest)
+        {
+            string[] all = new string[first.Length + rest.Length];
+            first.CopyTo(all, 0);
+            rest.CopyTo(all, first.Length);
+            return all;
+        }
+    }
+}

@@ -1,0 +1,113 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The main scene run in this process through the player's scene builders, with the user's
+    /// input handed to the engine stand-in as the player does it, so a test can look at the world
+    /// behind the screen. Each call to Start builds a new scene with a new world.
+    /// </summary>
+    internal static class Village
+    {
+        public const string Menu = "UIRoot/BuildingDisplay/";
+
+        // The game's Game class (its name is hidden here by this namespace).
+        private static readonly Type GameClass = typeof(World).Assembly.GetType("Game");
+
+        public static RuntimeData Data => (RuntimeData)GameClass.GetField("Data").GetValue(null);
+
+        public static Settings Settings => (Settings)GameClass.GetField("Settings").GetValue(null);
+
+        public static World Start([CallerFilePath] string source = "")
+        {
+            // The data folder of the checkout these tests come from.
+            for (var dir = new DirectoryInfo(Path.GetDirectoryName(source)); dir != null; dir = dir.Parent)
+            {
+                if (File.Exists(Path.Combine(dir.FullName, "data", "Settings.json")))
+                {
+                    Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(dir.FullName, "data"));
+                    break;
+                }
+            }
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-village"));
+            GameClass.GetField("CurrentSaveFile").SetValue(null, null);
+            Data.FinishedLoading = false;
+            Player.Scenes.Register();
+            EngineHost.LoadFirstScene(Player.Scenes.Main);
+            for (int i = 0; i < 300 && !Data.FinishedLoading; i++)
+                EngineHost.Step();
+            Assert(Data.World != null, "the main scene made no world");
+            return Data.World;
+        }
+
+        public static void Step(int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+                EngineHost.Step();
+        }
+
+        public static void Click(string path)
+        {
+            Assert(EngineHost.Click(path), "nothing to click at " + path);
+            Step(2);
+        }
+
+        /// <summary>The screen point the camera shows a cell at.</summary>
+        public static Vector3 ScreenPoint(GridPosition cell)
+        {
+            Vector3 point = UnityEngine.Object.FindObjectOfType<SceneReferences>().Camera.WorldToScreenPoint(new Vector3(cell.X, 0f, cell.Y));
+            return new Vector3(point.x, point.y, 0f);
+        }
+
+        /// <summary>Left button down over one cell, moved over the other and released there.</summary>
+        public static void Drag(GridPosition from, GridPosition to)
+        {
+            EngineHost.MousePosition = ScreenPoint(from);
+            Step(2);
+            EngineHost.MouseButton(0, true);
+            Step(2);
+            EngineHost.MousePosition = ScreenPoint(to);
+            Step(2);
+            EngineHost.MouseButton(0, false);
+            Step(2);
+        }
+
+        public static void ClickCell(GridPosition cell) => Drag(cell, cell);
+
+        public static FieldOccupant Occupant(World world, GridPosition cell)
+        {
+            Assert(world.GetFieldOccupant(cell, out FieldOccupant occupant), "nothing at " + cell);
+            return occupant;
+        }
+
+        /// <summary>
+        /// The free place nearest to a cell (scanning outwards) where an occupant of the settings,
+        /// stretched by length cells along x, fits; the start content is fixed, the nature around
+        /// it differs from world to world.
+        /// </summary>
+        public static GridPosition FreeSpot(World world, OccupantSettings settings, GridPosition near, int length = 1)
+        {
+            var size = new GridPosition(settings.Size.X + length - 1, settings.Size.Y);
+            for (int r = 0; r < 20; r++)
+                for (int dx = -r; dx <= r; dx++)
+                    for (int dy = -r; dy <= r; dy++)
+                    {
+                        var cell = new GridPosition(near.X + dx, near.Y + dy);
+                        if (Math.Max(Math.Abs(dx), Math.Abs(dy)) == r && WorldUtil.IsGridRegionFreeForBuildingPlacement(world, cell, size, settings.Region))
+                            return cell;
+                    }
+            throw new InvalidOperationException("no free place near " + near);
+        }
+
+        public static OccupantSettings Setting(string name) => Array.Find(Settings.OccupantSettings, o => o.name == name);
+
+        private static void Assert(bool condition, string message)
+        {
+            if (!condition)
+                throw new InvalidOperationException(message);
+        }
+    }
+}
