@@ -110,6 +110,16 @@ namespace Player
             // The pause menu's settings panel holds a tab panel per category, as the start screen's.
             EngineHost.SetField(uiRoot, "PauseMenu", Child<PauseMenu>(ui.transform, "PauseMenu"));
             EngineHost.SetField(uiRoot.PauseMenu, "SettingsPanel", Panels.BuildSettingsPanel(uiRoot.PauseMenu.transform));
+            // Its buttons are a column: one row each, stepped up and down with the D-pad.
+            PauseMenu pause = EngineHost.Fill(uiRoot.PauseMenu);
+            foreach (ExposedButton button in new[] { pause.ResumeButton, pause.SaveGameButton, pause.LoadGameButton, pause.SettingsButton, pause.FeedbackButton, pause.DiscordButton, pause.ExitToMainMenuButton })
+            {
+                SelectableNavigator row = Child<SelectableNavigator>(pause.Navigator.transform, button.name + "Row");
+                row.Children.Add(button);
+                pause.Navigator.Children.Add(row);
+            }
+            pause.Navigator.LeftAction = GameActions.Action.SelectTop;
+            pause.Navigator.RightAction = GameActions.Action.SelectBottom;
 
             CreatureUi.Build(uiRoot, settings);
             DetailUi.Build(uiRoot);
@@ -167,6 +177,8 @@ namespace Player
             // The gamepad's shoulder buttons step through the tabs.
             EngineHost.Fill(display).CategoryNavigator.LeftAction = GameActions.Action.CategoryLeft;
             display.CategoryNavigator.RightAction = GameActions.Action.CategoryRight;
+            // The menu's main button answers its action too (B on the keyboard, X on the gamepad).
+            display.MainButton.InputAction = GameActions.Action.OpenBuildingMenu;
             // The strip's layout puts each building button right of the strip's start, where the
             // menu shows the hovered building's tooltip (description, durability, costs).
             display.BuildingButtonPrefab.transform.localPosition = new Vector3(1f, 0f, 0f);
@@ -181,7 +193,7 @@ namespace Player
             direction.CommandNorth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadNorth");
             direction.CommandSouth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadSouth");
             // With viewer polls the chat is asked this question (the streamer's name filled in).
-            direction.DirectionPollQuestion = new TranslationTerm("MainScene/Scavenging/OnbuChoosePath");
+            direction.DirectionPollQuestion = new TranslationTerm("MainScene/Scavenging/DirectionPoll");
             EngineHost.SetField(display, "DirectionButton", direction);
             return display;
         }
@@ -198,7 +210,10 @@ namespace Player
         {
             new GameObject("GameSettings").AddComponent<GameSettings>();
             new GameObject("SteamworkManager").AddComponent<SteamworkManager>();
-            new GameObject("EventSystem").AddComponent<EventSystem>();
+            GameObject eventSystem = new GameObject("EventSystem");
+            eventSystem.AddComponent<EventSystem>();
+            // Its input module sends the submit action (gamepad A, Return) to the selected button.
+            eventSystem.AddComponent<Rewired.Integration.UnityUI.RewiredStandaloneInputModule>();
         }
 
         private static void BuildGame(Settings settings, bool provideSettingsOnly, SceneReferences references, GameObject uiRoot)

@@ -244,7 +244,7 @@ public static partial class AnimalSystem
                 ChangeStat(world, statResource.Status.ID, consumationAmount);
             }
 
-            if (ev.AnimalStatResources.EventOnConsumation != null && (alreadyFulfilled || resStateChange))
+            if (ev.AnimalStatResources.EventOnConsumation != null && !world.BiomeTrack.ResourceInEffect && (alreadyFulfilled || resStateChange))
             {
                 GlobalEventSystem.ScheduleEvent(world, ev.AnimalStatResources.EventOnConsumation);
                 world.BiomeTrack.ResourceInEffect = true;

@@ -2,10 +2,12 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The creature's route over the world map: a straight line of sections, SectionLength apart,
-/// each with a biome, maybe a biome event and maybe a scavenging location. Sections come from the
-/// map seed and their number along the route, so the same seed always gives the same route; a
-/// window around the creature (one behind, a few ahead) is kept in WorldMap.MapSections. The
+/// The creature's route over the world map: a line of sections, SectionLength apart, that forks at
+/// every point (a crossroad) into a top and a bottom branch, one lane to the side. Each section has
+/// a biome, maybe a biome event and maybe a scavenging location; sections come from the map seed,
+/// their number along the route and their lane, so the same seed and the same choices always give
+/// the same route; a window around the creature (one behind, a few ahead) is kept in
+/// WorldMap.MapSections. The
 /// distance travelled grows with the creature's speed.
 /// </summary>
 public static class WorldMapSystem
@@ -14,6 +16,8 @@ public static class WorldMapSystem
     private const int SectionsAhead = 4;
     /// <summary>Sections of the same biome in a row.</summary>
     private const int BiomeRunLength = 3;
+    /// <summary>Sideways distance between two lanes of the route.</summary>
+    private const float BranchOffset = 25f;
 
     public static void Update(World world)
     {
@@ -32,14 +36,62 @@ public static class WorldMapSystem
     /// <summary>
     /// Builds the section window for the travelled distance (also after loading, when the tiles
     /// are missing) and moves the current, previous and next section and tile along.
+    /// Every point of the route is a crossroad: the way on from it forks into a top branch (one lane
+    /// up) and a bottom branch (one lane down), both generated from the map seed. The way taken at
+    /// the next crossroad (NextWaypoint) is the one chosen there (IsFuturePathSelected /
+    /// IsTopPathSelected), else the creature's own pick; the choice is used and cleared when the
+    /// creature passes the crossroad. GlobalMapPositionX is the last crossroad passed,
+    /// GlobalMapPositionY its lane, and CurrentPathIndex holds the last two ways taken (bit 0 the
+    /// way on from the last crossroad, bit 1 the one before it; set for top).
     /// </summary>
     public static void UpdateRoute(World world)
     {
         WorldMap map = world.WorldMap;
         int current = Mathf.FloorToInt(map.DistanceTravelled / SectionLength);
         map.BiomeProgress = map.DistanceTravelled / SectionLength - current;
+        while (map.GlobalMapPositionX < current)
+        {
+            // Passing the next crossroad takes the way chosen there and clears the choice.
+            int lane = map.GlobalMapPositionY + Turn((map.CurrentPathIndex & 1) != 0);
+            bool top = WayOn(world, map.GlobalMapPositionX + 1, lane);
+            map.IsFuturePathSelected = false;
+            map.IsTopPathSelected = false;
+            map.GlobalMapPositionX++;
+            map.GlobalMapPositionY = lane;
+            map.CurrentPathIndex = ((map.CurrentPathIndex << 1) | (top ? 1 : 0)) & 3;
+        }
+
+        int[] lanes = new int[SectionsAhead + 2];
+        int first = Mathf.Max(0, current - 1);
+        for (int index = first; index <= current + SectionsAhead; index++)
+        {
+            int lane;
+            if (index == current - 1)
+            {
+                lane = map.GlobalMapPositionY - Turn((map.CurrentPathIndex & 2) != 0);
+            }
+            else if (index == current)
+            {
+                lane = map.GlobalMapPositionY;
+            }
+            else if (index == current + 1)
+            {
+                lane = map.GlobalMapPositionY + Turn((map.CurrentPathIndex & 1) != 0);
+            }
+            else
+            {
+                int before = lanes[index - 1 - first];
+                lane = before + Turn(WayOn(world, index - 1, before));
+            }
+            lanes[index - first] = lane;
+        }
+        map.PlayerPosition = new Vector3(map.DistanceTravelled, 0f,
+            Mathf.Lerp(lanes[current - first], lanes[current + 1 - first], map.BiomeProgress) * BranchOffset);
+
         if (map.CurrentTile != null && map.CurrentSection != null && map.CurrentTile.Section == map.CurrentSection
-            && Mathf.RoundToInt(map.CurrentTile.Position.x / SectionLength) == current)
+            && Mathf.RoundToInt(map.CurrentTile.Position.x / SectionLength) == current
+            && map.CurrentPath != null && map.CurrentPath.Count > current + 2 - first
+            && Mathf.RoundToInt(map.CurrentPath[current + 2 - first].Position.z / BranchOffset) == lanes[current + 2 - first])
         {
             return;
         }
@@ -50,21 +102,42 @@ public static class WorldMapSystem
             map.MapSections = new LinkedList<LinkedList<MapSection>>();
         }
         map.MapSections.Clear();
+        // A new choice at the same crossroad keeps the points (and their models on the map) that
+        // stay on the route.
+        bool sameCrossroad = previousTile != null && Mathf.RoundToInt(previousTile.Position.x / SectionLength) == current;
         List<MapTile> tiles = new List<MapTile>();
-        for (int index = Mathf.Max(0, current - 1); index <= current + SectionsAhead; index++)
+        for (int index = first; index <= current + SectionsAhead; index++)
         {
-            MapSection section = CreateSection(world, index);
+            int lane = lanes[index - first];
+            Vector3 position = new Vector3(index * SectionLength, 0f, lane * BranchOffset);
+            MapTile kept = sameCrossroad && map.CurrentPath != null ? map.CurrentPath.Find(t => t.Position == position) : null;
+            MapSection section = kept != null ? kept.Section : CreateSection(world, index, lane);
             if (previousTile != null && previousTile.Section != null && index < current)
             {
                 section.Visited = true;
             }
+            // Beyond the next crossroad a column holds both branches of the crossroad before it,
+            // the top one first.
             LinkedList<MapSection> column = new LinkedList<MapSection>();
             column.AddLast(section);
+            if (index > current + 1)
+            {
+                int before = lanes[index - 1 - first];
+                MapSection other = CreateSection(world, index, lane > before ? before - 1 : before + 1);
+                if (lane > before)
+                {
+                    column.AddLast(other);
+                }
+                else
+                {
+                    column.AddFirst(other);
+                }
+            }
             map.MapSections.AddLast(column);
-            tiles.Add(CreateTile(world, section, index));
+            tiles.Add(kept ?? CreateTile(world, section, index, lane));
         }
 
-        int offset = Mathf.Max(0, current - 1);
+        int offset = first;
         MapTile currentTile = tiles[current - offset];
         // A scavenging location keeps its state while it stays on the path.
         foreach (MapTile tile in tiles)
@@ -95,23 +168,25 @@ public static class WorldMapSystem
         map.NextWaypointPosition = map.NextTilePosition;
     }
 
-    private static MapSection CreateSection(World world, int index)
+    private static MapSection CreateSection(World world, int index, int lane)
     {
-        int seed = SectionSeed(world, index);
+        int seed = SectionSeed(world, index, lane);
         System.Random random = new System.Random(seed);
         BiomeSpawnSettings spawn = world.DifficultyMode != null ? world.DifficultyMode.SpawnSettings : null;
         MapSection section = new MapSection
         {
             IndexX = (byte)(index & 0xFF),
-            IndexY = 0,
+            IndexY = (byte)(lane & 0xFF),
             Seed = seed,
         };
 
         if (spawn != null && spawn.Biomes != null && spawn.Biomes.Length > 0)
         {
-            // Runs of sections share one biome; the run's biome comes from the run's own seed.
+            // Blocks of sections (runs along the route, bands of lanes across it) share one biome;
+            // the block's biome comes from the block's own seed.
             int run = index / BiomeRunLength;
-            System.Random runRandom = new System.Random(SectionSeed(world, -1 - run));
+            int band = Mathf.FloorToInt(lane / (float)BiomeRunLength);
+            System.Random runRandom = new System.Random(SectionSeed(world, -1 - run, band));
             section.Biome = spawn.Biomes[run == 0 ? 0 : runRandom.Next(spawn.Biomes.Length)];
             section.BiomeGuid = section.Biome != null ? section.Biome.PersistentGUID : null;
         }
@@ -125,11 +200,11 @@ public static class WorldMapSystem
         return section;
     }
 
-    private static MapTile CreateTile(World world, MapSection section, int index)
+    private static MapTile CreateTile(World world, MapSection section, int index, int lane)
     {
         MapTile tile = new MapTile
         {
-            Position = new Vector3(index * SectionLength, 0f, 0f),
+            Position = new Vector3(index * SectionLength, 0f, lane * BranchOffset),
             Section = section,
         };
         BiomeSpawnSettings spawn = world.DifficultyMode != null ? world.DifficultyMode.SpawnSettings : null;
@@ -144,12 +219,31 @@ public static class WorldMapSystem
         return tile;
     }
 
-    private static int SectionSeed(World world, int index)
+    private static int SectionSeed(World world, int index, int lane)
     {
         unchecked
         {
-            return world.WorldMap.Seed * 486187739 + index * 16777619;
+            return world.WorldMap.Seed * 486187739 + index * 16777619 + lane * 83492791;
         }
+    }
+
+    /// <summary>
+    /// Whether the way on from the crossroad at the index and lane is the top branch: the choice
+    /// made for the next crossroad, else the creature's own pick from the map seed.
+    /// </summary>
+    private static bool WayOn(World world, int index, int lane)
+    {
+        WorldMap map = world.WorldMap;
+        if (index == map.GlobalMapPositionX + 1 && map.IsFuturePathSelected)
+        {
+            return map.IsTopPathSelected;
+        }
+        return new System.Random(SectionSeed(world, index, lane) ^ 0x2545F491).Next(2) == 0;
+    }
+
+    private static int Turn(bool top)
+    {
+        return top ? 1 : -1;
     }
 
     /// <summary>

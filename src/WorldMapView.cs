@@ -19,7 +19,6 @@ public static class WorldMapView
         WorldMap map = world.WorldMap;
         WorldMapSettings settings = Game.Settings.WorldMapSettings;
         Transform root = Game.SceneReferences.WorldMapRoot;
-        map.PlayerPosition = new Vector3(map.DistanceTravelled, 0f, 0f);
 
         if (map.PlayerModel == null)
         {
@@ -64,6 +63,11 @@ public static class WorldMapView
 
         foreach (MapTile tile in path)
         {
+            // A party that came back (or whose building is gone) ends the location's mission.
+            if (tile.MissionStarted && FieldOccupantSystem.GetScavengingProgress(world, tile.ScavengingBuilding) < 0f)
+            {
+                tile.MissionStarted = false;
+            }
             if (tile.Model == null || !map.VisibleModels.Contains(tile.Model))
             {
                 tile.Model = CreateModel(tile, tile == map.NextWaypoint, settings, root);
@@ -71,8 +75,11 @@ public static class WorldMapView
             }
         }
 
+        // The labels float over the map, so they show only while the world map camera renders.
+        bool onMap = Game.SceneReferences.WorldMapCamera.isActiveAndEnabled;
         foreach (WorldMapModelUI label in _labels.Values)
         {
+            label.gameObject.SetActive(onMap);
             label.UpdateUi(world);
         }
 

@@ -86,6 +86,9 @@ namespace Steamworks
 
         internal static void Post(object result) => _pending.Enqueue(result);
 
+        // Results not yet delivered when the API shuts down never arrive.
+        internal static void DropPending() => _pending.Clear();
+
         internal static void Run()
         {
             int count = _pending.Count;
@@ -115,10 +118,15 @@ namespace Steamworks
         public static bool Init()
         {
             Running = true;
+            SteamUserStats.NewSession();
             return true;
         }
 
-        public static void Shutdown() => Running = false;
+        public static void Shutdown()
+        {
+            Running = false;
+            CallbackDispatcher.DropPending();
+        }
 
         public static void RunCallbacks()
         {
@@ -171,6 +179,14 @@ namespace Steamworks
         static ulong _nextCall;
 
         static ulong GameId => (ulong)new CGameID(SteamUtils.GetAppID());
+
+        // A new session (SteamAPI.Init) knows no stats until they are requested again.
+        internal static void NewSession()
+        {
+            _achievements.Clear();
+            _unstoredAchievements.Clear();
+            _received = false;
+        }
 
         public static SteamAPICall_t RequestUserStats(CSteamID steamIDUser)
         {

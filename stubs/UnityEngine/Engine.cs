@@ -475,5 +475,18 @@ namespace UnityEngine
                 DestroyNow(g);
             objects.RemoveAll(g => g.m_Destroyed);
         }
+
+        // Play starting again: every object of the last session goes, DontDestroyOnLoad ones too, with nothing left pending.
+        internal static void EndSession()
+        {
+            foreach (var g in LiveObjects().Where(g => g.transform.parent == null))
+                DestroyNow(g);
+            objects.RemoveAll(g => g.m_Destroyed);
+            pendingStart.Clear();
+            coroutines.Clear();
+            pendingDestroy.Clear();
+            invokes.Clear();
+            pendingScene = null;
+        }
     }
 }

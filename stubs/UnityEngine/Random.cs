@@ -4,7 +4,8 @@ namespace UnityEngine
     public static class Random
     {
         private static uint s0, s1, s2, s3;
-        static Random() => InitState(System.Environment.TickCount);
+        // Seeded from the clock as Unity does, or from GAME_RANDOM_SEED so a run can be repeated.
+        static Random() => InitState(int.TryParse(System.Environment.GetEnvironmentVariable("GAME_RANDOM_SEED"), out int seed) ? seed : System.Environment.TickCount);
 
         public static void InitState(int seed)
         {

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection(InProcessCollection.Name)]
     public class AchievementTests
     {
         /// <summary>

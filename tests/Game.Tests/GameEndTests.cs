@@ -5,6 +5,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection(InProcessCollection.Name)]
     public class GameEndTests
     {
         private const string Panel = "UIRoot/GameEndPanel/";

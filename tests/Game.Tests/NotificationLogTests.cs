@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Game.Tests
 {
+    [Collection(InProcessCollection.Name)]
     public class NotificationLogTests
     {
         private const string NewDay = "A new day begins.";

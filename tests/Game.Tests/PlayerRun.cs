@@ -31,6 +31,7 @@ namespace Game.Tests
             };
             start.Environment["GAME_PERSISTENT_DATA_PATH"] = PersistentDataPath;
             start.Environment["GAME_DATA_DIR"] = DataDirectory();
+            start.Environment["GAME_RANDOM_SEED"] = "1";
 
             using Process process = Process.Start(start);
             var stderr = process.StandardError.ReadToEndAsync();

@@ -27,7 +27,8 @@ namespace Game.Tests
                 "key Space", "down D", "wait 15", "up D", "wait 100", "screen",
                 "click " + Village.Menu + "MainButton", "wait 2",
                 "click " + Village.Menu + "BuildingButtonContainer/BuildingButtonPrefab(Clone)[2]/BuildButton", "wait 2",
-                "mouse 691 411", "wait 2", "mouseclick 0", "wait 5", "screen");
+                "mouse 691 411", "wait 2", "mouseclick 0", "wait 2", "mouse 600 450", "wait 2", "mouseclick 0",
+                "wait 2", "mouse 760 380", "wait 2", "mouseclick 0", "wait 5", "screen");
             var screens = Play.Screens(output);
 
             Assert.Equal("Welcome! Your village lives on the back of a giant creature.", Play.Text(screens[0], Slides + "StartText"));

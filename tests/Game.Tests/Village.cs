@@ -21,6 +21,8 @@ namespace Game.Tests
 
         public static Settings Settings => (Settings)GameClass.GetField("Settings").GetValue(null);
 
+        private static string PersistentDataPath;
+
         public static World Start([CallerFilePath] string source = "")
         {
             // The data folder of the checkout these tests come from.
@@ -32,10 +34,22 @@ namespace Game.Tests
                     break;
                 }
             }
-            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "game-tests-village"));
+            // One data folder per test process, kept from start to start as the user's is (other test runs may go on beside this one).
+            if (PersistentDataPath == null)
+            {
+                PersistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-village-" + Environment.ProcessId);
+                if (Directory.Exists(PersistentDataPath))
+                    Directory.Delete(PersistentDataPath, true);
+                string folder = PersistentDataPath;
+                AppDomain.CurrentDomain.ProcessExit += (_, _) => { if (Directory.Exists(folder)) Directory.Delete(folder, true); };
+            }
+            Environment.SetEnvironmentVariable("GAME_PERSISTENT_DATA_PATH", PersistentDataPath);
+            // The game's statics that a new process starts with (no RuntimeInitializeOnLoadMethod resets them).
             GameClass.GetField("CurrentSaveFile").SetValue(null, null);
-            Data.FinishedLoading = false;
+            GameClass.GetField("Data").SetValue(null, new RuntimeData());
             Player.Scenes.Register();
+            // The same world each time, whatever ran before in this process.
+            UnityEngine.Random.InitState(1);
             EngineHost.LoadFirstScene(Player.Scenes.Main);
             for (int i = 0; i < 300 && !Data.FinishedLoading; i++)
                 EngineHost.Step();

@@ -1,0 +1,95 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The details panel. A user selects an occupant or worker by pointing at it, which the game
+    /// reads back from the GPU's ID picture (GetID); the renderer stand-in draws none, so these
+    /// tests make that first selection themselves and go on through the panel's own buttons.
+    /// </summary>
+    [Collection(InProcessCollection.Name)]
+    public class DetailTests
+    {
+        private const string Sections = "UIRoot/DetailDisplay/SectionContainer/";
+        private static readonly GridPosition Storage = new GridPosition(33, 33);
+
+        private static string Screen() => EngineHost.ScreenListing();
+
+        /// <summary>The storage shows its title, status buttons and stock; the status buttons set its priority and disable it.</summary>
+        [Fact]
+        public void TheStorageShowsItsSectionsAndItsStatusButtonsChangeIt()
+        {
+            World world = Village.Start();
+            world.Input.SelectedEntity = (EntityID)Village.Occupant(world, Storage).ID;
+            Village.Step(3);
+            string screen = Screen();
+
+            Village.Click(Sections + "StatusSection/PriorityMiddleButton");
+            float priority = world.GetPriority(Village.Occupant(world, Storage).ID);
+            Village.Click(Sections + "StatusSection/DisableButton");
+
+            Assert.Equal("Storage", Play.Text(screen, Sections + "TitleSectionOccupant/Name"));
+            Assert.Matches(@"^\d+/50$", Play.Text(screen, Sections + "StorageSection/Grid/Wood/AmountLabel"));
+            Assert.Equal(2f, priority);
+            Assert.True(Village.Occupant(world, Storage).Disabled);
+        }
+
+        /// <summary>
+        /// A gatherer's worker section adds a worker with its plus button; its worker icon selects
+        /// that worker, whose workplace button selects the gatherer again.
+        /// </summary>
+        [Fact]
+        public void AWorkplaceAndItsWorkerSelectEachOtherThroughTheirButtons()
+        {
+            World world = Village.Start();
+            OccupantSettings gatherer = Village.Setting("Gatherer");
+            GridPosition cell = Village.FreeSpot(world, gatherer, new GridPosition(38, 31));
+            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, gatherer, cell));
+            Village.Step();
+            for (int i = 0; i < 3000 && Village.Occupant(world, cell).State != FieldOccupantState.Complete; i++)
+                Village.Step();
+            Village.Step(300);
+            EntityID building = (EntityID)Village.Occupant(world, cell).ID;
+            world.Input.SelectedEntity = building;
+            Village.Step(3);
+
+            Village.Click(Sections + "WorkerSection/PlusButton");
+            int target = Village.Occupant(world, cell).TargetWorkerCount;
+            Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
+            bool workerSelected = world.GetWorker(world.Input.SelectedEntity, out Worker worker) && worker.Employer == Village.Occupant(world, cell).ID;
+            string workerScreen = Screen();
+            Village.Click(Sections + "WorkerWorkplaceSection/WorkplaceButton/SelectBuildingButton");
+
+            Assert.Equal(2, target);
+            Assert.True(workerSelected);
+            Assert.Equal("Gatherer", Play.Text(workerScreen, Sections + "WorkerWorkplaceSection/WorkplaceButton/BuildingText"));
+            Assert.Equal(building, world.Input.SelectedEntity);
+        }
+
+        /// <summary>A worker's title renames the worker through the input popup; the panel then shows the new name.</summary>
+        [Fact]
+        public void AWorkerIsRenamedThroughTheTitlesInputPopup()
+        {
+            World world = Village.Start();
+            Worker worker = world.Workers.Values.First();
+            string oldName = worker.Name;
+            world.Input.SelectedEntity = worker.ID.ToEntityID;
+            Village.Step(3);
+
+            Village.Click(Sections + "TitleSectionWorker/ChangeNameButton");
+            string popup = Screen();
+            Village.Click("UIRoot/GlobalInputPopup/InputField");
+            EngineHost.TypeText(new string('\b', 20) + "Mira");
+            Village.Step(2);
+            Village.Click("UIRoot/GlobalInputPopup/YesButton");
+            world.Input.SelectedEntity = worker.ID.ToEntityID;
+            Village.Step(3);
+
+            Assert.Equal(oldName, Play.Text(popup, "UIRoot/GlobalInputPopup/InputField"));
+            Assert.Equal("Mira", worker.Name);
+            Assert.Equal("Mira", Play.Text(Screen(), Sections + "TitleSectionWorker/Name"));
+        }
+    }
+}

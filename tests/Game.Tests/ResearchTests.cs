@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection(InProcessCollection.Name)]
+    public class ResearchTests
+    {
+        [Fact]
+        public void ALibraryAsksForResearchWhichItsScientistAdvancesUntilTheFarmCanBeBuilt()
+        {
+            const string Menu = "UIRoot/BuildingDisplay/";
+            const string Choice = "UIRoot/ResearchPopup/ResearchChoiceParent/ItemPrefab(Clone)/";
+            using var run = new PlayerRun();
+            string output = run.Run(Play.Then(
+                "click " + Menu + "MainButton", "wait 2",
+                "click " + Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2", "screen",
+                "click " + Menu + "CategoryButtonContainer/DefaultCategoryButton/Button", "wait 2",
+                // The library, placed on free ground left of the storage; the workers build it.
+                "click " + Menu + "BuildingButtonContainer/BuildingButtonPrefab(Clone)[3]/BuildButton", "wait 2",
+                "mouse 700 400", "wait 2", "mouseclick 0", "wait 2", "key Alpha3", "waitsec 40", "screen",
+                "click UIRoot/ResearchPopup/CommitButton", "waitsec 8",
+                "click UIRoot/TopBarDisplay/ResearchButton", "wait 2", "screen",
+                "waitsec 30", "screen", "click UIRoot/ResearchPopup/CancelButton", "click " + Menu + "MainButton", "wait 2",
+                "click " + Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2", "screen"));
+
+            var screens = Play.Screens(output);
+            Assert.DoesNotContain("BuildingName: Farm", screens[0]);
+            // The popup offers the one research that is ready and affordable.
+            Assert.Contains(Choice + "NameLabel: Farming", screens[1]);
+            Assert.DoesNotContain("NameLabel: Cooking", screens[1]);
+            Assert.Matches(@"ResearchDetails/CurrentResearch: Farming\n", screens[2]);
+            Assert.Contains("ResearchDetails/CurrentScientists: 1", screens[2]);
+            Assert.Matches(@"ResearchDetails/Percentage: [1-9][0-9]%", screens[2]);
+            // Done: the next research is offered and the farm is in the building menu.
+            Assert.Contains(Choice + "NameLabel: Cooking", screens[3]);
+            Assert.Contains("BuildingName: Farm", screens[4]);
+        }
+
+        [Fact]
+        public void TheTechTreeListsItsCategoriesAndTiersAndQueuesALockedResearch()
+        {
+            const string Window = "UIRoot/ResearchWindow/";
+            using var run = new PlayerRun();
+            string output = run.Run(Play.Then(
+                "click UIRoot/BuildingDisplay/TechTreeButton", "wait 2", "screen",
+                "click " + Window + "CategoryParent/CategoryButtonPrefab(Clone)[1]/Button", "wait 2",
+                "click " + Window + "ResearchParent/TierContainerPrefab(Clone)[1]/Cooking/Button", "wait 2", "screen",
+                "click " + Window + "CategoryParent/CategoryButtonPrefab(Clone)[0]/Button", "wait 2",
+                "click " + Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/Button", "wait 2", "screen"));
+
+            var screens = Play.Screens(output);
+            Assert.Contains(Window + "CategoryParent/CategoryButtonPrefab(Clone)[0]/Label: Village", screens[0]);
+            Assert.Contains(Window + "CategoryParent/CategoryButtonPrefab(Clone)[2]/Label: Onbu", screens[0]);
+            Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/StateLabel: Available", screens[0]);
+            Assert.Contains(Window + "StatusText: No research building", screens[0]);
+            // Cooking needs Farming: pressing it queues it and nothing starts until Farming is chosen.
+            Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[1]/Cooking/StateLabel: Queued", screens[1]);
+            Assert.DoesNotContain(Window + "ResearchProgressBar", screens[1]);
+            Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/StateLabel: In progress 0%", screens[2]);
+            Assert.Contains(Window + "ResearchProgressBar/Title: Farming", screens[2]);
+        }
+
+        /// <summary>A world over the settings of data/, as the game has it before its systems run.</summary>
+        public static World NewWorld([CallerFilePath] string source = "")
+        {
+            // Built elsewhere (--artifacts-path) the engine finds no data/ above it: the one beside the tests.
+            if (EngineHost.DataPath == null)
+                Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetDirectoryName(source), "..", "..", "data"));
+            // The game's static Game.Settings (the test namespace hides the class name).
+            Settings settings = EngineHost.LoadAsset<Settings>("Settings");
+            typeof(World).Assembly.GetType("Game").GetField("Settings").SetValue(null, settings);
+            settings.InitAfterGameStart();
+            World world = new World();
+            world.Research.Init(world);
+            return world;
+        }
+
+        public static Settings Settings() => (Settings)typeof(World).Assembly.GetType("Game").GetField("Settings").GetValue(null);
+
+        private static ResearchSetting Research(string name) => Array.Find(Settings().ResearchSettings, r => r.name == name);
+
+        [Fact]
+        public void AResearchStartsOnlyWhenItsKnowledgeIsPaidAndAReplacedOneGivesItBack()
+        {
+            World world = NewWorld();
+            ResearchSetting farming = Research("Farming");
+            ResearchSetting cooking = Research("Cooking");
+            farming.KnowledgeCost = 5;
+            cooking.KnowledgeCost = 3;
+
+            ResearchSystem.StartResearch(world, farming);
+            Assert.False(world.Research.CurrentResearchStarted);
+            world.Research.KnowledgeAmount = 6;
+            ResearchSystem.Update(world);
+            Assert.True(world.Research.CurrentResearchStarted);
+            Assert.Equal(1, world.Research.KnowledgeAmount);
+
+            // Replacing it pays its 5 back; the 3 of the new one are paid at once.
+            ResearchSystem.StartResearch(world, cooking);
+            Assert.Same(cooking, world.Research.CurrentResearch);
+            Assert.True(world.Research.CurrentResearchStarted);
+            Assert.Equal(3, world.Research.KnowledgeAmount);
+        }
+
+        [Fact]
+        public void AQueuedResearchWaitsForItsRequirementAndTheFarmForItsResearch()
+        {
+            World world = NewWorld();
+            OccupantSettings farm = Array.Find(Settings().OccupantSettings, o => o.name == "Farm");
+            world.Research.FutureResearch.Add(Research("Cooking"));
+            ResearchSystem.Update(world);
+            Assert.Null(world.Research.CurrentResearch);
+            Assert.False(world.Research.IsUnlocked(farm));
+
+            world.Research.ToggleResearch(Research("Farming").ID, true);
+            ResearchSystem.Update(world);
+            Assert.Same(Research("Cooking"), world.Research.CurrentResearch);
+            Assert.True(world.Research.IsUnlocked(farm));
+        }
+    
+        /// <summary>The popup offers only research the knowledge held can pay for; with none it closes by itself.</summary>
+        [Theory]
+        [InlineData(0, true)]
+        [InlineData(5, false)]
+        public void TheResearchPopupOffersOnlyWhatTheKnowledgeCanPay(int cost, bool offered)
+        {
+            World world = Village.Start();
+            Array.Find(Village.Settings.ResearchSettings, r => r.name == "Farming").KnowledgeCost = cost;
+            world.Research.KnowledgeAmount = 4;
+            UISystem.ShowResearchPopup(world, true);
+            Village.Step(2);
+
+            Assert.Equal(offered, EngineHost.ScreenListing().Contains("UIRoot/ResearchPopup/ResearchChoiceParent/ItemPrefab(Clone)/NameLabel: Farming"));
+            Assert.Equal(offered, EngineHost.ScreenListing().Contains("button UIRoot/ResearchPopup/CommitButton"));
+        }
+}
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection.Emit;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection(InProcessCollection.Name)]
+    public class VegetationTests
+    {
+        /// <summary>
+        /// A field's PoisonCount: the world keeps its fields behind a pointer (World.Field), which
+        /// this project's tests, compiled without unsafe code, read through a small dynamic method.
+        /// </summary>
+        private static readonly Func<World, GridPosition, byte> PoisonCount = PoisonCountReader();
+
+        private static Func<World, GridPosition, byte> PoisonCountReader()
+        {
+            var method = new DynamicMethod("PoisonCount", typeof(byte), new[] { typeof(World), typeof(GridPosition) }, typeof(World).Module, true);
+            ILGenerator il = method.GetILGenerator();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Ldarg_1);
+            il.Emit(OpCodes.Call, typeof(World).GetMethod("Field", new[] { typeof(GridPosition) }));
+            il.Emit(OpCodes.Ldfld, typeof(Field).GetField("PoisonCount"));
+            il.Emit(OpCodes.Ret);
+            return (Func<World, GridPosition, byte>)method.CreateDelegate(typeof(Func<World, GridPosition, byte>));
+        }
+
+        private static List<FieldOccupant> Plants(World world, params string[] names)
+        {
+            var plants = new List<FieldOccupant>();
+            for (int i = 0; i < world.FieldOccupants.Count; i++)
+            {
+                FieldOccupant occupant = world.FieldOccupants.GetByIndex(i);
+                if (names.Contains(occupant.Settings.name) && occupant.State != FieldOccupantState.Delete)
+                    plants.Add(occupant);
+            }
+            return plants;
+        }
+
+        /// <summary>Runs the game at full speed until the game time has passed the given time.</summary>
+        private static void RunUntil(World world, double time)
+        {
+            EngineHost.TapKey(KeyCode.Alpha3);
+            for (int i = 0; i < 20000 && world.Time.Time < time; i++)
+                Village.Step();
+            Village.Step(3);
+        }
+
+        [Fact]
+        public void BushesSpawnOnFreeGroundWhenTheirCooldownIsUpAndASaplingGrowsIntoATree()
+        {
+            World world = Village.Start();
+            VegetationSetting bushes = Village.Settings.Vegetations.Single();
+            Assert.InRange(world.NextVegetationSpawns[0] - world.Time.Time, bushes.SpawnCooldown.Min - 1, bushes.SpawnCooldown.Max);
+            var before = new HashSet<FieldOccupantID>(Plants(world, "BerryBush", "Sapling").Select(p => p.ID));
+            GridPosition saplingCell = Plants(world, "Sapling").First().Position;
+            // A sapling grows in at most its longest growth duration.
+            double grown = world.Time.Time + Village.Setting("Sapling").Plant.LifeCycle.Growth.GrowthDuration.Max + 1;
+
+            RunUntil(world, world.NextVegetationSpawns[0] + 1);
+            FieldOccupant spawned = Plants(world, "BerryBush", "Sapling").Single(p => !before.Contains(p.ID));
+            Assert.Contains(spawned.Position, world.AnimalRegions[(int)bushes.Region].Positions);
+            Assert.Equal(spawned.ID, Village.Occupant(world, spawned.Position).ID);
+
+            RunUntil(world, grown);
+            Assert.Equal("Tree", Village.Occupant(world, saplingCell).Settings.name);
+        }
+
+        /// <summary>
+        /// A poison weed poisons the cells around it, one ring wide, while it stands; weeds next
+        /// to each other add up, and a removed one takes its share back.
+        /// </summary>
+        [Fact]
+        public void APoisonWeedPoisonsTheGroundAroundItUntilItIsGone()
+        {
+            World world = Village.Start();
+            OccupantSettings weed = Village.Setting("PoisonWeed");
+            GridPosition a = FreeCell(world, weed), b = new GridPosition(a.X + 1, a.Y);
+            WorldUtil.CreateFieldOccupant(world, weed, a, FieldOccupantState.Complete, false, 0);
+            WorldUtil.CreateFieldOccupant(world, weed, b, FieldOccupantState.Complete, false, 0);
+            Village.Step(3);
+
+            Assert.Equal(2, PoisonCount(world, new GridPosition(a.X, a.Y + 1)));
+            Assert.Equal(1, PoisonCount(world, new GridPosition(a.X - 1, a.Y - 1)));
+            Assert.Equal(1, PoisonCount(world, new GridPosition(b.X + 1, b.Y)));
+            Assert.Equal(0, PoisonCount(world, new GridPosition(a.X - 2, a.Y)));
+
+            WorldUtil.DeleteOccupant(world, Village.Occupant(world, b));
+            Village.Step(3);
+            Assert.Equal(1, PoisonCount(world, new GridPosition(a.X, a.Y + 1)));
+            Assert.Equal(0, PoisonCount(world, new GridPosition(b.X + 1, b.Y)));
+        }
+
+        /// <summary>A cell with free ground around it (no weed near enough to have poisoned it), and free to its right.</summary>
+        private static GridPosition FreeCell(World world, OccupantSettings weed)
+        {
+            foreach (GridPosition cell in world.AnimalRegions[(int)weed.Region].Positions)
+            {
+                var area = new GridPosition(cell.X - 3, cell.Y - 3);
+                if (WorldUtil.IsGridRegionFree(world, area, new GridPosition(8, 7), weed.Region))
+                    return new GridPosition(cell.X, cell.Y);
+            }
+            throw new InvalidOperationException("no free ground");
+        }
+    }
+}

@@ -1,0 +1,132 @@
+using System;
+using Xunit;
+
+namespace Game.Tests
+{
+    [Collection(InProcessCollection.Name)]
+    public class WorkerTests
+    {
+        /// <summary>
+        /// Left alone, the five workers carry the start stacks into the storage; a gatherer placed
+        /// by the bushes is built by them and then takes one of them on as its worker.
+        /// </summary>
+        [Fact]
+        public void IdleWorkersHaulBuildAndTakeUpWorkByThemselves()
+        {
+            using var run = new PlayerRun();
+            string output = run.Run(Play.Then(
+                "screen",
+                "click " + Village.Menu + "MainButton", "wait 2",
+                "click " + Village.Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2",
+                "click " + Village.Menu + "BuildingButtonContainer/BuildingButtonPrefab(Clone)[0]/BuildButton", "wait 2",
+                // Two places by the berry bushes; the first free one takes the gatherer.
+                "mouse 1176 516", "wait 2", "mouseclick 0", "wait 2", "mouse 1061 411", "wait 2", "mouseclick 0", "wait 2",
+                "waitsec 60", "screen"));
+            var screens = Play.Screens(output);
+
+            Assert.Equal("5 | 0 idle", Play.Text(screens[0], Play.TopBar + "PopulationText"));
+            Assert.Contains("TextLabel: A building is finished.", screens[1]);
+            Assert.Equal("5 | 4 idle", Play.Text(screens[1], Play.TopBar + "PopulationText"));
+            Assert.DoesNotContain("[exception]", output);
+        }
+
+        /// <summary>
+        /// The worker management window lists the finished gatherer with its one default worker; its
+        /// slider, clicked and stepped with the arrow keys, sets the target to two or none, and the
+        /// window counts the workers left without a post.
+        /// </summary>
+        [Theory]
+        [InlineData(new[] { "RightArrow" }, "2", "3")]
+        [InlineData(new[] { "LeftArrow" }, "0", "5")]
+        public void TheWorkerManagementSliderSetsHowManyWorkTheGatherer(string[] keys, string target, string unemployed)
+        {
+            const string Window = "UIRoot/WorkerManagementDisplay/";
+            const string Row = Window + "BuildingEntryParent/BuildingEntryPrefab(Clone)/";
+            var lines = new System.Collections.Generic.List<string>
+            {
+                "click " + Village.Menu + "MainButton", "wait 2",
+                "click " + Village.Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2",
+                "click " + Village.Menu + "BuildingButtonContainer/BuildingButtonPrefab(Clone)[0]/BuildButton", "wait 2",
+                "mouse 1176 516", "wait 2", "mouseclick 0", "wait 2", "mouse 1061 411", "wait 2", "mouseclick 0", "wait 2",
+                "waitsec 60", "click " + Village.Menu + "WorkerManagementButton", "wait 3", "screen",
+                "click " + Row + "Slider", "wait 2",
+            };
+            foreach (string key in keys)
+                lines.AddRange(new[] { "key " + key, "wait 2" });
+            lines.Add("screen");
+
+            using var run = new PlayerRun();
+            var screens = Play.Screens(run.Run(Play.Then(lines.ToArray())));
+
+            Assert.Equal("Gatherer", Play.Text(screens[0], Row + "NameLabel"));
+            Assert.Equal("1", Play.Text(screens[0], Row + "AmountCurrentLabel"));
+            Assert.Equal("2", Play.Text(screens[0], Row + "AmountTotalLabel"));
+            Assert.Equal(target, Play.Text(screens[1], Row + "AmountCurrentLabel"));
+            Assert.Equal(unemployed, Play.Text(screens[1], Window + "UnemployedAmountLabel"));
+        }
+
+        /// <summary>A finished gatherer takes on its default worker, then as many as its target says, and lets them go at zero.</summary>
+        [Fact]
+        public void ABuildingEmploysAndReleasesWorkersToMatchItsTarget()
+        {
+            World world = Village.Start();
+            OccupantSettings gatherer = Village.Setting("Gatherer");
+            GridPosition cell = Village.FreeSpot(world, gatherer, new GridPosition(38, 31));
+            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, gatherer, cell));
+            Village.Step();
+            for (int i = 0; i < 3000 && Village.Occupant(world, cell).State != FieldOccupantState.Complete; i++)
+                Village.Step();
+
+            Village.Step(300);
+            int byDefault = Village.Occupant(world, cell).WorkerCount;
+            // Occupants move in memory as others come and go, so each is looked up afresh.
+            FieldOccupant building = Village.Occupant(world, cell);
+            building.TargetWorkerCount = 2;
+            Village.Step(300);
+            int two = Village.Occupant(world, cell).WorkerCount;
+            building = Village.Occupant(world, cell);
+            building.TargetWorkerCount = 0;
+            Village.Step(300);
+
+            Assert.Equal(gatherer.Building.DefaultWorkerCount, byDefault);
+            Assert.Equal(2, two);
+            Assert.Equal(0, Village.Occupant(world, cell).WorkerCount);
+        }
+
+        /// <summary>A finished workshop's worker has wood and stone fetched and makes tools of them, which are carried out.</summary>
+        [Fact]
+        public void AWorkshopsWorkerMakesToolsFromFetchedWoodAndStone()
+        {
+            World world = Village.Start();
+            OccupantSettings workshop = Village.Setting("Workshop");
+            GridPosition cell = Village.FreeSpot(world, workshop, new GridPosition(26, 24));
+            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, workshop, cell));
+            ResourceSetting tool = Array.Find(Village.Settings.Resources, r => r.name == "Tool");
+            int tools = 0;
+
+            for (int i = 0; i < 4000 && tools == 0; i++)
+            {
+                Village.Step();
+                tools = world.GlobalResources[(int)tool.ResourceID].ResourceAmount
+                        + System.Linq.Enumerable.Sum(world.Workers.Values, w => w.CarryingResource == tool.ResourceID ? w.CarryAmount : 0);
+            }
+
+            Assert.Equal(1, Village.Occupant(world, cell).WorkerCount);
+            Assert.True(tools > 0, "no tool was made");
+        }
+
+        /// <summary>A storage takes every resource as a low-priority input and output, so the start stacks are carried into it.</summary>
+        [Fact]
+        public void TheStorageTakesTheStartStacksIn()
+        {
+            World world = Village.Start();
+            ResourceSetting wood = Array.Find(Village.Settings.Resources, r => r.name == "Wood");
+
+            Village.Step(600);
+
+            GlobalResource after = world.GlobalResources[(int)wood.ResourceID];
+            Assert.Equal(50, after.StorageAmount);
+            Assert.True(after.FreeStorageAmount < after.StorageAmount, $"free storage {after.FreeStorageAmount} of {after.StorageAmount}");
+        }
+    }
+}
