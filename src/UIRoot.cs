@@ -170,24 +170,11 @@ public class UIRoot : MonoBehaviour
         }
     }
 
-    /// <summary>
-    /// Each panel runs on its own, as separate components would: an error in one is logged and the
-    /// others (and the rest of the world's frame) still run.
-    /// </summary>
     private static void Run(UIComponent component, System.Action<UIComponent> action)
     {
-        if (component == null)
-        {
-            return;
-        }
-
-        try
+        if (component != null)
         {
             action(component);
-        }
-        catch (System.Exception e)
-        {
-            Debug.LogException(e);
         }
     }
 
