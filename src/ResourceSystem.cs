@@ -87,12 +87,13 @@ public static unsafe class ResourceSystem
     /// <summary>
     /// The nearest slot (by its cell) that offers the resource for pickup, other than the
     /// destination's own. A storage is not supplied from another storage, only from production
-    /// outputs and stacks. With forEating, slots that hold food only for eating count too.
+    /// outputs and stacks. With forEating, destination is where the eater stands, and every slot
+    /// that offers the food counts, its own cell's and those that hold food only for eating too.
     /// </summary>
     public static bool FindNearestResources(World world, GridPosition destination, ResourceID resource, out ResourceSlot* slot, out GridPosition slotPosition, bool forEating = false)
     {
         bool destinationIsStorage = false;
-        if (world.InBounds(destination))
+        if (!forEating && world.InBounds(destination))
         {
             ResourceSlot* destinationSlot = world.ResourceSlot(resource, destination);
             destinationIsStorage = destinationSlot->Input && destinationSlot->Output;
@@ -105,7 +106,7 @@ public static unsafe class ResourceSystem
         {
             FieldOccupant occupant = world.FieldOccupants.GetByIndex(i);
             GridPosition position = occupant.Position;
-            if (position == destination || !world.InBounds(position) || occupant.State == FieldOccupantState.Delete)
+            if ((position == destination && !forEating) || !world.InBounds(position) || occupant.State == FieldOccupantState.Delete)
             {
                 continue;
             }

@@ -1062,10 +1062,10 @@ public static unsafe class WorkerSystem
     }
 
     /// <summary>
-    /// Every TryToEatIntervalInSeconds since its last meal a worker wants food: it walks to the
-    /// nearest food in stock and eats FoodUpkeepPerWorker of it. Each UpkeepIntervalInSeconds
-    /// without a meal makes it hungrier (hungry, then starving); starving through another
-    /// interval kills it.
+    /// A worker eats FoodUpkeepPerWorker once every UpkeepIntervalInSeconds (the rate the top bar
+    /// counts): when due, it walks to the nearest food in stock, and while it finds none it looks
+    /// again every TryToEatIntervalInSeconds. Each UpkeepIntervalInSeconds without a meal makes
+    /// it hungrier (hungry, then starving); starving through another interval kills it.
     /// </summary>
     private static void UpdateHunger(World world, Worker worker)
     {
@@ -1080,19 +1080,23 @@ public static unsafe class WorkerSystem
             worker.LastMealTime = world.Time.Time;
         }
         double sinceMeal = world.Time.Time - worker.LastMealTime;
-        // The search for food runs at most once a second per worker.
-        bool newSecond = System.Math.Floor(world.Time.Time) != System.Math.Floor(world.Time.Time - world.Time.DeltaTime);
-        if (newSecond && worker.FoodTask == null && !HasFoodChain(worker) && sinceMeal >= upkeep.TryToEatIntervalInSeconds)
+        float interval = Mathf.Max(1f, upkeep.UpkeepIntervalInSeconds);
+        double due = sinceMeal - interval;
+        float retry = Mathf.Max(1f, upkeep.TryToEatIntervalInSeconds);
+        bool tryNow = due >= 0 && System.Math.Floor(due / retry) != System.Math.Floor((due - world.Time.DeltaTime) / retry);
+        if (tryNow && worker.FoodTask == null && !HasFoodChain(worker))
         {
             worker.FoodTask = CreateFoodTask(world, worker, upkeep);
         }
 
-        float interval = Mathf.Max(1f, upkeep.UpkeepIntervalInSeconds);
         int level = (int)(sinceMeal / interval);
         if (level >= 3)
         {
             KillWorker(world, worker, EWorkerDeathReason.Starved);
-            return;
+            if (worker.IsDead)
+            {
+                return;
+            }
         }
         worker.Hunger = (byte)Mathf.Clamp(level, 0, 2);
     }
@@ -1130,7 +1134,8 @@ public static unsafe class WorkerSystem
 
     public static void KillWorker(World world, Worker worker, EWorkerDeathReason reason)
     {
-        if (worker.IsDead)
+        // With "no villager death" chosen for the game, nothing kills a worker.
+        if (worker.IsDead || world.Difficulty.NoVillagerDeath)
         {
             return;
         }

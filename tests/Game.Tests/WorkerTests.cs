@@ -128,5 +128,49 @@ namespace Game.Tests
             Assert.Equal(50, after.StorageAmount);
             Assert.True(after.FreeStorageAmount < after.StorageAmount, $"free storage {after.FreeStorageAmount} of {after.StorageAmount}");
         }
+        /// <summary>
+        /// Each worker eats one berry from the storage once an upkeep interval, so the stock falls
+        /// by the village's head count each round and all five are alive after three rounds.
+        /// </summary>
+        [Fact]
+        public void WorkersFetchTheirMealsFromStockAndLive()
+        {
+            World world = Village.Start();
+            ResourceSetting berry = Array.Find(Village.Settings.Resources, r => r.name == "Berry");
+            int before = world.GlobalResources[(int)berry.ResourceID].ResourceAmount;
+
+            int alive = StepIntervals(world, 3.2f);
+
+            Assert.Equal(5, alive);
+            Assert.Equal(before - 3 * 5, world.GlobalResources[(int)berry.ResourceID].ResourceAmount);
+        }
+
+        /// <summary>Without food the workers starve within three intervals, unless the game was started with "no villager death".</summary>
+        [Theory]
+        [InlineData(false, 0)]
+        [InlineData(true, 5)]
+        public unsafe void WithoutFoodWorkersStarveUnlessNoVillagerDeathIsOn(bool noVillagerDeath, int survivors)
+        {
+            World world = Village.Start();
+            world.Difficulty.NoVillagerDeath = noVillagerDeath;
+            ResourceSetting berry = Array.Find(Village.Settings.Resources, r => r.name == "Berry");
+            for (int i = 0; i < world.FieldOccupants.Count; i++)
+            {
+                ResourceSlot* slot = world.ResourceSlot(berry.ResourceID, world.FieldOccupants.GetByIndex(i).Position);
+                slot->TryRemoveUnreservedResources(world, slot->FreeResourceAmount);
+            }
+
+            Assert.Equal(survivors, StepIntervals(world, 3.2f));
+        }
+
+        /// <summary>Runs the game at full speed for a number of upkeep intervals; the workers alive then.</summary>
+        private static int StepIntervals(World world, float intervals)
+        {
+            UnityEngine.EngineHost.TapKey(UnityEngine.KeyCode.Alpha3);
+            double end = world.Time.Time + intervals * Village.Settings.UpkeepSettings.UpkeepIntervalInSeconds;
+            for (int i = 0; i < 20000 && world.Time.Time < end; i++)
+                Village.Step();
+            return System.Linq.Enumerable.Count(world.Workers.Values, w => !w.IsDead);
+        }
     }
 }
