@@ -20,7 +20,13 @@ namespace UnityEngine
         public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public DepthTextureMode depthTextureMode { get; set; }
         public bool clearStencilAfterLightingPass { get; set; }
-        public RenderTexture targetTexture { get; set; }
+        private RenderTexture _targetTexture;
+        // The texture notes the camera that renders into it, for reading its ID picture back.
+        public RenderTexture targetTexture
+        {
+            get => _targetTexture;
+            set { _targetTexture = value; if (value != null) value.RenderedBy = this; }
+        }
 
         private float? _aspect;
         public float aspect { get => _aspect ?? (float)pixelWidth / Math.Max(1, pixelHeight); set => _aspect = value; }

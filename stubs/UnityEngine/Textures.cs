@@ -1,6 +1,6 @@
 // Stand-in for Unity's Texture, Texture2D, Texture2DArray, RenderTexture, Sprite and ScreenCapture: textures keep
-// real pixel storage; nothing is rendered, so render textures and screenshots are blank (the real engine is not
-// available here).
+// real pixel storage; nothing is rendered, so render textures and screenshots are blank but for the ID picture that
+// picking reads back (the real engine is not available here).
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -56,12 +56,13 @@ namespace UnityEngine
             return Color.Lerp(a, b, fy);
         }
 
-        // Copies from RenderTexture.active; nothing is ever drawn into it, so the pixels read are its clear colour.
+        // Copies from RenderTexture.active (source counted from its top left): what a camera's ID picture shows there
+        // (see IdPicture), else the clear colour, as nothing else is drawn.
         public void ReadPixels(Rect source, int destX, int destY)
         {
             for (int y = 0; y < (int)source.height; y++)
                 for (int x = 0; x < (int)source.width; x++)
-                    SetPixel(destX + x, destY + y, Color.clear);
+                    SetPixel(destX + x, destY + y, RenderTexture.active != null ? IdPicture.Read(RenderTexture.active, source.x + x, source.y + y) : Color.clear);
         }
 
         // PNG only (8-bit grey, grey+alpha, RGB, RGBA).
@@ -96,6 +97,7 @@ namespace UnityEngine
         public static RenderTexture active { get; set; }
         public RenderTextureFormat format { get; }
         public bool enableRandomWrite { get; set; }
+        internal Camera RenderedBy;
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
             this.width = width; this.height = height; this.format = format;

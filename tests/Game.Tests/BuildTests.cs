@@ -87,8 +87,7 @@ namespace Game.Tests
             GridPosition cell = Village.FreeSpot(world, farm, new GridPosition(26, 22));
             WorldUtil.CreateFieldOccupant(world, farm, cell, FieldOccupantState.Complete);
             Village.Step();
-            world.Input.SelectedEntity = (EntityID)Village.Occupant(world, cell).ID; // the GPU pick's part
-            Village.Step(3);
+            Village.ClickOn(Village.Occupant(world, cell));
             var area = Enumerable.Range(-6, 14).SelectMany(dx => Enumerable.Range(-6, 14).Select(dy => new GridPosition(cell.X + dx, cell.Y + dy)))
                 .Where(c => world.InBounds(c) && Free(world, c)).ToList();
 

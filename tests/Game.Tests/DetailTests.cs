@@ -5,9 +5,8 @@ using Xunit;
 namespace Game.Tests
 {
     /// <summary>
-    /// The details panel. A user selects an occupant or worker by pointing at it, which the game
-    /// reads back from the GPU's ID picture (GetID); the renderer stand-in draws none, so these
-    /// tests make that first selection themselves and go on through the panel's own buttons.
+    /// The details panel. A user selects an occupant or worker by clicking it, which the game
+    /// reads back from the ID picture under the mouse (GetID), and goes on through the panel's own buttons.
     /// </summary>
     [Collection(InProcessCollection.Name)]
     public class DetailTests
@@ -22,8 +21,7 @@ namespace Game.Tests
         public void TheStorageShowsItsSectionsAndItsStatusButtonsChangeIt()
         {
             World world = Village.Start();
-            world.Input.SelectedEntity = (EntityID)Village.Occupant(world, Storage).ID;
-            Village.Step(3);
+            Village.ClickOn(Village.Occupant(world, Storage));
             string screen = Screen();
 
             Village.Click(Sections + "StatusSection/PriorityMiddleButton");
@@ -52,8 +50,7 @@ namespace Game.Tests
                 Village.Step();
             Village.Step(300);
             EntityID building = (EntityID)Village.Occupant(world, cell).ID;
-            world.Input.SelectedEntity = building;
-            Village.Step(3);
+            Village.ClickOn(Village.Occupant(world, cell));
 
             Village.Click(Sections + "WorkerSection/PlusButton");
             int target = Village.Occupant(world, cell).TargetWorkerCount;
@@ -68,15 +65,18 @@ namespace Game.Tests
             Assert.Equal(building, world.Input.SelectedEntity);
         }
 
-        /// <summary>A worker's title renames the worker through the input popup; the panel then shows the new name.</summary>
+        /// <summary>
+        /// A worker's title renames the worker through the input popup, which closes the panel; the
+        /// worker clicked again (the game paused, so it stands still) shows the new name.
+        /// </summary>
         [Fact]
         public void AWorkerIsRenamedThroughTheTitlesInputPopup()
         {
             World world = Village.Start();
-            Worker worker = world.Workers.Values.First();
+            EngineHost.TapKey(KeyCode.Space);
+            Worker worker = world.Workers.Values.First(w => !w.Hidden);
             string oldName = worker.Name;
-            world.Input.SelectedEntity = worker.ID.ToEntityID;
-            Village.Step(3);
+            Village.ClickOn(worker);
 
             Village.Click(Sections + "TitleSectionWorker/ChangeNameButton");
             string popup = Screen();
@@ -84,8 +84,8 @@ namespace Game.Tests
             EngineHost.TypeText(new string('\b', 20) + "Mira");
             Village.Step(2);
             Village.Click("UIRoot/GlobalInputPopup/YesButton");
-            world.Input.SelectedEntity = worker.ID.ToEntityID;
-            Village.Step(3);
+            Village.Step(30);
+            Village.ClickOn(worker);
 
             Assert.Equal(oldName, Play.Text(popup, "UIRoot/GlobalInputPopup/InputField"));
             Assert.Equal("Mira", worker.Name);

@@ -24,9 +24,7 @@ namespace Game.Tests
             Village.Step();
             AnimalMission feed = Village.Settings.AnimalMissions.Single(m => m.name == "Feed");
             EngineHost.TapKey(KeyCode.Alpha3);
-            // As a click on the building selects it.
-            world.Input.SelectedEntity = Village.Occupant(world, cell).ID;
-            Village.Step(2);
+            Village.ClickOn(Village.Occupant(world, cell));
             Assert.Equal("Not ready", Play.Text(EngineHost.ScreenListing(), Section + "ButtonPrefab(Clone)[0]/StatusLabel"));
             // The hut's workers arrive and bring the berries.
             for (int i = 0; i < 300 * 30 / 4 && Play.Text(EngineHost.ScreenListing(), Section + "ButtonPrefab(Clone)[0]/StatusLabel") != null; i += 30)

@@ -22,7 +22,7 @@ namespace Game.Tests
         private static EntityID Id(RenderSystem.BillboardData d) => EntityID.FromColor((Color)d.IDColor);
 
         [Fact]
-        public void EachFrameTheGroundOccupantsWorkersBubblesAndToolMarksReachTheRendererAndPickingFindsNothing()
+        public void EachFrameTheGroundOccupantsWorkersBubblesAndToolMarksReachTheRendererAndAClickPicksABuilding()
         {
             World world = Village.Start();
             Village.Step(200);
@@ -39,6 +39,14 @@ namespace Game.Tests
             Assert.Contains(combined, d => Id(d).Type == EntityType.Worker);
             Assert.Equal(world.Workers.Keys.Select(w => w.ID).OrderBy(i => i), Uploaded(p => p.WorkerPass).Select(d => Id(d).ID).OrderBy(i => i));
 
+            // The pick reads the ID camera's picture under the mouse: a click on the storage selects it, empty ground nothing.
+            FieldOccupant storage = Village.Occupant(world, new GridPosition(33, 33));
+            Village.ClickOn(storage);
+            Assert.Equal((EntityID)storage.ID, world.Input.SelectedEntity);
+            EngineHost.MousePosition = new Vector3(5f, 5f, 0f);
+            Village.Step(3);
+            Assert.Equal(EntityID.None, world.Input.HoverEntity);
+
             // The harvest tool marks the cells under a drag on the plain pass.
             Village.Click("UIRoot/BuildingDisplay/HarvestToolButton");
             GridPosition centre = new GridPosition(world.GridWidth / 2, world.GridHeight / 2);
@@ -48,12 +56,6 @@ namespace Game.Tests
             EngineHost.MousePosition = Village.ScreenPoint(new GridPosition(centre.X + 4, centre.Y + 4));
             Village.Step(3);
             Assert.NotEmpty(Uploaded(p => p.PlainPass));
-
-            // The pick reads the ID camera's texture, which nothing draws into here.
-            Worker worker = world.Workers.Values.First();
-            EngineHost.MousePosition = Village.ScreenPoint(new GridPosition(worker.Position));
-            Village.Step(3);
-            Assert.Equal(EntityID.None, world.Input.HoverEntity);
             EngineHost.MouseButton(0, false);
             Village.Step(2);
         }

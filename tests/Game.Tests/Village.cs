@@ -91,6 +91,30 @@ namespace Game.Tests
 
         public static void ClickCell(GridPosition cell) => Drag(cell, cell);
 
+        /// <summary>
+        /// A click on an occupant's picture, which stands on its footprint as high as it is wide:
+        /// the mouse on its middle, then the left button pressed and released.
+        /// </summary>
+        public static void ClickOn(FieldOccupant occupant)
+        {
+            GridPosition size = occupant.Settings.Size;
+            ClickAt(new Vector3(occupant.Position.X + (size.X - 1) / 2f, size.X / 2f, occupant.Position.Y + (size.Y - 1) / 2f));
+        }
+
+        /// <summary>A click on a worker, whose picture stands one high on its feet.</summary>
+        public static void ClickOn(Worker worker) => ClickAt(new Vector3(worker.Position.x, 0.5f, worker.Position.y));
+
+        private static void ClickAt(Vector3 point)
+        {
+            Vector3 screen = UnityEngine.Object.FindObjectOfType<SceneReferences>().Camera.WorldToScreenPoint(point);
+            EngineHost.MousePosition = new Vector3(screen.x, screen.y, 0f);
+            Step(2);
+            EngineHost.MouseButton(0, true);
+            Step(2);
+            EngineHost.MouseButton(0, false);
+            Step(2);
+        }
+
         public static FieldOccupant Occupant(World world, GridPosition cell)
         {
             Assert(world.GetFieldOccupant(cell, out FieldOccupant occupant), "nothing at " + cell);
