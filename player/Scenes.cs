@@ -139,6 +139,8 @@ namespace Player
             ring.NavigationActionX = GameActions.Action.SelectionHorizontal;
             ring.NavigationActionY = GameActions.Action.SelectionVertical;
             ring.ResetAction = GameActions.Action.Cancel;
+            // The decision popup's postpone button is hidden until a decision that can wait shows it.
+            EngineHost.Fill(uiRoot.DecisionPopup).PostponeButton.gameObject.SetActive(false);
 
             BuildGame(settings, false, references, ui);
         }

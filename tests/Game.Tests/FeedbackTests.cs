@@ -99,6 +99,8 @@ namespace Game.Tests
             Assert.Contains("Kept until the next start", File.ReadAllText(Path.Combine(folder, "report.txt")));
             Assert.False(Directory.Exists(Path.Combine(data, "Trello")));
 
+            // The next start, with the upload configured (the loaded asset is the one object of the run).
+            panel.Config.StoreLocal = false;
             Village.Start();
             Village.Step(10);
 

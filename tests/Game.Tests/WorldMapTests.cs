@@ -39,6 +39,22 @@ namespace Game.Tests
             Village.Step(2);
         }
 
+        /// <summary>
+        /// A new game from the start screen has a location on its route (its difficulty mode's
+        /// missions are the game's own); clicked without a scout camp, it says no party is there.
+        /// </summary>
+        [Fact]
+        public void ANewGamesMapShowsALocationThatAsksForAParty()
+        {
+            using var run = new PlayerRun();
+            string screen = PlayerRun.LastScreen(run.Run(Play.Then(
+                "click " + Play.TopBar + "MapViewButton", "wait 60", "mouse 1840 447", "wait 2", "mouseclick 0", "wait 3", "screen")));
+
+            Assert.Contains("LocationUiPrefab(Clone)/NameLabel: Camp", screen);
+            Assert.Contains(Location + "TitleLabel: Camp", screen);
+            Assert.Contains(Location + "ButtonBlankLabel: No party available", screen);
+        }
+
         [Fact]
         public void ALocationOnTheMapSendsTheScoutsWhoComeBackWithItsGoods()
         {
