@@ -11,10 +11,19 @@ public static class BiomeSystem
     {
         BiomeTrack track = world.BiomeTrack;
         track.CurrentBiome = GetCurrentBiome(world);
-        // The music player keeps a biome's music playing and fades over when the biome changes.
+        // The music player keeps a biome's music playing and fades over when the biome changes; once
+        // an ending began, the end music plays while it lasts.
         if (track.CurrentBiome != null && Game.SceneReferences != null && Game.SceneReferences.MusicPlayer != null)
         {
-            Game.SceneReferences.MusicPlayer.PlayBiomeMusic(track.CurrentBiome.Music, track.CurrentBiome.EnvironmentLoop);
+            GameEndPanel gameEnd = Game.SceneReferences.UIRoot != null ? Game.SceneReferences.UIRoot.GameEndPanel : null;
+            if (world.ShowGameEndScreen && gameEnd != null && gameEnd.PlayMusic(world))
+            {
+                Game.SceneReferences.MusicPlayer.PlayMusic(gameEnd.EndMusic);
+            }
+            else
+            {
+                Game.SceneReferences.MusicPlayer.PlayBiomeMusic(track.CurrentBiome.Music, track.CurrentBiome.EnvironmentLoop);
+            }
         }
 
         MapTile tile = world.WorldMap.CurrentTile;

@@ -138,6 +138,13 @@ public static unsafe class WorkerSystem
             }
 
             SubTask step = worker.Task[worker.SubTaskIndex];
+            // A due meal interrupts working and waiting (nothing is carried then): the chain gives
+            // back what it holds, and the meal comes next.
+            if (worker.FoodTask != null && worker.CarryAmount == 0 && (step.Type == SubTaskType.Work || step.Type == SubTaskType.Wait))
+            {
+                ClearCurrentTaskAndAssignNext(worker, world);
+                continue;
+            }
             StepResult result = ExecuteStep(world, worker, step, deltaTime);
             if (result == StepResult.Running)
             {

@@ -31,8 +31,8 @@ namespace Game.Tests
             Assert.Equal("House", Play.Text(screens[0], "BuildingButtonPrefab(Clone)[2]/BuildingName"));
             Assert.Equal("Wood", Play.Text(screens[0], "BuildingToolTip/BuildingCostGrid/Wood/NameLabel"));
             Assert.Equal("6", Play.Text(screens[0], "BuildingToolTip/BuildingCostGrid/Wood/AmountLabel"));
-            Assert.DoesNotContain("A building is finished.", screens[1]);
-            Assert.Single(screens[2].Split('\n'), l => l.EndsWith("TextLabel: A building is finished."));
+            Assert.DoesNotContain("House is finished.", screens[1]);
+            Assert.Single(screens[2].Split('\n'), l => l.EndsWith("TextLabel: House is finished."));
             Assert.DoesNotContain("[exception]", output);
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -15,8 +16,8 @@ namespace Game.Tests
         /// <summary>
         /// With the "Monument" research of data/ done (set here; the research itself is the
         /// research job's), the creature's monument is placed and the workers build it; the end
-        /// panel then pages through the creature's ending, its Discord button opens the invite and
-        /// Continue past the last slide closes it.
+        /// music plays and the end panel pages through the creature's ending, its Discord button
+        /// opens the invite and Continue past the last slide closes it.
         /// </summary>
         [Fact]
         public void ACompletedMonumentShowsItsEndingsSlidesUntilContinuePassesTheLast()
@@ -30,6 +31,7 @@ namespace Game.Tests
             for (int i = 0; i < 3000 && EngineHost.FindByPath(Panel + "OnbuSlide1") == null; i++)
                 Village.Step();
             string first = EngineHost.ScreenListing();
+            bool endMusic = GameObject.Find("MusicPlayer").GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == "EndTheme" && s.isPlaying);
             Village.Click(Panel + "ContinueButton");
             string second = EngineHost.ScreenListing();
             var console = new StringWriter();
@@ -48,6 +50,7 @@ namespace Game.Tests
 
             Assert.Contains(Panel + "OnbuSlide1: The monument honours the creature that carried the village.", first);
             Assert.DoesNotContain(Panel + "OnbuSlide2", first);
+            Assert.True(endMusic, "the end music is not playing");
             Assert.Contains(Panel + "OnbuSlide2: Its heart beats calm and strong", second);
             Assert.Contains("[app] open url https://discord.gg/", console.ToString());
             Assert.Null(EngineHost.FindByPath(Panel + "ContinueButton"));

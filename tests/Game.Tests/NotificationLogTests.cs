@@ -7,7 +7,7 @@ namespace Game.Tests
     [Collection(InProcessCollection.Name)]
     public class NotificationLogTests
     {
-        private const string NewDay = "A new day begins.";
+        private const string NewDay = "Day 1 begins.";
 
         private static NotificationLogPanel Log() => Object.FindObjectOfType<SceneReferences>().UIRoot.LogPanel;
 
@@ -23,15 +23,19 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The creature's state changes and the new day land in the log, each in its category's
-        /// colours from data/, and the log scrolls down to the newest entry.
+        /// The creature's state changes, the new day and an event's supplies land in the log with
+        /// what their callers name, each in its category's colours from data/, and the log scrolls
+        /// down to the newest entry.
         /// </summary>
         [Fact]
         public void GameEventsAddEntriesInTheirCategoryColoursAndTheLogScrollsToTheNewest()
         {
-            Village.Start();
+            World world = Village.Start();
             NotificationLogPanel log = Log();
+            GlobalEventSystem.ScheduleEvent(world, Village.Settings.EventSettings.Single(e => e.name == "SuppliesFound"));
             UntilNewDay(log);
+
+            Assert.Contains(Entries(log), e => System.Text.RegularExpressions.Regex.IsMatch(e.TextLabel.text, @"^Supplies found: \d+ Wood, \d+ Berry\.$"));
 
             NotificationLogEntry day = Entries(log).First(e => e.TextLabel.text == NewDay);
             NotificationLogEntry creature = Entries(log).First(e => e.TextLabel.text.StartsWith("Onbu State"));

@@ -30,7 +30,7 @@ namespace Game.Tests
             GlobalEventSystem.ScheduleEvent(world, Village.Settings.EventSettings.Single(e => e.name == "Earthquake"));
             Village.Step(3);
             Assert.Equal(FieldOccupantState.Damaged, Village.Occupant(world, Storage).State);
-            Assert.Contains("TextLabel: A building collapsed.", EngineHost.ScreenListing());
+            Assert.Contains("TextLabel: Storage collapsed.", EngineHost.ScreenListing());
 
             Village.Click(Village.Menu + "RepairToolButton");
             Village.ClickCell(Storage);

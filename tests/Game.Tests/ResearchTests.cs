@@ -50,7 +50,8 @@ namespace Game.Tests
                 "click " + Window + "CategoryParent/CategoryButtonPrefab(Clone)[1]/Button", "wait 2",
                 "click " + Window + "ResearchParent/TierContainerPrefab(Clone)[1]/Cooking/Button", "wait 2", "screen",
                 "click " + Window + "CategoryParent/CategoryButtonPrefab(Clone)[0]/Button", "wait 2",
-                "click " + Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/Button", "wait 2", "screen"));
+                "click " + Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/Button", "wait 2", "screen",
+                "click " + Window + "CategoryParent/CategoryButtonPrefab(Clone)[2]/Button", "wait 2", "screen"));
 
             var screens = Play.Screens(output);
             Assert.Contains(Window + "CategoryParent/CategoryButtonPrefab(Clone)[0]/Label: Village", screens[0]);
@@ -62,6 +63,9 @@ namespace Game.Tests
             Assert.DoesNotContain(Window + "ResearchProgressBar", screens[1]);
             Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/StateLabel: In progress 0%", screens[2]);
             Assert.Contains(Window + "ResearchProgressBar/Title: Farming", screens[2]);
+            // The creature's category holds the monuments' research, after Cooking.
+            Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[2]/Monument/StateLabel: Locked", screens[3]);
+            Assert.DoesNotContain("[exception]", output);
         }
 
         /// <summary>A world over the settings of data/, as the game has it before its systems run.</summary>

@@ -34,7 +34,7 @@ namespace Game.Tests
             // A day is Settings.SecondsPerDay (240) seconds of game time: at 4x it has passed within a minute.
             Assert.StartsWith("Day 0", Play.Text(screens[6], Time));
             Assert.StartsWith("Day 1", Play.Text(screens[7], Time));
-            Assert.Contains("/TextLabel: A new day begins.", screens[7]);
+            Assert.Contains("/TextLabel: Day 1 begins.", screens[7]);
             Assert.DoesNotContain("[exception]", output);
         }
 

@@ -25,7 +25,7 @@ namespace Game.Tests
             var screens = Play.Screens(output);
 
             Assert.Equal("5 | 0 idle", Play.Text(screens[0], Play.TopBar + "PopulationText"));
-            Assert.Contains("TextLabel: A building is finished.", screens[1]);
+            Assert.Contains("TextLabel: Gatherer is finished.", screens[1]);
             Assert.Equal("5 | 4 idle", Play.Text(screens[1], Play.TopBar + "PopulationText"));
             Assert.DoesNotContain("[exception]", output);
         }
@@ -130,12 +130,15 @@ namespace Game.Tests
         }
         /// <summary>
         /// Each worker eats one berry from the storage once an upkeep interval, so the stock falls
-        /// by the village's head count each round and all five are alive after three rounds.
+        /// by the village's head count each round and all five are alive after three rounds; the
+        /// library's scientist, whose research work never ends, stops for its meals too.
         /// </summary>
         [Fact]
         public void WorkersFetchTheirMealsFromStockAndLive()
         {
             World world = Village.Start();
+            OccupantSettings library = Village.Setting("Library");
+            WorldUtil.CreateFieldOccupant(world, library, Village.FreeSpot(world, library, new GridPosition(26, 26)), FieldOccupantState.Complete);
             ResourceSetting berry = Array.Find(Village.Settings.Resources, r => r.name == "Berry");
             int before = world.GlobalResources[(int)berry.ResourceID].ResourceAmount;
 
@@ -163,13 +166,19 @@ namespace Game.Tests
             Assert.Equal(survivors, StepIntervals(world, 3.2f));
         }
 
-        /// <summary>Runs the game at full speed for a number of upkeep intervals; the workers alive then.</summary>
+        /// <summary>
+        /// Runs the game at full speed for a number of upkeep intervals, taking the research the
+        /// library's popup offers each time one is done; the workers alive then.
+        /// </summary>
         private static int StepIntervals(World world, float intervals)
         {
             UnityEngine.EngineHost.TapKey(UnityEngine.KeyCode.Alpha3);
             double end = world.Time.Time + intervals * Village.Settings.UpkeepSettings.UpkeepIntervalInSeconds;
             for (int i = 0; i < 20000 && world.Time.Time < end; i++)
+            {
                 Village.Step();
+                UnityEngine.EngineHost.Click("UIRoot/ResearchPopup/CommitButton");
+            }
             return System.Linq.Enumerable.Count(world.Workers.Values, w => !w.IsDead);
         }
     }
