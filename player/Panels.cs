@@ -22,6 +22,7 @@ namespace Player
             SettingsPanel panel = Child<SettingsPanel>(parent, "SettingsPanel");
             panel.SubSettingPanels = new List<SubSettingsPanel>();
             AddSubPanel<GeneralSettingsPanel>(panel, ESettingsCategory.General);
+            AddSubPanel<AudioSettingsPanel>(panel, ESettingsCategory.Audio);
             AddSubPanel<GraphicSettingsPanel>(panel, ESettingsCategory.Graphics);
             BuildBindingPrompt(AddSubPanel<ControlSettingsPanel>(panel, ESettingsCategory.Controls));
             AddSubPanel<GamepadControlSettingsPanel>(panel, ESettingsCategory.Gamepad);

@@ -320,6 +320,8 @@ public class UserReportPanel : PopUpComponent
 
             // The save is written into Temporary, attached from there, and Temporary is deleted at
             // the end of this method. The attachment must hold its data before that deletion.
+            // Without a screenshot nothing has made the folder yet.
+            Directory.CreateDirectory(Application.persistentDataPath + "/Temporary");
             SaveSystem.Save(SaveFileInformation.GenerateNew(
                 Application.persistentDataPath + "/Temporary/",
                 fileName,

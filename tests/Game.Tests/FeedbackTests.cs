@@ -49,8 +49,9 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The pause menu's button opens the form on the Feedback category; Send is offered only
-        /// once both the title and the text are filled in.
+        /// The pause menu's button opens the form on the Feedback category, without a screenshot;
+        /// Send is offered only once both the title and the text are filled in, and the card gets
+        /// the save, the settings and the controls files.
         /// </summary>
         [Fact]
         public void ThePauseMenuOpensTheFeedbackFormWhichSendsOnlyWithATitleAndAText()
@@ -60,14 +61,18 @@ namespace Game.Tests
                 "key Escape", "wait 2", "click UIRoot/PauseMenu/FeedbackButton", "wait 5",
                 "click " + Panel + "DescriptionInputField", "type No title here", "wait 1", "screen",
                 "click " + Panel + "SendButton",
-                "click " + Panel + "SummaryInputField", "type A title", "wait 1", "screen"));
+                "click " + Panel + "SummaryInputField", "type A title", "wait 1", "screen",
+                "click " + Panel + "SendButton", "wait 10"));
             List<string> screens = Play.Screens(output);
 
             Assert.Equal("Feedback", Play.Text(screens[0], Panel + "CategoryChooser/ValueLabel"));
             Assert.DoesNotContain("button " + Panel + "SendButton", screens[0]);
             Assert.Contains("[player] nothing to click at " + Panel + "SendButton", output);
             Assert.Contains("button " + Panel + "SendButton", screens[1]);
-            Assert.False(Directory.Exists(Path.Combine(run.PersistentDataPath, "Trello")));
+            string card = Directory.GetDirectories(Path.Combine(run.PersistentDataPath, "Trello", "cards")).Single();
+            Assert.Equal(new[] { "Atitle.onbu", "control.json", "Settings.ini" },
+                Directory.GetFiles(Path.Combine(card, "attachments")).Select(Path.GetFileName).OrderBy(f => f.ToLowerInvariant()));
+            Assert.DoesNotContain("[exception]", output);
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ namespace Game.Tests
         private const string Panel = "StartScreen/SettingsPanel/";
         private const string General = Panel + "GeneralSettingsPanel/";
         private const string Graphics = Panel + "GraphicSettingsPanel/";
+        private const string Audio = Panel + "AudioSettingsPanel/";
 
         private static string ReadSettings(PlayerRun run) => File.ReadAllText(Path.Combine(run.PersistentDataPath, "Settings.ini"));
 
@@ -23,21 +24,29 @@ namespace Game.Tests
                 "click " + Panel + "GraphicsButton",
                 "click " + Graphics + "FullscreenChooser/LeftButton",
                 "click " + Graphics + "ResolutionChooser/LeftButton",
+                "click " + Panel + "AudioButton", "click " + Audio + "MasterVolumeSlider/Slider", "key LeftArrow", "key LeftArrow",
                 "click " + Panel + "ApplyButton", "wait 2");
 
             string ini = ReadSettings(run);
             Assert.Contains("AutoSaveInterval=3", ini);
+            Assert.Matches(@"MasterVolume=0\.(8|79)", ini);
             Assert.Contains("LanguageCode=de", ini);
             Assert.Contains("ScreenMode=1", ini);
             Assert.Contains("ScreenWidth=1600", ini);
 
             string restart = run.Run("wait 3", "click StartScreen/SettingsButton", "wait 2", "screen",
-                "click " + Panel + "GraphicsButton", "wait 2", "screen");
+                "click " + Panel + "AudioButton", "wait 2", "screen",
+                "click " + Panel + "GraphicsButton", "wait 2", "screen",
+                // The general tab's defaults are written when applied.
+                "click " + Panel + "GeneralButton", "click " + Panel + "DefaultButton", "wait 1", "click " + Panel + "ConfirmationDialog/YesButton",
+                "wait 1", "click " + Panel + "ApplyButton", "wait 2");
             Assert.Contains(General + "AutosaveIntervalChooser/ValueLabel: High", restart);
             Assert.Contains(General + "LanguageChooser/ValueLabel: Deutsch", restart);
             Assert.Contains(General + "EdgeScrollChooser/ValueLabel: Nein", restart);
+            Assert.Contains(Audio + "MasterVolumeSlider/ProgressText: 80%", restart);
             Assert.Contains(Graphics + "FullscreenChooser/ValueLabel: Full Screen Window", PlayerRun.LastScreen(restart));
             Assert.Contains(Graphics + "ResolutionChooser/ValueLabel: 1600 x 900", PlayerRun.LastScreen(restart));
+            Assert.Contains("AutoSaveInterval=2", ReadSettings(run));
         }
 
         [Fact]

@@ -179,9 +179,8 @@ namespace Assets.Scripts.UI.Components.SettingsDisplay
             {
                 TutorialChooser.SetSelectedValue(true);
             }
-            // Unlike revert, reset does not apply; the defaults take effect only when
-            // ApplySettings is called later.
-            ResetWasChanged();
+            // Unlike revert, reset does not apply; the defaults stay marked as changed and take
+            // effect when ApplySettings is called later.
         }
 
         public override bool WasChanged()

@@ -84,9 +84,11 @@ namespace Assets.Scripts.UI.Components.SettingsDisplay.Twitch
 
         public override void ResetToDefaultSettings()
         {
-            // The Twitch defaults are hard-coded to on, not read from DefaultSettings.
+            // The Twitch defaults are hard-coded to on, not read from DefaultSettings. Choosers set
+            // from code note no change, so reset applies at once, as the graphics panel does.
             ViewerNamesEnabled.SetSelectedValue(true);
             OnbuDecisionsEnabled.SetSelectedValue(true);
+            ApplySettings();
             ResetWasChanged();
         }
 
