@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -10,23 +9,8 @@ namespace Game.Tests
     [Collection(InProcessCollection.Name)]
     public class VegetationTests
     {
-        /// <summary>
-        /// A field's PoisonCount: the world keeps its fields behind a pointer (World.Field), which
-        /// this project's tests, compiled without unsafe code, read through a small dynamic method.
-        /// </summary>
-        private static readonly Func<World, GridPosition, byte> PoisonCount = PoisonCountReader();
-
-        private static Func<World, GridPosition, byte> PoisonCountReader()
-        {
-            var method = new DynamicMethod("PoisonCount", typeof(byte), new[] { typeof(World), typeof(GridPosition) }, typeof(World).Module, true);
-            ILGenerator il = method.GetILGenerator();
-            il.Emit(OpCodes.Ldarg_0);
-            il.Emit(OpCodes.Ldarg_1);
-            il.Emit(OpCodes.Call, typeof(World).GetMethod("Field", new[] { typeof(GridPosition) }));
-            il.Emit(OpCodes.Ldfld, typeof(Field).GetField("PoisonCount"));
-            il.Emit(OpCodes.Ret);
-            return (Func<World, GridPosition, byte>)method.CreateDelegate(typeof(Func<World, GridPosition, byte>));
-        }
+        /// <summary>A field's PoisonCount (the world keeps its fields behind a pointer).</summary>
+        private static unsafe byte PoisonCount(World world, GridPosition cell) => world.Field(cell)->PoisonCount;
 
         private static List<FieldOccupant> Plants(World world, params string[] names)
         {
