@@ -346,7 +346,7 @@ public static class GlobalEventSystem
             {
                 continue;
             }
-            worker.Poison = poison;
+            WorkerSystem.SetPoison(world, worker, poison);
             if (hunger > 0)
             {
                 // Hungry newcomers last ate one upkeep interval ago.
@@ -454,7 +454,7 @@ public static class GlobalEventSystem
                     WorkerSystem.KillWorker(world, worker, affect.OnlyAffectScavengers ? EWorkerDeathReason.Scavenging : EWorkerDeathReason.None);
                     break;
                 case AffectWorker.EWorkerAffectType.Poison:
-                    worker.Poison = (byte)Mathf.Min(2, worker.Poison + 1);
+                    WorkerSystem.SetPoison(world, worker, (byte)(worker.Poison + 1));
                     break;
                 case AffectWorker.EWorkerAffectType.MakeHungry:
                     worker.Hunger = (byte)Mathf.Min(2, worker.Hunger + 1);

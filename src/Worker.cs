@@ -25,6 +25,12 @@ public class Worker
     public byte Hunger;
     /// <summary>0 healthy, 1 poisoned, 2 badly poisoned.</summary>
     public byte Poison;
+    /// <summary>Poison taken in: from PoisonThreshold on poisoned, from 1 on badly poisoned.</summary>
+    public float PoisonAmount;
+    /// <summary>Share of the ground's poison the worker keeps out, drawn from PoisonResistanceRange.</summary>
+    public float PoisonResistance;
+    /// <summary>When the worker became badly poisoned.</summary>
+    public double BadlyPoisonedTime;
     public double LastMealTime;
     public bool IsEating;
     public bool WaitingForDoctor;
@@ -154,6 +160,9 @@ public class Worker
         writer.Write(LastTaskBeforeDeath ?? string.Empty);
         writer.Write(Hunger);
         writer.Write(Poison);
+        writer.Write(PoisonAmount);
+        writer.Write(PoisonResistance);
+        writer.Write(BadlyPoisonedTime);
         writer.Write(LastMealTime);
         writer.Write(WaitingForDoctor);
         writer.Write(ServiceWorker.ID);
@@ -195,6 +204,9 @@ public class Worker
         worker.LastTaskBeforeDeath = reader.ReadString();
         worker.Hunger = reader.ReadByte();
         worker.Poison = reader.ReadByte();
+        worker.PoisonAmount = reader.ReadSingle();
+        worker.PoisonResistance = reader.ReadSingle();
+        worker.BadlyPoisonedTime = reader.ReadDouble();
         worker.LastMealTime = reader.ReadDouble();
         worker.WaitingForDoctor = reader.ReadBoolean();
         worker.ServiceWorker = new WorkerID(reader.ReadUInt16());

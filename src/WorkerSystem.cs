@@ -48,6 +48,7 @@ public static unsafe class WorkerSystem
             if (deltaTime > 0f)
             {
                 UpdateHunger(world, worker);
+                UpdatePoison(world, worker, deltaTime);
                 if (worker.IsDead)
                 {
                     continue;
@@ -1130,6 +1131,65 @@ public static unsafe class WorkerSystem
             return new[] { SubTask.Move(walkTo), grab, eat };
         }
         return null;
+    }
+
+    /// <summary>
+    /// A worker on poisoned ground takes in the ground's PoisonCount times
+    /// GroundPoisonCountMultiplier per second, less its resistance (its own and its home's
+    /// BuildingPoisonResistance), more when hungry or starving. From PoisonThreshold on it is
+    /// poisoned, from 1 on badly poisoned; badly poisoned for PoisonKillTime kills it.
+    /// </summary>
+    private static void UpdatePoison(World world, Worker worker, float deltaTime)
+    {
+        UpkeepSettings upkeep = Game.Settings.UpkeepSettings;
+        if (upkeep == null || worker.IsDead)
+        {
+            return;
+        }
+        GridPosition cell = new GridPosition(worker.Position);
+        int ground = world.InBounds(cell) ? world.Field(cell)->PoisonCount : 0;
+        if (ground > 0)
+        {
+            float resistance = worker.PoisonResistance;
+            if (world.GetFieldOccupant(worker.Residence, out FieldOccupant home) && home.Settings.Building != null)
+            {
+                resistance += home.Settings.Building.BuildingPoisonResistance;
+            }
+            float intake = ground * upkeep.GroundPoisonCountMultiplier * Mathf.Max(0f, 1f - resistance) * deltaTime;
+            if (worker.Hunger >= 2)
+            {
+                intake *= upkeep.PoisonStarvingMultiplier;
+            }
+            else if (worker.Hunger == 1)
+            {
+                intake *= upkeep.PoisonHungryMultiplier;
+            }
+            worker.PoisonAmount = Mathf.Min(1f, worker.PoisonAmount + intake);
+        }
+        byte level = (byte)(worker.PoisonAmount >= 1f ? 2 : worker.PoisonAmount >= upkeep.PoisonThreshold ? 1 : 0);
+        SetPoison(world, worker, level);
+        if (worker.Poison >= 2 && world.Time.Time - worker.BadlyPoisonedTime >= upkeep.PoisonKillTime)
+        {
+            KillWorker(world, worker, EWorkerDeathReason.Poisoned);
+        }
+    }
+
+    /// <summary>
+    /// Makes the worker at least as poisoned as the level (1 poisoned, 2 badly poisoned), taking in
+    /// the poison the level needs; badly poisoned counts from now.
+    /// </summary>
+    public static void SetPoison(World world, Worker worker, byte level)
+    {
+        UpkeepSettings upkeep = Game.Settings.UpkeepSettings;
+        if (level >= 2 && worker.Poison < 2)
+        {
+            worker.BadlyPoisonedTime = world.Time.Time;
+        }
+        if (upkeep != null)
+        {
+            worker.PoisonAmount = Mathf.Max(worker.PoisonAmount, level >= 2 ? 1f : level == 1 ? upkeep.PoisonThreshold : 0f);
+        }
+        worker.Poison = (byte)Mathf.Max(worker.Poison, Mathf.Min(2, (int)level));
     }
 
     public static void KillWorker(World world, Worker worker, EWorkerDeathReason reason)

@@ -895,6 +895,7 @@ public static unsafe class WorldUtil
 			SkinColor = skinColors != null ? skinColors.Evaluate(UnityEngine.Random.value) : (Color32) Color.white,
 			LastMealTime = world.Time.Time,
 			InitialSpeechBubbleDelay = UnityEngine.Random.Range(0f, 5f),
+			PoisonResistance = Game.Settings.UpkeepSettings != null ? Game.Settings.UpkeepSettings.PoisonResistanceRange.Random() : 0f,
 		};
 		world.Workers.Add(worker.ID, worker);
 		return worker;

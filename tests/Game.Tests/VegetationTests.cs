@@ -78,6 +78,32 @@ namespace Game.Tests
             Assert.Equal(0, PoisonCount(world, new GridPosition(b.X + 1, b.Y)));
         }
 
+        /// <summary>
+        /// The workers idling by the storage once the start's work is done, with a poison weed put
+        /// next to them, are poisoned within seconds, then badly poisoned, and die of it once badly
+        /// poisoned for PoisonKillTime.
+        /// </summary>
+        [Fact]
+        public void WorkersOnGroundAPoisonWeedPoisonsDieOfItLeftAlone()
+        {
+            World world = Village.Start();
+            RunUntil(world, 60);
+            OccupantSettings weed = Village.Setting("PoisonWeed");
+            GridPosition at = new GridPosition(world.Workers.Values.First().Position);
+            GridPosition next = Enumerable.Range(0, 9).Select(i => new GridPosition(at.X + i % 3 - 1, at.Y + i / 3 - 1))
+                .First(c => WorldUtil.IsGridRegionFree(world, c, new GridPosition(1, 1), weed.Region));
+            WorldUtil.CreateFieldOccupant(world, weed, next, FieldOccupantState.Complete, false, 0);
+            double start = world.Time.Time, killTime = Village.Settings.UpkeepSettings.PoisonKillTime;
+
+            RunUntil(world, start + 8);
+            Assert.All(world.Workers.Values, w => Assert.Equal(1, w.Poison));
+            Assert.Equal(5, world.Upkeep.PoisonedVillagerCount);
+            RunUntil(world, start + killTime);
+            Assert.All(world.Workers.Values, w => Assert.Equal((false, 2), (w.IsDead, w.Poison)));
+            RunUntil(world, start + killTime + 15);
+            Assert.All(world.Workers.Values, w => Assert.Equal((true, EWorkerDeathReason.Poisoned), (w.IsDead, w.DeathReason)));
+        }
+
         /// <summary>A cell with free ground around it (no weed near enough to have poisoned it), and free to its right.</summary>
         private static GridPosition FreeCell(World world, OccupantSettings weed)
         {
