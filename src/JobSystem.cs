@@ -708,9 +708,9 @@ public unsafe static class JobSystem
                 Vector2 jobPosition = occupantFound
                     ? occupant.CalculateDoorPosition(freeWorker.Worker.Position)
                     : job.Position.ToVector2;
-                float distanceToWorker = (jobPosition - freeWorker.EndPosition).magnitude;
+                float distanceToWorker = WorkerSystem.GetWalkCost(world, freeWorker.EndPosition, jobPosition);
                 // The rank is estimated finish time: the time still left on the queue plus travel
-                // time at the worker's own speed.
+                // time at the worker's own speed (poisoned ground costing more).
                 float time = distanceToWorker / freeWorker.Worker.GetMovementSpeed(world) + freeWorker.RemainingTime;
                 if (time < bestWorkerTime)
                 {

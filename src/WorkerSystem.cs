@@ -977,6 +977,30 @@ public static unsafe class WorkerSystem
         return EstimateChain(world, worker, worker.FoodTask, 0, ref endPosition);
     }
 
+    /// <summary>
+    /// The cost of a straight walk: its length, the stretches on poisoned ground counted
+    /// GroundPoisonWalkCostMultiplier times.
+    /// </summary>
+    public static float GetWalkCost(World world, Vector2 from, Vector2 to)
+    {
+        float length = (to - from).magnitude;
+        UpkeepSettings upkeep = Game.Settings.UpkeepSettings;
+        if (upkeep == null || length <= 0f)
+        {
+            return length;
+        }
+        // Half-cell pieces, each costed on the cell its middle lies in.
+        int pieces = Mathf.CeilToInt(length * 2f);
+        float cost = 0f;
+        for (int i = 0; i < pieces; i++)
+        {
+            GridPosition cell = new GridPosition(Vector2.Lerp(from, to, (i + 0.5f) / pieces));
+            bool poisoned = world.InBounds(cell) && world.Field(cell)->PoisonCount > 0;
+            cost += length / pieces * (poisoned ? upkeep.GroundPoisonWalkCostMultiplier : 1f);
+        }
+        return cost;
+    }
+
     private static float EstimateChain(World world, Worker worker, SubTask[] tasks, int from, ref Vector2 position)
     {
         float speed = Mathf.Max(0.01f, worker.GetMovementSpeed(world));
