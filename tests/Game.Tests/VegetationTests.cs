@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 
@@ -10,23 +9,8 @@ namespace Game.Tests
     [Collection(InProcessCollection.Name)]
     public class VegetationTests
     {
-        /// <summary>
-        /// A field's PoisonCount: the world keeps its fields behind a pointer (World.Field), which
-        /// this project's tests, compiled without unsafe code, read through a small dynamic method.
-        /// </summary>
-        private static readonly Func<World, GridPosition, byte> PoisonCount = PoisonCountReader();
-
-        private static Func<World, GridPosition, byte> PoisonCountReader()
-        {
-            var method = new DynamicMethod("PoisonCount", typeof(byte), new[] { typeof(World), typeof(GridPosition) }, typeof(World).Module, true);
-            ILGenerator il = method.GetILGenerator();
-            il.Emit(OpCodes.Ldarg_0);
-            il.Emit(OpCodes.Ldarg_1);
-            il.Emit(OpCodes.Call, typeof(World).GetMethod("Field", new[] { typeof(GridPosition) }));
-            il.Emit(OpCodes.Ldfld, typeof(Field).GetField("PoisonCount"));
-            il.Emit(OpCodes.Ret);
-            return (Func<World, GridPosition, byte>)method.CreateDelegate(typeof(Func<World, GridPosition, byte>));
-        }
+        /// <summary>A field's PoisonCount (the world keeps its fields behind a pointer).</summary>
+        private static unsafe byte PoisonCount(World world, GridPosition cell) => world.Field(cell)->PoisonCount;
 
         private static List<FieldOccupant> Plants(World world, params string[] names)
         {
@@ -92,6 +76,32 @@ namespace Game.Tests
             Village.Step(3);
             Assert.Equal(1, PoisonCount(world, new GridPosition(a.X, a.Y + 1)));
             Assert.Equal(0, PoisonCount(world, new GridPosition(b.X + 1, b.Y)));
+        }
+
+        /// <summary>
+        /// The workers idling by the storage once the start's work is done, with a poison weed put
+        /// next to them, are poisoned within seconds, then badly poisoned, and die of it once badly
+        /// poisoned for PoisonKillTime.
+        /// </summary>
+        [Fact]
+        public void WorkersOnGroundAPoisonWeedPoisonsDieOfItLeftAlone()
+        {
+            World world = Village.Start();
+            RunUntil(world, 60);
+            OccupantSettings weed = Village.Setting("PoisonWeed");
+            GridPosition at = new GridPosition(world.Workers.Values.First().Position);
+            GridPosition next = Enumerable.Range(0, 9).Select(i => new GridPosition(at.X + i % 3 - 1, at.Y + i / 3 - 1))
+                .First(c => WorldUtil.IsGridRegionFree(world, c, new GridPosition(1, 1), weed.Region));
+            WorldUtil.CreateFieldOccupant(world, weed, next, FieldOccupantState.Complete, false, 0);
+            double start = world.Time.Time, killTime = Village.Settings.UpkeepSettings.PoisonKillTime;
+
+            RunUntil(world, start + 8);
+            Assert.All(world.Workers.Values, w => Assert.Equal(1, w.Poison));
+            Assert.Equal(5, world.Upkeep.PoisonedVillagerCount);
+            RunUntil(world, start + killTime);
+            Assert.All(world.Workers.Values, w => Assert.Equal((false, 2), (w.IsDead, w.Poison)));
+            RunUntil(world, start + killTime + 15);
+            Assert.All(world.Workers.Values, w => Assert.Equal((true, EWorkerDeathReason.Poisoned), (w.IsDead, w.DeathReason)));
         }
 
         /// <summary>A cell with free ground around it (no weed near enough to have poisoned it), and free to its right.</summary>
