@@ -38,6 +38,23 @@ namespace Player
                 GameObject child = new GameObject(section.Name);
                 child.transform.SetParent(container, false);
                 Component added = child.AddComponent(section);
+                // A worker's workplace button sits in the part the section hides without one.
+                if (added is WorkerWorkplaceSection workplace)
+                    EngineHost.Fill(workplace).WorkplaceButton.transform.SetParent(workplace.WorkPlaceParent.transform, false);
+                // A workplace's worker icons tell their state in a tooltip.
+                if (added is WorkerSection workers)
+                {
+                    WorkerIcon icon = EngineHost.Fill(workers).WorkerIconPrefab;
+                    EngineHost.Fill(icon).Button.gameObject.AddComponent<UITooltip>();
+                    icon.Button.gameObject.AddComponent<UnityEngine.UI.Image>();
+                    icon.EnabledToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/Enabled");
+                    icon.EmptyToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/Empty");
+                    icon.EmptyDisabledToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/EmptyDisabled");
+                    icon.DisabledToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/Disabled");
+                    icon.PartialToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/Partial");
+                    icon.PoisonedToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/Poisoned");
+                    icon.BadlyPoisonedToolTip = new TranslationTerm("MainScene/DetailDisplay/WorkerIcon/BadlyPoisoned");
+                }
                 // A worker's needs show one display per need type.
                 if (added is WorkerNeedsSection needs)
                 {

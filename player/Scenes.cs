@@ -141,6 +141,12 @@ namespace Player
             ring.ResetAction = GameActions.Action.Cancel;
             // The decision popup's postpone button is hidden until a decision that can wait shows it.
             EngineHost.Fill(uiRoot.DecisionPopup).PostponeButton.gameObject.SetActive(false);
+            // A tutorial's side panel: its content in the main panel, which minimising swaps for the
+            // minimised one with the button that opens it again.
+            TutorialUi tutorial = EngineHost.Fill(EngineHost.Fill(uiRoot.SideInformationHolder).TutorialPrefab);
+            foreach (Component c in new Component[] { tutorial.Title, tutorial.Description, tutorial.ObjectiveHolder, tutorial.Hint, tutorial.GlossaryButton, tutorial.MaximizeButton, tutorial.MaximizeButton2 })
+                c.transform.SetParent(tutorial.MainPanel.transform, false);
+            tutorial.MinimizedButton.transform.SetParent(tutorial.MinimizedPanel.transform, false);
 
             BuildGame(settings, false, references, ui);
         }
@@ -179,6 +185,8 @@ namespace Player
             // The gamepad's shoulder buttons step through the tabs.
             EngineHost.Fill(display).CategoryNavigator.LeftAction = GameActions.Action.CategoryLeft;
             display.CategoryNavigator.RightAction = GameActions.Action.CategoryRight;
+            // The tooltip's notice when the stock does not cover a building's cost.
+            EngineHost.Fill(display.BuildingToolTip).MissingResourcesLabel.text = I2.Loc.LocalizationManager.GetTranslation("MainScene/BuildingMenu/MissingResources");
             // The menu's main button answers its action too (B on the keyboard, X on the gamepad).
             display.MainButton.InputAction = GameActions.Action.OpenBuildingMenu;
             // The strip's layout puts each building button right of the strip's start, where the
@@ -196,7 +204,11 @@ namespace Player
             direction.CommandSouth = EngineHost.LoadAsset<AnimalCommandWithoutHorn>("CrossroadSouth");
             // With viewer polls the chat is asked this question (the streamer's name filled in).
             direction.DirectionPollQuestion = new TranslationTerm("MainScene/Scavenging/DirectionPoll");
+            // An accepted route locks the buttons while its animation plays.
+            direction.AnimationDuration = 2f;
             EngineHost.SetField(display, "DirectionButton", direction);
+            // The display shows and hides the route buttons through their parent.
+            display.DirectionTransform = direction.transform;
             return display;
         }
 

@@ -62,6 +62,8 @@ namespace Game.Tests
                 // The north button asks for the top path; only an obeyed command fixes it.
                 Assert.Equal(accepted, world.WorldMap.IsFuturePathSelected);
                 Assert.True(world.WorldMap.IsTopPathSelected);
+                // Either answer locks the route buttons for a while.
+                Assert.DoesNotContain("button " + Direction + "SouthButton", screen);
                 Assert.EndsWith(accepted ? "TextLabel: Onbu Accept Command" : "TextLabel: Onbu Rejection Low Trust",
                     screen.Split('\n').Last(l => l.Contains("LogPanel/EntryContainer/") && l.Contains("/TextLabel: ")));
                 if (accepted)

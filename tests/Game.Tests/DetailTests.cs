@@ -36,7 +36,8 @@ namespace Game.Tests
 
         /// <summary>
         /// A gatherer's worker section adds a worker with its plus button; its worker icon selects
-        /// that worker, whose workplace button selects the gatherer again.
+        /// that worker, whose workplace button selects the gatherer again. A worker without a
+        /// workplace, clicked next, shows none.
         /// </summary>
         [Fact]
         public void AWorkplaceAndItsWorkerSelectEachOtherThroughTheirButtons()
@@ -57,12 +58,20 @@ namespace Game.Tests
             Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
             bool workerSelected = world.GetWorker(world.Input.SelectedEntity, out Worker worker) && worker.Employer == Village.Occupant(world, cell).ID;
             string workerScreen = Screen();
-            Village.Click(Sections + "WorkerWorkplaceSection/WorkplaceButton/SelectBuildingButton");
+            Village.Click(Sections + "WorkerWorkplaceSection/WorkPlaceParent/WorkplaceButton/SelectBuildingButton");
+            EntityID selectedAgain = world.Input.SelectedEntity;
+            Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
+            // The camera settles on the worker, then another, without a workplace, is clicked.
+            Village.Step(60);
+            Village.ClickOn(world.Workers.Values.First(w => !w.Hidden && w.Employer == FieldOccupantID.None));
+            bool unemployedSelected = world.GetWorker(world.Input.SelectedEntity, out Worker other) && other.Employer == FieldOccupantID.None;
 
             Assert.Equal(2, target);
             Assert.True(workerSelected);
-            Assert.Equal("Gatherer", Play.Text(workerScreen, Sections + "WorkerWorkplaceSection/WorkplaceButton/BuildingText"));
-            Assert.Equal(building, world.Input.SelectedEntity);
+            Assert.Equal("Gatherer", Play.Text(workerScreen, Sections + "WorkerWorkplaceSection/WorkPlaceParent/WorkplaceButton/BuildingText"));
+            Assert.Equal(building, selectedAgain);
+            Assert.True(unemployedSelected);
+            Assert.DoesNotContain("WorkplaceButton", Screen());
         }
 
         /// <summary>

@@ -120,6 +120,7 @@ namespace Game.Tests
             ClickOnMap(At(world, camp).Model.transform.position);
             Assert.Contains(Location + "TitleLabel: Camp", EngineHost.ScreenListing());
             Assert.Contains(Location + "ButtonBlankLabel: No party available", EngineHost.ScreenListing());
+            Assert.DoesNotContain(Location + "DirectionButton/", EngineHost.ScreenListing());
             Assert.DoesNotContain(Location + "StartExpeditionButton", EngineHost.ScreenListing());
             ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
             Assert.Null(world.WorldMap.SelectedObject);
