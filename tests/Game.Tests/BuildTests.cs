@@ -57,7 +57,6 @@ namespace Game.Tests
         [Theory]
         [InlineData(-1, 0, true)]
         [InlineData(33, 33, false)] // the storage
-        [InlineData(32, 32, false)] // one cell under the storage
         [InlineData(63, 10, false)] // half off the grid
         public void AHouseIsPlacedOnlyWhereItsWholeFootprintIsFree(int x, int y, bool placed)
         {

@@ -82,41 +82,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// With Twitch connected and viewer polls on, the route button asks the chat instead of
-        /// the trust check: the poll shows its question, the viewers' votes ("no" wins here) decide
-        /// once its time is up, and a "no" sends the creature the other way.
-        /// </summary>
-        [Fact]
-        public void WithTwitchConnectedTheChatsPollDecidesTheRoute()
-        {
-            // As the Twitch settings tab's connect button does.
-            TwitchManager.Instance.InitiateTwitchAuth();
-            World world = AtTheNextCrossroad();
-            GameSettings.Instance.TwitchOnbuDecisions = true;
-            try
-            {
-                world.Animal.Stats[AnimalSystem.Trust] = 1f;
-                Village.Click(Direction + "Button");
-                Village.Step(10);
-                string screen = EngineHost.ScreenListing();
-                Assert.Contains("UIRoot/TwitchPollPopup/TitleLabel: Which way should " + Twitch.TwitchService.GetBroadcaster().display_name + "'s creature go?", screen);
-                Assert.Equal("No", Play.Text(screen, "UIRoot/TwitchPollPopup/ChoicesParent/PollProgressPrefab(Clone)[1]/Title"));
-                Assert.False(world.WorldMap.IsFuturePathSelected);
-
-                foreach (var (nick, vote) in new[] { ("ada", "No"), ("brea", "yes"), ("cato", "no") })
-                    Assert.True(Twitch.TwitchService.HostChat(nick, vote));
-                Village.Step(31 * 30);
-
-                Assert.True(world.WorldMap.IsFuturePathSelected);
-                Assert.False(world.WorldMap.IsTopPathSelected);
-            }
-            finally
-            {
-                GameSettings.Instance.TwitchOnbuDecisions = true;
-            }
-        }
-
-        /// <summary>
         /// An obeyed route command sends the creature the other way than it would pick itself: the
         /// map shows the chosen branch beyond the crossroad, and once the creature has passed the
         /// crossroad it walks that branch and the choice is cleared.

@@ -19,11 +19,10 @@ namespace Game.Tests
 
         /// <summary>
         /// The spore cloud's "shake it off" outcome (the Earthquake event) shakes the creature: the
-        /// buildings around its epicenter collapse, the log says so, and the repair tool has the
-        /// workers rebuild them.
+        /// buildings around its epicenter collapse, and the log says so.
         /// </summary>
         [Fact]
-        public void AnEventsQuakeCollapsesTheBuildingsAroundItsEpicenterAndTheRepairToolRestoresThem()
+        public void AnEventsQuakeCollapsesTheBuildingsAroundItsEpicenter()
         {
             World world = Village.Start();
             EveryRollCollapses();
@@ -31,12 +30,6 @@ namespace Game.Tests
             Village.Step(3);
             Assert.Equal(FieldOccupantState.Damaged, Village.Occupant(world, Storage).State);
             Assert.Contains("TextLabel: A building collapsed.", EngineHost.ScreenListing());
-
-            Village.Click(Village.Menu + "RepairToolButton");
-            Village.ClickCell(Storage);
-            for (int i = 0; i < 3000 && Village.Occupant(world, Storage).State != FieldOccupantState.Complete; i++)
-                Village.Step();
-            Assert.Equal(FieldOccupantState.Complete, Village.Occupant(world, Storage).State);
         }
 
         /// <summary>

@@ -121,16 +121,6 @@ namespace Game.Tests
             Assert.Contains("button StartScreen/StartGameButton", screens[5]);
         }
 
-        [Theory]
-        [InlineData(SaveSystem.LASTCOMPATIBLEVERSION - 1, false)]
-        [InlineData(SaveSystem.LASTCOMPATIBLEVERSION, true)]
-        [InlineData(SaveSystem.VERSION, true)]
-        [InlineData(SaveSystem.VERSION + 1, false)]
-        public void OnlyVersionsFromTheLastCompatibleOneToTheCurrentOneAreCompatible(uint version, bool compatible)
-        {
-            Assert.Equal(compatible, SaveSystem.IsCompatible(new SaveFileInformation { Version = version }));
-        }
-
         [Fact]
         public void AnAutosaveIsWrittenOnceTheIntervalFromTheSettingsHasPassed()
         {

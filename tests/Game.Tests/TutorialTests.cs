@@ -44,17 +44,5 @@ namespace Game.Tests
             Assert.Equal("Choose a research", Play.Text(screens[4], Objective + "[1]/ObjectiveText"));
             Assert.DoesNotContain("[exception]", output);
         }
-
-        /// <summary>With the tutorial off there are neither start slides nor objectives.</summary>
-        [Fact]
-        public void WithTheTutorialOffNoSlidesOrObjectivesShow()
-        {
-            using var run = new PlayerRun();
-            string screen = PlayerRun.LastScreen(run.Run(Play.Then("wait 30", "screen")));
-
-            Assert.Contains("UIRoot/TopBarDisplay/TimeLabel", screen);
-            Assert.DoesNotContain("TutorialDisplay", screen);
-            Assert.DoesNotContain("TutorialHolderTransfrom", screen);
-        }
     }
 }

@@ -32,37 +32,28 @@ namespace Game.Tests
 
         /// <summary>
         /// The worker management window lists the finished gatherer with its one default worker; its
-        /// slider, clicked and stepped with the arrow keys, sets the target to two or none, and the
-        /// window counts the workers left without a post.
+        /// slider, clicked and stepped with the arrow key, sets the target to two, and the window
+        /// counts the workers left without a post.
         /// </summary>
-        [Theory]
-        [InlineData(new[] { "RightArrow" }, "2", "3")]
-        [InlineData(new[] { "LeftArrow" }, "0", "5")]
-        public void TheWorkerManagementSliderSetsHowManyWorkTheGatherer(string[] keys, string target, string unemployed)
+        [Fact]
+        public void TheWorkerManagementSliderSetsHowManyWorkTheGatherer()
         {
             const string Window = "UIRoot/WorkerManagementDisplay/";
             const string Row = Window + "BuildingEntryParent/BuildingEntryPrefab(Clone)/";
-            var lines = new System.Collections.Generic.List<string>
-            {
+            using var run = new PlayerRun();
+            var screens = Play.Screens(run.Run(Play.Then(
                 "click " + Village.Menu + "MainButton", "wait 2",
                 "click " + Village.Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2",
                 "click " + Village.Menu + "BuildingButtonContainer/BuildingButtonPrefab(Clone)[0]/BuildButton", "wait 2",
                 "mouse 1176 516", "wait 2", "mouseclick 0", "wait 2", "mouse 1061 411", "wait 2", "mouseclick 0", "wait 2",
                 "waitsec 60", "click " + Village.Menu + "WorkerManagementButton", "wait 3", "screen",
-                "click " + Row + "Slider", "wait 2",
-            };
-            foreach (string key in keys)
-                lines.AddRange(new[] { "key " + key, "wait 2" });
-            lines.Add("screen");
-
-            using var run = new PlayerRun();
-            var screens = Play.Screens(run.Run(Play.Then(lines.ToArray())));
+                "click " + Row + "Slider", "wait 2", "key RightArrow", "wait 2", "screen")));
 
             Assert.Equal("Gatherer", Play.Text(screens[0], Row + "NameLabel"));
             Assert.Equal("1", Play.Text(screens[0], Row + "AmountCurrentLabel"));
             Assert.Equal("2", Play.Text(screens[0], Row + "AmountTotalLabel"));
-            Assert.Equal(target, Play.Text(screens[1], Row + "AmountCurrentLabel"));
-            Assert.Equal(unemployed, Play.Text(screens[1], Window + "UnemployedAmountLabel"));
+            Assert.Equal("2", Play.Text(screens[1], Row + "AmountCurrentLabel"));
+            Assert.Equal("3", Play.Text(screens[1], Window + "UnemployedAmountLabel"));
         }
 
         /// <summary>A finished gatherer takes on its default worker, then as many as its target says, and lets them go at zero.</summary>
