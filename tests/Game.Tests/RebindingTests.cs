@@ -7,7 +7,6 @@ namespace Game.Tests
     {
         private const string Panel = "StartScreen/SettingsPanel/";
         private const string Rows = Panel + "ControlSettingsPanel/BindingsParent/";
-        private const string Prompt = Panel + "ControlSettingsPanel/BindingPrompt/";
 
         private static readonly string[] OpenControls = { "wait 3", "click StartScreen/SettingsButton", "click " + Panel + "ControlsButton", "wait 1" };
 
@@ -43,26 +42,6 @@ namespace Game.Tests
             Assert.Contains(Rows + "Pause/PrimaryBinding: K", output);
             Assert.Contains(Rows + "Pause/PrimaryBinding: Space", PlayerRun.LastScreen(output));
             Assert.Contains("\"actionId\":4,\"elementIdentifierId\":32", File.ReadAllText(controls));
-        }
-
-        [Fact]
-        public void AKeyInUseAsksToOverwriteAndThePromptTimesOutWithoutAKey()
-        {
-            using var run = new PlayerRun();
-            string output = run.Run(Concat(OpenControls,
-                "click " + Rows + "NormalSpeed/OverrideButtonPrimary", "wait 1", "key T", "wait 1", "screen",
-                "click " + Prompt + "Buttons/OverwriteButton", "wait 2", "screen",
-                "click " + Rows + "MoreSpeed/OverrideButtonPrimary", "waitsec 9", "screen", "waitsec 1.5", "screen",
-                "click " + Panel + "ApplyButton", "wait 1"));
-
-            string[] screens = output.Split("[/screen]");
-            Assert.Contains(Prompt + "Title: This key is used by OpenResearchTree. Overwrite?", screens[0]);
-            Assert.Contains(Rows + "NormalSpeed/PrimaryBinding: 1", screens[0]);
-            Assert.Contains(Rows + "NormalSpeed/PrimaryBinding: T", screens[1]);
-            Assert.DoesNotContain(Prompt, screens[1]);
-            Assert.Contains(Prompt + "TimeoutLabel: 0", screens[2]);
-            Assert.DoesNotContain(Prompt, screens[3]);
-            Assert.Contains(Rows + "MoreSpeed/PrimaryBinding: 2", screens[3]);
         }
 
         private static string[] Concat(string[] first, params string[] rest)

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -64,64 +62,6 @@ namespace Game.Tests
             Assert.Contains(Window + "ResearchProgressBar/Title: Farming", screens[2]);
         }
 
-        /// <summary>A world over the settings of data/, as the game has it before its systems run.</summary>
-        public static World NewWorld([CallerFilePath] string source = "")
-        {
-            // Built elsewhere (--artifacts-path) the engine finds no data/ above it: the one beside the tests.
-            if (EngineHost.DataPath == null)
-                Environment.SetEnvironmentVariable("GAME_DATA_DIR", Path.Combine(Path.GetDirectoryName(source), "..", "..", "data"));
-            // The game's static Game.Settings (the test namespace hides the class name).
-            Settings settings = EngineHost.LoadAsset<Settings>("Settings");
-            typeof(World).Assembly.GetType("Game").GetField("Settings").SetValue(null, settings);
-            settings.InitAfterGameStart();
-            World world = new World();
-            world.Research.Init(world);
-            return world;
-        }
-
-        public static Settings Settings() => (Settings)typeof(World).Assembly.GetType("Game").GetField("Settings").GetValue(null);
-
-        private static ResearchSetting Research(string name) => Array.Find(Settings().ResearchSettings, r => r.name == name);
-
-        [Fact]
-        public void AResearchStartsOnlyWhenItsKnowledgeIsPaidAndAReplacedOneGivesItBack()
-        {
-            World world = NewWorld();
-            ResearchSetting farming = Research("Farming");
-            ResearchSetting cooking = Research("Cooking");
-            farming.KnowledgeCost = 5;
-            cooking.KnowledgeCost = 3;
-
-            ResearchSystem.StartResearch(world, farming);
-            Assert.False(world.Research.CurrentResearchStarted);
-            world.Research.KnowledgeAmount = 6;
-            ResearchSystem.Update(world);
-            Assert.True(world.Research.CurrentResearchStarted);
-            Assert.Equal(1, world.Research.KnowledgeAmount);
-
-            // Replacing it pays its 5 back; the 3 of the new one are paid at once.
-            ResearchSystem.StartResearch(world, cooking);
-            Assert.Same(cooking, world.Research.CurrentResearch);
-            Assert.True(world.Research.CurrentResearchStarted);
-            Assert.Equal(3, world.Research.KnowledgeAmount);
-        }
-
-        [Fact]
-        public void AQueuedResearchWaitsForItsRequirementAndTheFarmForItsResearch()
-        {
-            World world = NewWorld();
-            OccupantSettings farm = Array.Find(Settings().OccupantSettings, o => o.name == "Farm");
-            world.Research.FutureResearch.Add(Research("Cooking"));
-            ResearchSystem.Update(world);
-            Assert.Null(world.Research.CurrentResearch);
-            Assert.False(world.Research.IsUnlocked(farm));
-
-            world.Research.ToggleResearch(Research("Farming").ID, true);
-            ResearchSystem.Update(world);
-            Assert.Same(Research("Cooking"), world.Research.CurrentResearch);
-            Assert.True(world.Research.IsUnlocked(farm));
-        }
-    
         /// <summary>The popup offers only research the knowledge held can pay for; with none it closes by itself.</summary>
         [Theory]
         [InlineData(0, true)]

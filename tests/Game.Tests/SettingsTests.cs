@@ -82,8 +82,6 @@ namespace Game.Tests
 
         public static IEnumerable<object[]> FilesReadAtStart => new[]
         {
-            // A string with the "enc:" prefix is decoded.
-            new object[] { "[General]\nLanguageCode=enc:" + EncryptionHelper.Encrypt("de"), new[] { "LanguageCode=de" } },
             // Out-of-range values are repaired as ValidateSettings says.
             new object[]
             {

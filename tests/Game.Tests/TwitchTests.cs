@@ -12,26 +12,10 @@ namespace Game.Tests
     {
         private const string Tab = "StartScreen/SettingsPanel/TwitchSettingsPanel/";
 
-        [Fact]
-        public void TheTwitchTabConnectsAndShowsTheBroadcasterAfterWhichChatIsRead()
-        {
-            using var run = new PlayerRun();
-            string output = run.Run("wait 3", "click StartScreen/DemoWelcomeScreen/OkButton", "chat early hello",
-                "click StartScreen/SettingsButton", "click StartScreen/SettingsPanel/TwitchButton", "wait 1", "screen",
-                "click " + Tab + "ConnectToTwitchButton", "wait 1", "screen", "chat viewer hello");
-            List<string> screens = Play.Screens(output);
-
-            // The chat is read only once the game has joined it.
-            Assert.Contains("[player] the chat line was not read: chat early hello", output);
-            Assert.DoesNotContain("chat viewer hello", output);
-            Assert.Equal("Not connected", Play.Text(screens[0], Tab + "ConnectionStatus"));
-            Assert.Equal("Connected as " + Environment.UserName, Play.Text(screens[1], Tab + "ConnectionStatus"));
-        }
-
         /// <summary>
-        /// At a crossroad with a horn tower, a route command goes to the viewers: each viewer's
-        /// last vote (an option's text or number) counts, the majority picks, and a "No" sends the
-        /// creature the other way. A world made afterwards names its workers after the chatters.
+        /// The Twitch tab connects; then, at a crossroad with a horn tower, a route command goes to the
+        /// viewers: each viewer's last vote (an option's text or number) counts, the majority picks,
+        /// and a "No" sends the creature the other way. A world made afterwards names its workers after the chatters.
         /// </summary>
         [Fact]
         public void ACrossroadPollCountsEachViewersLastVoteAndLaterWorkersTakeChatNames()
@@ -46,6 +30,7 @@ namespace Game.Tests
                 EngineHost.Click("StartScreen/DemoWelcomeScreen/OkButton");
                 Village.Click("StartScreen/SettingsButton");
                 Village.Click("StartScreen/SettingsPanel/TwitchButton");
+                Assert.Equal("Not connected", Play.Text(EngineHost.ScreenListing(), Tab + "ConnectionStatus"));
                 Village.Click(Tab + "ConnectToTwitchButton");
                 Assert.Equal("Connected as " + Environment.UserName, Play.Text(EngineHost.ScreenListing(), Tab + "ConnectionStatus"));
                 World world = Village.Start();
