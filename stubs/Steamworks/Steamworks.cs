@@ -6,10 +6,10 @@ using UnityEngine;
 
 namespace Steamworks
 {
-    public enum EResult { k_EResultOK = 1, k_EResultFail = 2 }
-    public enum EOverlayToStoreFlag { k_EOverlayToStoreFlag_None = 0, k_EOverlayToStoreFlag_AddToCart = 1, k_EOverlayToStoreFlag_AddToCartAndShow = 2 }
-    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0, k_EGamepadTextInputModePassword = 1 }
-    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0, k_EGamepadTextInputLineModeMultipleLines = 1 }
+    public enum EResult { k_EResultOK = 1 }
+    public enum EOverlayToStoreFlag { k_EOverlayToStoreFlag_None = 0 }
+    public enum EGamepadTextInputMode { k_EGamepadTextInputModeNormal = 0 }
+    public enum EGamepadTextInputLineMode { k_EGamepadTextInputLineModeSingleLine = 0 }
 
     public delegate void SteamAPIWarningMessageHook_t(int nSeverity, StringBuilder pchDebugText);
 
@@ -18,16 +18,10 @@ namespace Steamworks
         public uint m_AppId;
         public AppId_t(uint value) => m_AppId = value;
         public static explicit operator AppId_t(uint value) => new AppId_t(value);
-        public static explicit operator uint(AppId_t that) => that.m_AppId;
         public override string ToString() => m_AppId.ToString();
     }
 
-    public struct CSteamID
-    {
-        public ulong m_SteamID;
-        public CSteamID(ulong id) => m_SteamID = id;
-        public override string ToString() => m_SteamID.ToString();
-    }
+    public struct CSteamID { }
 
     public struct CGameID
     {
@@ -36,16 +30,13 @@ namespace Steamworks
         public static explicit operator ulong(CGameID that) => that.m_GameID;
     }
 
-    public struct SteamAPICall_t
-    {
-        public ulong m_SteamAPICall;
-    }
+    public struct SteamAPICall_t { }
 
     public struct GameOverlayActivated_t { public byte m_bActive; }
     public struct GamepadTextInputDismissed_t { public bool m_bSubmitted; public uint m_unSubmittedText; }
-    public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; public CSteamID m_steamIDUser; }
+    public struct UserStatsReceived_t { public ulong m_nGameID; public EResult m_eResult; }
     public struct UserStatsStored_t { public ulong m_nGameID; public EResult m_eResult; }
-    public struct UserAchievementStored_t { public ulong m_nGameID; public bool m_bGroupAchievement; public string m_rgchAchievementName; public uint m_nCurProgress; public uint m_nMaxProgress; }
+    public struct UserAchievementStored_t { public ulong m_nGameID; }
 
     /// <summary>A registered callback handler; RunCallbacks hands it every queued result of its type.</summary>
     public class Callback<T> : CallbackDispatcher.IHandler
@@ -142,7 +133,7 @@ namespace Steamworks
 
     public static class SteamUser
     {
-        public static CSteamID GetSteamID() => new CSteamID(76561197960265728UL + (uint)Environment.UserName.GetHashCode());
+        public static CSteamID GetSteamID() => new CSteamID();
     }
 
     public static class SteamUtils
@@ -176,7 +167,6 @@ namespace Steamworks
         static readonly Dictionary<string, bool> _achievements = new Dictionary<string, bool>();
         static readonly List<string> _unstoredAchievements = new List<string>();
         static bool _received;
-        static ulong _nextCall;
 
         static ulong GameId => (ulong)new CGameID(SteamUtils.GetAppID());
 
@@ -191,8 +181,8 @@ namespace Steamworks
         public static SteamAPICall_t RequestUserStats(CSteamID steamIDUser)
         {
             _received = true;
-            CallbackDispatcher.Post(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK, m_steamIDUser = steamIDUser });
-            return new SteamAPICall_t { m_SteamAPICall = ++_nextCall };
+            CallbackDispatcher.Post(new UserStatsReceived_t { m_nGameID = GameId, m_eResult = EResult.k_EResultOK });
+            return new SteamAPICall_t();
         }
 
         public static bool SetAchievement(string pchName)
@@ -203,12 +193,6 @@ namespace Steamworks
             return true;
         }
 
-        public static bool GetAchievement(string pchName, out bool pbAchieved)
-        {
-            pbAchieved = _achievements.TryGetValue(pchName, out bool done) && done;
-            return _received;
-        }
-
         public static bool StoreStats()
         {
             if (!_received) return false;
@@ -216,7 +200,7 @@ namespace Steamworks
             foreach (string name in _unstoredAchievements)
             {
                 Debug.Log("[Steam] achievement unlocked: " + name);
-                CallbackDispatcher.Post(new UserAchievementStored_t { m_nGameID = GameId, m_rgchAchievementName = name });
+                CallbackDispatcher.Post(new UserAchievementStored_t { m_nGameID = GameId });
             }
             _unstoredAchievements.Clear();
             return true;
