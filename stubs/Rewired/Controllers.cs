@@ -20,11 +20,7 @@ namespace Rewired.Interfaces
 
 namespace Rewired.UI
 {
-    public interface IMouseInputSource
-    {
-        Vector2 screenPosition { get; }
-        Vector2 screenPositionPrev { get; }
-    }
+    public interface IMouseInputSource { }
 }
 
 namespace Rewired.Utils

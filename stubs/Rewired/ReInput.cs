@@ -221,7 +221,6 @@ namespace Rewired
 
             public IEnumerable<InputAction> Actions => _actions;
             public IEnumerable<InputMapCategory> MapCategories => _mapCategories;
-            public IEnumerable<InputCategory> ActionCategories => _actionCategories;
 
             public IEnumerable<InputAction> ActionsInCategory(string categoryName)
             {

@@ -27,9 +27,6 @@ namespace Microsoft.Xbox.Services
 
 namespace Microsoft.Xbox.Services.Marketplace
 {
-    /// <summary>Store license check: nothing has been bought here.</summary>
-    public static class StoreLicense
-    {
-        public static bool IsOwned(string storeId) => false;
-    }
+    /// <summary>Store license checks: the game names the namespace but calls nothing in it.</summary>
+    public static class StoreLicense { }
 }
