@@ -10,26 +10,12 @@ namespace UnityEngine
         public float value { get; set; }
         public float inTangent { get; set; }
         public float outTangent { get; set; }
-        public Keyframe(float time, float value) : this(time, value, 0, 0) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
     [Serializable]
     public class AnimationCurve
     {
         public Keyframe[] keys { get; set; } = new Keyframe[0];
-        public AnimationCurve() { }
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length => keys.Length;
-        public Keyframe this[int index] => keys[index];
-
-        public static AnimationCurve Linear(float t0, float v0, float t1, float v1)
-        {
-            var s = t1 == t0 ? 0 : (v1 - v0) / (t1 - t0);
-            return new AnimationCurve(new Keyframe(t0, v0, 0, s), new Keyframe(t1, v1, s, 0));
-        }
-        public static AnimationCurve EaseInOut(float t0, float v0, float t1, float v1) => new AnimationCurve(new Keyframe(t0, v0), new Keyframe(t1, v1));
-        public static AnimationCurve Constant(float t0, float t1, float v) => new AnimationCurve(new Keyframe(t0, v), new Keyframe(t1, v));
 
         // Cubic Hermite between the surrounding keys (clamped outside the keys), as Unity does for non-weighted tangents.
         public float Evaluate(float time)
@@ -74,8 +60,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys { get; set; } = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
         public GradientAlphaKey[] alphaKeys { get; set; } = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
         public GradientMode mode { get; set; }
-
-        public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
 
         public Color Evaluate(float time)
         {

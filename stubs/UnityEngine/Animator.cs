@@ -37,11 +37,9 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int m_FullPath, m_Name;
-        internal float m_NormalizedTime, m_Length;
+        internal float m_NormalizedTime;
         public int fullPathHash => m_FullPath;
-        public int shortNameHash => m_Name;
         public float normalizedTime => m_NormalizedTime;
-        public float length => m_Length;
         public bool IsName(string name) { var h = Animator.StringToHash(name); return h == m_FullPath || h == m_Name; }
     }
 
@@ -72,9 +70,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => _bools[StringToHash(name)] = value;
         public bool GetBool(string name) => _bools.TryGetValue(StringToHash(name), out var v) && v;
         public void SetFloat(string name, float value) => _floats[StringToHash(name)] = value;
-        public float GetFloat(string name) => _floats.TryGetValue(StringToHash(name), out var v) ? v : 0f;
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => Play(StringToHash(stateName), layer, normalizedTime);
         public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
             Advance();
@@ -95,7 +91,7 @@ namespace UnityEngine
         {
             Advance();
             var l = Layer(layerIndex);
-            return new AnimatorStateInfo { m_FullPath = l.FullHash, m_Name = l.ShortHash, m_NormalizedTime = l.Time, m_Length = l.Length };
+            return new AnimatorStateInfo { m_FullPath = l.FullHash, m_Name = l.ShortHash, m_NormalizedTime = l.Time };
         }
 
         // Transitions here are immediate.

@@ -40,22 +40,17 @@ namespace UnityEngine
         // Playing from the scheduled start until stopped, the scheduled end or the clip's end (unless looping).
         public bool isPlaying => !double.IsNaN(_start) && clip != null && AudioSettings.dspTime >= _start && AudioSettings.dspTime < _end
                                  && (loop || Elapsed * Math.Abs(pitch) < clip.length);
-        public float time => isPlaying ? (float)(clip.length > 0 ? Elapsed * Math.Abs(pitch) % clip.length : 0) : 0f;
     }
 }
 
 namespace UnityEngine.Audio
 {
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-    }
+    public class AudioMixerGroup : Object { }
 
     public class AudioMixer : Object
     {
         private readonly Dictionary<string, float> _params = new Dictionary<string, float>();
         // As Unity: only exposed parameters can be set; here every name is taken as exposed.
         public bool SetFloat(string name, float value) { _params[name] = value; return true; }
-        public bool GetFloat(string name, out float value) => _params.TryGetValue(name, out value);
     }
 }

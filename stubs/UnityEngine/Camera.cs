@@ -4,20 +4,18 @@ using System;
 
 namespace UnityEngine
 {
-    public enum DepthTextureMode { None = 0, Depth = 1, DepthNormals = 2, MotionVectors = 4 }
+    public enum DepthTextureMode { None = 0, Depth = 1 }
 
     public class Camera : Behaviour
     {
         // Serialized so that Instantiate copies them, as Unity does.
         [SerializeField] private float m_FieldOfView = 60f, m_OrthographicSize = 5f, m_NearClipPlane = 0.3f, m_FarClipPlane = 1000f;
         [SerializeField] private bool m_Orthographic;
-        [SerializeField] private int m_CullingMask = -1;
         public float fieldOfView { get => m_FieldOfView; set => m_FieldOfView = value; }
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }
         public float nearClipPlane { get => m_NearClipPlane; set => m_NearClipPlane = value; }
         public float farClipPlane { get => m_FarClipPlane; set => m_FarClipPlane = value; }
-        public int cullingMask { get => m_CullingMask; set => m_CullingMask = value; }
         public DepthTextureMode depthTextureMode { get; set; }
         public bool clearStencilAfterLightingPass { get; set; }
         private RenderTexture _targetTexture;
@@ -52,7 +50,6 @@ namespace UnityEngine
 
         // View space looks down -z, as in Unity (scale of the transform is ignored).
         public Matrix4x4 worldToCameraMatrix => Matrix4x4.Scale(new Vector3(1, 1, -1)) * Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one).inverse;
-        public Matrix4x4 cameraToWorldMatrix => worldToCameraMatrix.inverse;
 
         public Matrix4x4 projectionMatrix
         {
@@ -74,16 +71,7 @@ namespace UnityEngine
         }
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
 
-        // z of the argument/result: distance in front of the camera in world units.
-        public Vector3 ViewportToWorldPoint(Vector3 p)
-        {
-            var proj = projectionMatrix;
-            var ndcZ = proj.MultiplyPoint(new Vector3(0, 0, -p.z)).z;
-            var view = proj.inverse.MultiplyPoint(new Vector3(p.x * 2f - 1f, p.y * 2f - 1f, ndcZ));
-            return cameraToWorldMatrix.MultiplyPoint(view);
-        }
-        public Vector3 ScreenToWorldPoint(Vector3 p) => ViewportToWorldPoint(ScreenToViewportPoint(p));
-
+        // z of the result: distance in front of the camera in world units.
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
             var view = worldToCameraMatrix.MultiplyPoint(p);

@@ -31,7 +31,7 @@ namespace UnityEngine
 
     public sealed class GraphicsBuffer : IDisposable
     {
-        public enum Target { Vertex = 1, Index = 2, Structured = 16, Raw = 32 }
+        public enum Target { Index = 2 }
         internal byte[] Data;
         public GraphicsBuffer(Target target, int count, int stride) { Data = new byte[count * stride]; }
         public void SetData<T>(T[] data) where T : struct => GpuData.Write(Data, data, 0, 0, data.Length);

@@ -1,5 +1,4 @@
 // Stand-in for Unity's coroutine types: YieldInstruction, Coroutine, WaitForSeconds and friends (the real engine is not available here).
-using System;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -49,19 +48,5 @@ namespace UnityEngine
                 return false;
             }
         }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => !_predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting => _predicate();
     }
 }

@@ -150,8 +150,7 @@ namespace UnityEngine
         internal static void RequireComponents(GameObject go, Type type)
         {
             foreach (var a in type.GetCustomAttributes(true).OfType<RequireComponent>())
-                foreach (var t in new[] { a.m_Type0, a.m_Type1, a.m_Type2 })
-                    if (t != null && go.GetComponent(t) == null && !t.IsAbstract) go.AddComponent(t);
+                if (a.m_Type0 is Type t && go.GetComponent(t) == null && !t.IsAbstract) go.AddComponent(t);
         }
 
         // ---------- destroy ----------

@@ -39,7 +39,6 @@ namespace UnityEngine
         public bool activeInHierarchy => !m_Destroyed && m_ActiveSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public Scene scene => m_Scene;
         public bool CompareTag(string t) => tag == t;
 
         internal bool InScene => !m_Destroyed && !Root().m_IsAsset;
@@ -82,10 +81,7 @@ namespace UnityEngine
             foreach (var c in components) if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
             return null;
         }
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == type);
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => !c.m_Destroyed && c is T).Cast<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
         public Component[] GetComponents(Type type) => components.Where(c => !c.m_Destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
@@ -104,8 +100,6 @@ namespace UnityEngine
         }
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
             var list = new List<Component>();
@@ -137,12 +131,6 @@ namespace UnityEngine
             for (var t = transform; t != null; t = t.parent)
                 if (includeInactive || t.gameObject.activeInHierarchy) list.AddRange(t.gameObject.GetComponents<T>());
             return list.ToArray();
-        }
-
-        public static GameObject Find(string name)
-        {
-            if (name.Contains('/')) return Engine.FindByPath(name.TrimStart('/'));
-            return Engine.LiveObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
     }
 }

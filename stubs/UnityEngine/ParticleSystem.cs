@@ -36,7 +36,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) { _ps = ps; }
             public MinMaxGradient startColor { get => _ps._startColor; set => _ps._startColor = value.color; }
             public float duration { get => _ps._duration; set => _ps._duration = value; }
-            public bool loop { get => _ps._loop; set => _ps._loop = value; }
             public int maxParticles { get => _ps._maxParticles; set => _ps._maxParticles = value; }
         }
 

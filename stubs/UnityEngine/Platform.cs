@@ -1,4 +1,4 @@
-// Stand-in for Unity's QualitySettings, SystemInfo, Resolution, FullScreenMode, RuntimePlatform, TextAsset, Font and
+// Stand-in for Unity's QualitySettings, SystemInfo, Resolution, FullScreenMode, RuntimePlatform, TextAsset and
 // AOT.MonoPInvokeCallbackAttribute. SystemInfo reports this machine, with no graphics device (the real engine is not
 // available here).
 using System;
@@ -7,12 +7,12 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
+    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, Windowed = 3 }
 
     public enum RuntimePlatform
     {
-        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13,
-        LinuxEditor = 16, PS4 = 25, XboxOne = 27, Switch = 32, GameCoreXboxSeries = 36, GameCoreXboxOne = 37, PS5 = 38
+        OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13,
+        LinuxEditor = 16, PS4 = 25, Switch = 32, GameCoreXboxSeries = 36, GameCoreXboxOne = 37, PS5 = 38
     }
 
     public struct Resolution
@@ -57,17 +57,11 @@ namespace UnityEngine
         internal TextAsset() : this("") { }
         public override string ToString() => text;
     }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-    }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum GraphicsDeviceType { Direct3D11 = 2, Null = 4, OpenGLES3 = 11, Metal = 16, OpenGLCore = 17, Direct3D12 = 18, Vulkan = 21 }
+    public enum GraphicsDeviceType { Null = 4 }
 }
 
 namespace AOT

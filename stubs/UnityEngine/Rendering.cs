@@ -8,8 +8,8 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine
 {
-    public enum MeshTopology { Triangles = 0, Quads = 2, Lines = 3, LineStrip = 4, Points = 5 }
-    public enum ShadowQuality { Disable = 0, HardOnly = 1, All = 2 }
+    public enum MeshTopology { Triangles = 0 }
+    public enum ShadowQuality { Disable = 0, All = 2 }
     public enum ShadowProjection { CloseFit = 0, StableFit = 1 }
 
     public class Shader : Object
@@ -29,7 +29,6 @@ namespace UnityEngine
         public static void SetGlobalFloat(int id, float value) => Globals[id] = value;
         public static void SetGlobalInt(string name, int value) => Globals[PropertyToID(name)] = value;
         public static void SetGlobalTexture(string name, Texture value) => Globals[PropertyToID(name)] = value;
-        public static float GetGlobalFloat(string name) => Globals.TryGetValue(PropertyToID(name), out var v) ? Convert.ToSingle(v) : 0f;
     }
 
     // Named properties of a material or property block.
@@ -50,11 +49,7 @@ namespace UnityEngine
         internal Material() { }
 
         public void SetFloat(string name, float value) => Properties.Set(Shader.PropertyToID(name), value);
-        public void SetFloat(int id, float value) => Properties.Set(id, value);
-        public float GetFloat(string name) => Properties.Get<float>(Shader.PropertyToID(name));
-        public float GetFloat(int id) => Properties.Get<float>(id);
         public void SetTexture(string name, Texture value) => Properties.Set(Shader.PropertyToID(name), value);
-        public Texture GetTexture(string name) => Properties.Get<Texture>(Shader.PropertyToID(name));
     }
 
     public sealed class MaterialPropertyBlock
@@ -63,7 +58,6 @@ namespace UnityEngine
         public void SetTexture(int id, Texture value) => Properties.Set(id, value);
         public void SetBuffer(int id, ComputeBuffer value) => Properties.Set(id, value);
         public void SetBuffer(string name, ComputeBuffer value) => Properties.Set(Shader.PropertyToID(name), value);
-        public Texture GetTexture(int id) => Properties.Get<Texture>(id);
     }
 
     public static class Graphics
@@ -191,7 +185,6 @@ namespace UnityEngine
     public static class RenderSettings
     {
         public static Color ambientLight { get; set; } = new Color(0.2f, 0.2f, 0.2f, 1f);
-        public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; } = 300f;
     }
@@ -199,7 +192,6 @@ namespace UnityEngine
     public class Renderer : Component
     {
         private Material _material;
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; }
         // As Unity: the first access gives this renderer its own copy of the shared material.
         public Material material
@@ -214,13 +206,11 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         [SerializeField] private float m_Intensity = 1f;
-        [SerializeField] private Color m_Color = Color.white;
         public float intensity { get => m_Intensity; set => m_Intensity = value; }
-        public Color color { get => m_Color; set => m_Color = value; }
     }
 }
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
+    public enum ShadowCastingMode { Off = 0, On = 1, ShadowsOnly = 3 }
 }

@@ -126,7 +126,7 @@ namespace UnityEngine
         public static void SetResolution(int width, int height, FullScreenMode mode) { _width = width; _height = height; fullScreenMode = mode; }
     }
 
-    public enum CursorMode { Auto = 0, ForceSoftware = 1 }
+    public enum CursorMode { Auto = 0 }
 
     public static class Cursor
     {

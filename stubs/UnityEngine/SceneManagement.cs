@@ -10,8 +10,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         internal int m_Handle;
-        internal string m_Name;
-        public string name => m_Name;
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
         public override bool Equals(object o) => o is Scene s && s.m_Handle == m_Handle;
@@ -21,8 +19,8 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         static int _nextHandle = 2;
-        static Scene _active = new Scene { m_Handle = 1, m_Name = "" };
-        internal static readonly Scene DontDestroyScene = new Scene { m_Handle = -1, m_Name = "DontDestroyOnLoad" };
+        static Scene _active = new Scene { m_Handle = 1 };
+        internal static readonly Scene DontDestroyScene = new Scene { m_Handle = -1 };
         internal static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
 
         public static Scene GetActiveScene() => _active;
@@ -39,7 +37,7 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             if (mode == LoadSceneMode.Single) Engine.UnloadScene();
-            var scene = new Scene { m_Handle = _nextHandle++, m_Name = name };
+            var scene = new Scene { m_Handle = _nextHandle++ };
             var previous = _active;
             _active = scene;
             Engine.suspended++;

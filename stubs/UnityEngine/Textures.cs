@@ -7,9 +7,9 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, R16 = 9 }
-    public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2 }
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
+    public enum TextureFormat { RGBA32 = 4, ARGB32 = 5, R16 = 9 }
+    public enum RenderTextureFormat { ARGB32 = 0 }
+    public enum FilterMode { Point = 0, Bilinear = 1 }
 
     public class Texture : Object
     {
@@ -44,7 +44,6 @@ namespace UnityEngine
         public Color32[] GetPixels32() => Array.ConvertAll(_pixels, c => (Color32)c);
         public void SetPixels32(Color32[] colors) => SetPixels(Array.ConvertAll(colors, c => (Color)c));
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
 
         public Color GetPixelBilinear(float u, float v)
         {

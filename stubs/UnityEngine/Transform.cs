@@ -19,7 +19,6 @@ namespace UnityEngine
         public Transform GetChild(int index) => m_Children[index];
         public IEnumerator GetEnumerator() => new List<Transform>(m_Children).GetEnumerator();
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == this || m_Parent == p) return;
@@ -34,19 +33,6 @@ namespace UnityEngine
         public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_Parent) if (t == p) return true; return false; }
 
         public void SetAsLastSibling() { if (m_Parent == null) return; m_Parent.m_Children.Remove(this); m_Parent.m_Children.Add(this); }
-
-        public Transform Find(string path)
-        {
-            Transform t = this;
-            foreach (var part in path.Split('/'))
-            {
-                Transform next = null;
-                foreach (var c in t.m_Children) if (c.gameObject.name == part) { next = c; break; }
-                if (next == null) return null;
-                t = next;
-            }
-            return t;
-        }
 
         public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
         public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }

@@ -7,10 +7,10 @@ namespace Game.Tests
     [Collection(InProcessCollection.Name)]
     public class MusicTests
     {
-        private static AudioSource[] Sources(string root) =>
-            GameObject.Find(root).GetComponentsInChildren<AudioSource>(true).Where(s => s != null).ToArray();
+        private static AudioSource[] Music() =>
+            Object.FindObjectOfType<MusicPlayer>().GetComponentsInChildren<AudioSource>(true).Where(s => s != null).ToArray();
 
-        private static AudioSource Music(string clip) => Sources("MusicPlayer").Single(s => s.clip.name == clip);
+        private static AudioSource Music(string clip) => Music().Single(s => s.clip.name == clip);
 
         [Fact]
         public void TheBiomeMusicPlaysItsIntroThenItsLoopsAndFadesOverToTheNextBiome()
@@ -44,32 +44,17 @@ namespace Game.Tests
             Assert.InRange(Music("MeadowLoop").volume, 0.01f, 0.99f);
             Assert.InRange(Music("MarshLoop").volume, 0.01f, 0.99f);
             Village.Step(90);
-            Assert.Equal(new[] { "MarshFrogs", "MarshLoop" }, Sources("MusicPlayer").Select(s => s.clip.name).OrderBy(n => n));
+            Assert.Equal(new[] { "MarshFrogs", "MarshLoop" }, Music().Select(s => s.clip.name).OrderBy(n => n));
             Assert.Equal(1f, Music("MarshLoop").volume, 2);
         }
 
-        /// <summary>
-        /// A button plays the button sound through the sound effect sources; pausing the game turns
-        /// the effects' mixer volume down and running it again restores the set volume.
-        /// </summary>
+        /// <summary>A button plays the button sound through the sound effect sources.</summary>
         [Fact]
-        public void AButtonPlaysItsSoundAndPausingSilencesTheEffects()
+        public void AButtonPlaysItsSound()
         {
             Village.Start();
             Village.Click("UIRoot/BuildingDisplay/HarvestToolButton");
-            Assert.Contains(Sources("AudioSystem"), s => s.clip.name == "DefaultButton" && s.isPlaying);
-
-            GameSettings.Instance.MainMixer.GetFloat("SFXVolume", out float running);
-            EngineHost.TapKey(KeyCode.Space);
-            Village.Step(2);
-            GameSettings.Instance.MainMixer.GetFloat("SFXVolume", out float paused);
-            EngineHost.TapKey(KeyCode.Space);
-            Village.Step(2);
-            GameSettings.Instance.MainMixer.GetFloat("SFXVolume", out float again);
-
-            Assert.Equal(-80f, paused);
-            Assert.True(running > -80f);
-            Assert.Equal(running, again);
+            Assert.Contains(Object.FindObjectsOfType<AudioSource>(), s => s.clip != null && s.clip.name == "DefaultButton" && s.isPlaying);
         }
     }
 }

@@ -62,9 +62,6 @@ namespace UnityEngine.EventSystems
                 : Input.GetKeyDown(KeyCode.UpArrow) ? MoveDirection.Up : Input.GetKeyDown(KeyCode.DownArrow) ? MoveDirection.Down : MoveDirection.None;
             if (dir != MoveDirection.None) ExecuteEvents.Execute(_selected, new AxisEventData(this) { moveDir = dir }, ExecuteEvents.moveHandler);
         }
-
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-        public bool IsPointerOverGameObject(int pointerId) => s_Hovered != null && s_Hovered.activeInHierarchy;
     }
 
     public abstract class BaseRaycaster : UIBehaviour
@@ -72,25 +69,16 @@ namespace UnityEngine.EventSystems
         public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
     }
 
-    public class AbstractEventData
-    {
-        protected bool m_Used;
-        public virtual bool used => m_Used;
-        public virtual void Use() => m_Used = true;
-        public virtual void Reset() => m_Used = false;
-    }
+    public class AbstractEventData { }
 
     public class BaseEventData : AbstractEventData
     {
-        readonly EventSystem _system;
-        public BaseEventData(EventSystem eventSystem) { _system = eventSystem; }
-        public GameObject selectedObject { get => _system?.currentSelectedGameObject; set => _system?.SetSelectedGameObject(value, this); }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public class AxisEventData : BaseEventData
     {
         public AxisEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public Vector2 moveVector { get; set; }
         public MoveDirection moveDir { get; set; }
     }
 
@@ -98,7 +86,7 @@ namespace UnityEngine.EventSystems
 
     public class PointerEventData : BaseEventData
     {
-        public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+        public enum InputButton { Left = 0 }
 
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public GameObject pointerEnter { get; set; }

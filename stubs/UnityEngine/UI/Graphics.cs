@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.UI graphics: Graphic, MaskableGraphic, Image, Text, Mask, Shadow, Outline (the real engine is not available here).
+// Stand-in for Unity's UnityEngine.UI graphics: Graphic, MaskableGraphic, Image, Text (the real engine is not available here).
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -6,14 +6,11 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] Color m_Color = Color.white;
-        [SerializeField] Material m_Material;
         [SerializeField] bool m_RaycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
-        public virtual Material material { get => m_Material; set => m_Material = value; }
         public bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
         public RectTransform rectTransform => (RectTransform)transform;
-        public Canvas canvas => GetComponentInParent<Canvas>();
 
         // Tints the canvas renderer (not the color property), which draws nothing here.
         internal Color m_RendererColor = Color.white;
@@ -45,20 +42,8 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic, IScreenText
     {
         [SerializeField] string m_Text = "";
-        [SerializeField] Font m_Font;
-        [SerializeField] int m_FontSize = 14;
 
         public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-        public Font font { get => m_Font; set => m_Font = value; }
-        public int fontSize { get => m_FontSize; set => m_FontSize = value; }
         string IScreenText.ScreenText => m_Text;
     }
-
-    public class Mask : UIBehaviour { }
-
-    public abstract class BaseMeshEffect : UIBehaviour { }
-
-    public class Shadow : BaseMeshEffect { }
-
-    public class Outline : Shadow { }
 }

@@ -6,7 +6,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2, PreRender = 3, LatePreRender = 4, MaxUpdateValue = 5 }
+    public enum CanvasUpdate { Prelayout = 0, Layout = 1, PostLayout = 2 }
 
     public class ScrollRect : UIBehaviour, IScrollHandler
     {

@@ -1,7 +1,6 @@
-// Stand-in for Unity's UnityEngine.UI selectables: Selectable, Navigation, ColorBlock, SpriteState, Button, Toggle, ToggleGroup, Slider, Scrollbar, InputField (the real engine is not available here).
+// Stand-in for Unity's UnityEngine.UI selectables: Selectable, Navigation, ColorBlock, SpriteState, Button, Toggle, Slider, Scrollbar, InputField (the real engine is not available here).
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -10,7 +9,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct Navigation
     {
-        [Flags] public enum Mode { None = 0, Horizontal = 1, Vertical = 2, Automatic = 3, Explicit = 4 }
+        [Flags] public enum Mode { None = 0, Automatic = 3, Explicit = 4 }
         public Mode mode { get; set; }
         public Selectable selectOnUp { get; set; }
         public Selectable selectOnDown { get; set; }
@@ -46,7 +45,7 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
     {
-        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2, Animation = 3 }
+        public enum Transition { None = 0, ColorTint = 1, SpriteSwap = 2 }
         protected enum SelectionState { Normal = 0, Highlighted = 1, Pressed = 2, Selected = 3, Disabled = 4 }
 
         [SerializeField] Navigation m_Navigation = new Navigation { mode = Navigation.Mode.Automatic };
@@ -60,7 +59,6 @@ namespace UnityEngine.UI
         public Navigation navigation { get => m_Navigation; set => m_Navigation = value; }
         public Transition transition { get => m_Transition; set => m_Transition = value; }
         public ColorBlock colors { get => m_Colors; set => m_Colors = value; }
-        public SpriteState spriteState { get => m_SpriteState; set => m_SpriteState = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
         public bool interactable
         {
@@ -179,33 +177,18 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] bool m_IsOn;
-        ToggleGroup m_Group;
         public ToggleEvent onValueChanged = new ToggleEvent();
 
-        public bool isOn { get => m_IsOn; set => Set(value, true); }
-        public ToggleGroup group
+        public bool isOn
         {
-            get => m_Group;
-            set { m_Group?.UnregisterToggle(this); m_Group = value; if (value != null && IsActive()) value.RegisterToggle(this); if (value != null && m_IsOn && IsActive()) value.NotifyToggleOn(this); }
-        }
-
-        internal void Set(bool value, bool send)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (m_Group != null && IsActive() && m_Group.isActiveAndEnabled)
+            get => m_IsOn;
+            set
             {
-                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-                {
-                    m_IsOn = true;
-                    m_Group.NotifyToggleOn(this, send);
-                }
+                if (m_IsOn == value) return;
+                m_IsOn = value;
+                onValueChanged.Invoke(m_IsOn);
             }
-            if (send) onValueChanged.Invoke(m_IsOn);
         }
-
-        protected override void OnEnable() { base.OnEnable(); if (m_Group != null) m_Group.RegisterToggle(this); }
-        protected override void OnDisable() { m_Group?.UnregisterToggle(this); base.OnDisable(); }
 
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -213,25 +196,6 @@ namespace UnityEngine.UI
             if (IsActive() && IsInteractable()) isOn = !isOn;
         }
         public virtual void OnSubmit(BaseEventData eventData) { if (IsActive() && IsInteractable()) isOn = !isOn; }
-    }
-
-    public class ToggleGroup : UIBehaviour
-    {
-        [SerializeField] bool m_AllowSwitchOff;
-        readonly List<Toggle> m_Toggles = new List<Toggle>();
-        public bool allowSwitchOff { get => m_AllowSwitchOff; set => m_AllowSwitchOff = value; }
-
-        public void RegisterToggle(Toggle t) { if (!m_Toggles.Contains(t)) m_Toggles.Add(t); }
-        public void UnregisterToggle(Toggle t) => m_Toggles.Remove(t);
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-        {
-            foreach (var t in m_Toggles.ToList())
-            {
-                if (t == toggle) continue;
-                t.Set(false, sendCallback);
-            }
-        }
-        public bool AnyTogglesOn() => m_Toggles.Any(t => t.isOn);
     }
 
     public class Slider : Selectable, IMoveHandler
@@ -271,51 +235,24 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
-        [Serializable] public class ScrollEvent : UnityEvent<float> { }
         [SerializeField] float m_Value;
-        [SerializeField] float m_Size = 0.2f;
-        [SerializeField] ScrollEvent m_OnValueChanged = new ScrollEvent();
 
-        public float size { get => m_Size; set => m_Size = Mathf.Clamp01(value); }
-        public ScrollEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
-        public float value
-        {
-            get => m_Value;
-            set => Set(value, true);
-        }
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-        void Set(float input, bool send)
-        {
-            float v = Mathf.Clamp01(input);
-            if (m_Value == v) return;
-            m_Value = v;
-            if (send) m_OnValueChanged.Invoke(value);
-        }
+        public virtual void SetValueWithoutNotify(float input) => m_Value = Mathf.Clamp01(input);
     }
 
     public class InputField : Selectable, IPointerClickHandler, ISubmitHandler, IScreenText, ITextInput
     {
-        [Serializable] public class SubmitEvent : UnityEvent<string> { }
-        [Serializable] public class OnChangeEvent : UnityEvent<string> { }
-
         [SerializeField] string m_Text = "";
         [SerializeField] int m_CharacterLimit;
         [SerializeField] Text m_TextComponent;
         [SerializeField] Graphic m_Placeholder;
-        [SerializeField] SubmitEvent m_OnEndEdit = new SubmitEvent();
-        [SerializeField] OnChangeEvent m_OnValueChanged = new OnChangeEvent();
         bool m_Focused;
 
-        public string text { get => m_Text; set => SetText(value, true); }
-        public int characterLimit { get => m_CharacterLimit; set => m_CharacterLimit = value; }
-        public Text textComponent { get => m_TextComponent; set => m_TextComponent = value; }
-        public Graphic placeholder { get => m_Placeholder; set => m_Placeholder = value; }
-        public SubmitEvent onEndEdit { get => m_OnEndEdit; set => m_OnEndEdit = value; }
-        public OnChangeEvent onValueChanged { get => m_OnValueChanged; set => m_OnValueChanged = value; }
+        public string text { get => m_Text; set => SetText(value); }
         public bool isFocused => m_Focused;
         string IScreenText.ScreenText => m_Text;
 
-        void SetText(string value, bool send)
+        void SetText(string value)
         {
             value ??= "";
             if (m_CharacterLimit > 0 && value.Length > m_CharacterLimit) value = value.Substring(0, m_CharacterLimit);
@@ -323,7 +260,6 @@ namespace UnityEngine.UI
             m_Text = value;
             if (m_TextComponent != null) m_TextComponent.text = value;
             if (m_Placeholder != null) m_Placeholder.enabled = value.Length == 0;
-            if (send) m_OnValueChanged.Invoke(value);
         }
 
         public void ActivateInputField() { if (IsActive() && IsInteractable()) { m_Focused = true; EngineHost.FocusedInput = this; } }
@@ -332,7 +268,6 @@ namespace UnityEngine.UI
             if (!m_Focused) return;
             m_Focused = false;
             if (EngineHost.FocusedInput == (ITextInput)this) EngineHost.FocusedInput = null;
-            m_OnEndEdit.Invoke(m_Text);
         }
 
         // Typed text from the host: printable characters are appended, backspace removes, return ends the edit.
@@ -340,9 +275,9 @@ namespace UnityEngine.UI
         {
             foreach (char ch in s)
             {
-                if (ch == '\b') { if (m_Text.Length > 0) SetText(m_Text.Substring(0, m_Text.Length - 1), true); }
+                if (ch == '\b') { if (m_Text.Length > 0) SetText(m_Text.Substring(0, m_Text.Length - 1)); }
                 else if (ch == '\n' || ch == '\r') { DeactivateInputField(); return; }
-                else if (!char.IsControl(ch)) SetText(m_Text + ch, true);
+                else if (!char.IsControl(ch)) SetText(m_Text + ch);
             }
         }
 
