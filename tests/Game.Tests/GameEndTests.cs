@@ -31,7 +31,7 @@ namespace Game.Tests
             for (int i = 0; i < 3000 && EngineHost.FindByPath(Panel + "OnbuSlide1") == null; i++)
                 Village.Step();
             string first = EngineHost.ScreenListing();
-            bool endMusic = GameObject.Find("MusicPlayer").GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == "EndTheme" && s.isPlaying);
+            bool endMusic = UnityEngine.Object.FindObjectOfType<MusicPlayer>().GetComponentsInChildren<AudioSource>().Any(s => s.clip.name == "EndTheme" && s.isPlaying);
             Village.Click(Panel + "ContinueButton");
             string second = EngineHost.ScreenListing();
             var console = new StringWriter();
