@@ -25,7 +25,7 @@ namespace Game.Tests
                 "click " + Glossary + "EntryHolder/Wood/Button", "wait 2", "screen",
                 "click " + Glossary + "EntryHolder/Woodcutter/Button", "wait 2", "screen",
                 "click " + Glossary + "CloseButton", "wait 10",
-                "click UIRoot/SideInformationHolder/TutorialHolderTransfrom/TutorialPrefab(Clone)/GlossaryButton", "wait 2", "screen");
+                "click UIRoot/SideInformationHolder/TutorialHolderTransfrom/TutorialPrefab(Clone)/MainPanel/GlossaryButton", "wait 2", "screen");
             var screens = Play.Screens(output);
 
             Assert.Equal("Creature", Play.Text(screens[0], Glossary + "EntryParent/TitleLabel"));
