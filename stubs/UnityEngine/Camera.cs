@@ -72,10 +72,13 @@ namespace UnityEngine
         public Ray ScreenPointToRay(Vector3 p) => ViewportPointToRay(ScreenToViewportPoint(p));
 
         // z of the result: distance in front of the camera in world units.
-        public Vector3 WorldToViewportPoint(Vector3 p)
+        public Vector3 WorldToViewportPoint(Vector3 p) => WorldToViewportPoint(worldToCameraMatrix, projectionMatrix, p);
+
+        // The same through matrices taken once, for projecting many points.
+        internal static Vector3 WorldToViewportPoint(Matrix4x4 worldToCamera, Matrix4x4 projection, Vector3 p)
         {
-            var view = worldToCameraMatrix.MultiplyPoint(p);
-            var clip = projectionMatrix * new Vector4(view.x, view.y, view.z, 1f);
+            var view = worldToCamera.MultiplyPoint(p);
+            var clip = projection * new Vector4(view.x, view.y, view.z, 1f);
             return new Vector3((clip.x / clip.w + 1f) * 0.5f, (clip.y / clip.w + 1f) * 0.5f, -view.z);
         }
         public Vector3 WorldToScreenPoint(Vector3 p) => ViewportToScreenPoint(WorldToViewportPoint(p));

@@ -129,15 +129,9 @@ namespace UnityEngine
             if (camera == null || camera.targetTexture != target || !camera.isActiveAndEnabled || _frame < Time.frameCount - 1)
                 return result;
             var point = new Vector2((x + 0.5f) / target.width, 1f - (y + 0.5f) / target.height);
-            // As Camera.WorldToViewportPoint, with the camera's matrices taken once.
             Matrix4x4 view = camera.worldToCameraMatrix, projection = camera.projectionMatrix;
             Vector3 right = camera.transform.right, up = camera.transform.up;
-            Vector3 Viewport(Vector3 p)
-            {
-                Vector3 v = view.MultiplyPoint(p);
-                Vector4 clip = projection * new Vector4(v.x, v.y, v.z, 1f);
-                return new Vector3((clip.x / clip.w + 1f) * 0.5f, (clip.y / clip.w + 1f) * 0.5f, -v.z);
-            }
+            Vector3 Viewport(Vector3 p) => Camera.WorldToViewportPoint(view, projection, p);
             float nearest = float.MaxValue;
             foreach (Quad quad in _quads)
             {
