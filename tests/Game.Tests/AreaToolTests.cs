@@ -75,11 +75,7 @@ namespace Game.Tests
         {
             World world = Village.Start();
             OccupantSettings houseSettings = Village.Setting("House");
-            GridPosition house = Village.FreeSpot(world, houseSettings, new GridPosition(26, 24));
-            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, houseSettings, house));
-            Village.Step();
-            for (int i = 0; i < 3000 && Village.Occupant(world, house).State != FieldOccupantState.Complete; i++)
-                Village.Step();
+            GridPosition house = Village.Build(world, houseSettings, new GridPosition(26, 24));
             GridPosition site = Village.FreeSpot(world, houseSettings, new GridPosition(22, 24));
             Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, houseSettings, site));
             Village.Step();

@@ -163,20 +163,9 @@ namespace Game.Tests
             }
             Village.Click(Play.TopBar + "MapViewButton");
             Village.Step(60);
-            ClickOnMap(world.WorldMap.NextWaypoint.Model.transform.position);
+            Village.ClickOnMap(world.WorldMap.NextWaypoint.Model.transform.position);
             Assert.Contains("button " + Direction + "Button", EngineHost.ScreenListing());
             return world;
-        }
-
-        private static void ClickOnMap(Vector3 position)
-        {
-            Vector3 point = Object.FindObjectOfType<SceneReferences>().WorldMapCamera.WorldToScreenPoint(position);
-            EngineHost.MousePosition = new Vector3(point.x, point.y, 0f);
-            Village.Step(2);
-            EngineHost.MouseButton(0, true);
-            Village.Step(1);
-            EngineHost.MouseButton(0, false);
-            Village.Step(2);
         }
     }
 }

@@ -43,12 +43,7 @@ namespace Game.Tests
         public void AWorkplaceAndItsWorkerSelectEachOtherThroughTheirButtons()
         {
             World world = Village.Start();
-            OccupantSettings gatherer = Village.Setting("Gatherer");
-            GridPosition cell = Village.FreeSpot(world, gatherer, new GridPosition(38, 31));
-            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, gatherer, cell));
-            Village.Step();
-            for (int i = 0; i < 3000 && Village.Occupant(world, cell).State != FieldOccupantState.Complete; i++)
-                Village.Step();
+            GridPosition cell = Village.Build(world, Village.Setting("Gatherer"), new GridPosition(38, 31));
             Village.Step(300);
             EntityID building = (EntityID)Village.Occupant(world, cell).ID;
             Village.ClickOn(Village.Occupant(world, cell));

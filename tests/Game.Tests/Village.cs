@@ -98,15 +98,21 @@ namespace Game.Tests
         public static void ClickOn(FieldOccupant occupant)
         {
             GridPosition size = occupant.Settings.Size;
-            ClickAt(new Vector3(occupant.Position.X + (size.X - 1) / 2f, size.X / 2f, occupant.Position.Y + (size.Y - 1) / 2f));
+            ClickAt(SceneCamera, new Vector3(occupant.Position.X + (size.X - 1) / 2f, size.X / 2f, occupant.Position.Y + (size.Y - 1) / 2f));
         }
 
         /// <summary>A click on a worker, whose picture stands one high on its feet.</summary>
-        public static void ClickOn(Worker worker) => ClickAt(new Vector3(worker.Position.x, 0.5f, worker.Position.y));
+        public static void ClickOn(Worker worker) => ClickAt(SceneCamera, new Vector3(worker.Position.x, 0.5f, worker.Position.y));
 
-        private static void ClickAt(Vector3 point)
+        /// <summary>A click on a world map point, as the map camera shows it.</summary>
+        public static void ClickOnMap(Vector3 position) => ClickAt(UnityEngine.Object.FindObjectOfType<SceneReferences>().WorldMapCamera, position);
+
+        private static Camera SceneCamera => UnityEngine.Object.FindObjectOfType<SceneReferences>().Camera;
+
+        /// <summary>A left click where the camera shows a world point: the mouse moved there, the button pressed and released.</summary>
+        private static void ClickAt(Camera camera, Vector3 point)
         {
-            Vector3 screen = UnityEngine.Object.FindObjectOfType<SceneReferences>().Camera.WorldToScreenPoint(point);
+            Vector3 screen = camera.WorldToScreenPoint(point);
             EngineHost.MousePosition = new Vector3(screen.x, screen.y, 0f);
             Step(2);
             EngineHost.MouseButton(0, true);
@@ -138,6 +144,20 @@ namespace Game.Tests
                             return cell;
                     }
             throw new InvalidOperationException("no free place near " + near);
+        }
+
+        /// <summary>
+        /// An occupant of the settings placed at the free place nearest a cell, as the building
+        /// menu places it, and the frames run until the workers have finished it; its cell.
+        /// </summary>
+        public static GridPosition Build(World world, OccupantSettings settings, GridPosition near)
+        {
+            GridPosition cell = FreeSpot(world, settings, near);
+            Assert(FieldOccupantSystem.TryPlacingOccupant(world, settings, cell), "nothing placed at " + cell);
+            Step();
+            for (int i = 0; i < 3000 && Occupant(world, cell).State != FieldOccupantState.Complete; i++)
+                Step();
+            return cell;
         }
 
         public static OccupantSettings Setting(string name) => Array.Find(Settings.OccupantSettings, o => o.name == name);

@@ -62,11 +62,7 @@ namespace Game.Tests
         {
             World world = Village.Start();
             OccupantSettings gatherer = Village.Setting("Gatherer");
-            GridPosition cell = Village.FreeSpot(world, gatherer, new GridPosition(38, 31));
-            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, gatherer, cell));
-            Village.Step();
-            for (int i = 0; i < 3000 && Village.Occupant(world, cell).State != FieldOccupantState.Complete; i++)
-                Village.Step();
+            GridPosition cell = Village.Build(world, gatherer, new GridPosition(38, 31));
 
             Village.Step(300);
             int byDefault = Village.Occupant(world, cell).WorkerCount;

@@ -28,16 +28,6 @@ namespace Game.Tests
         /// <summary>The point of the current path at a place (the route makes its points anew as the creature walks on).</summary>
         private static MapTile At(World world, MapTile tile) => world.WorldMap.CurrentPath.Single(t => t.Position == tile.Position);
 
-        private static void ClickOnMap(Vector3 position)
-        {
-            Vector3 point = Object.FindObjectOfType<SceneReferences>().WorldMapCamera.WorldToScreenPoint(position);
-            EngineHost.MousePosition = new Vector3(point.x, point.y, 0f);
-            Village.Step(2);
-            EngineHost.MouseButton(0, true);
-            Village.Step(1);
-            EngineHost.MouseButton(0, false);
-            Village.Step(2);
-        }
 
         /// <summary>
         /// A new game from the start screen has a location on its route (its difficulty mode's
@@ -72,7 +62,7 @@ namespace Game.Tests
             Assert.Contains("button " + Parties + "PartyButtonContainer/PartyButtonPrefab(Clone)/Button", screen);
 
             ruins = At(world, ruins);
-            ClickOnMap(ruins.Model.transform.position);
+            Village.ClickOnMap(ruins.Model.transform.position);
             screen = EngineHost.ScreenListing();
             Assert.Contains(Location + "TitleLabel: Ruins", screen);
             Assert.Contains(Location + "DescriptionLabel: Old walls with goods left in them.", screen);
@@ -94,8 +84,8 @@ namespace Game.Tests
             Assert.True(ResourceSystem.GetAvailableResourceAmount(world, Village.Settings.Resources.Single(r => r.name == "Wood").ResourceID) >= woodBefore + 4);
 
             // A location is scavenged once; it stays so while it is on the path.
-            ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
-            ClickOnMap(At(world, ruins).Model.transform.position);
+            Village.ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
+            Village.ClickOnMap(At(world, ruins).Model.transform.position);
             Assert.Contains(Location + "ButtonBlankLabel: Already scavenged", EngineHost.ScreenListing());
         }
 
@@ -113,23 +103,23 @@ namespace Game.Tests
             Village.Click(Play.TopBar + "MapViewButton");
             Village.Step(60);
 
-            ClickOnMap(world.WorldMap.NextWaypoint.Model.transform.position);
+            Village.ClickOnMap(world.WorldMap.NextWaypoint.Model.transform.position);
             string screen = EngineHost.ScreenListing();
             Assert.Same(world.WorldMap.NextWaypoint.Model, world.WorldMap.SelectedObject);
             Assert.Contains(Location + "DescriptionLabel: Build a horn tower", screen);
-            ClickOnMap(At(world, camp).Model.transform.position);
+            Village.ClickOnMap(At(world, camp).Model.transform.position);
             Assert.Contains(Location + "TitleLabel: Camp", EngineHost.ScreenListing());
             Assert.Contains(Location + "ButtonBlankLabel: No party available", EngineHost.ScreenListing());
             Assert.DoesNotContain(Location + "DirectionButton/", EngineHost.ScreenListing());
             Assert.DoesNotContain(Location + "StartExpeditionButton", EngineHost.ScreenListing());
-            ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
+            Village.ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
             Assert.Null(world.WorldMap.SelectedObject);
             Assert.DoesNotContain(Location, EngineHost.ScreenListing());
 
             GridPosition cell = new GridPosition(world.GridWidth / 2 - 6, world.GridHeight / 2 - 6);
             WorldUtil.CreateFieldOccupant(world, Village.Setting("ScoutCamp"), cell, FieldOccupantState.Complete);
             Village.Step(300);
-            ClickOnMap(At(world, camp).Model.transform.position);
+            Village.ClickOnMap(At(world, camp).Model.transform.position);
             Village.Click(Location + "StartExpeditionButton");
             // At full speed the party forms, travels for the mission's time and comes back.
             EngineHost.TapKey(KeyCode.Alpha3);
