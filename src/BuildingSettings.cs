@@ -137,6 +137,8 @@ public class BuildingPlantationSettings
     }
 
     public PlantationItem[] PlantSettings = Array.Empty<PlantationItem>();
+    /// <summary>Seconds of a worker's Plantation work on a new plant.</summary>
+    public float PlantationDuration = 3f;
 
     public bool Validate(OccupantSettings occupant, ref string message)
     {
@@ -338,6 +340,8 @@ public class BuildingGatheringSettings
 {
     public RandomResourceAmount[] GatherResources = Array.Empty<RandomResourceAmount>();
     public OccupantSettings[] AreaOccupants = Array.Empty<OccupantSettings>();
+    /// <summary>Seconds a worker gathers for one share of GatherResources.</summary>
+    public float GatherDuration = 5f;
 
     public bool Validate(OccupantSettings occupant, ref string message)
     {
@@ -358,6 +362,8 @@ public class BuildingGatheringSettings
 public class BuildingMiningSettings
 {
     public OccupantSettings MiningOccupant;
+    /// <summary>Seconds of Mining work that bring one unit of the deposit into the output.</summary>
+    public float MiningDuration = 10f;
 
     public bool Validate(OccupantSettings occupant, ref string message)
     {

@@ -525,8 +525,12 @@ public static unsafe partial class FieldOccupantSystem
 				}
 
 				// Delivered construction materials are consumed here. For a repair the slots are
-				// kept, because Complete still subtracts the rebuild cost from them.
-				ResourceSystem.ClearResourceSlots(world, occupant.Position);
+				// kept, because Complete still subtracts the rebuild cost from them. Only the
+				// material slots go: a mine's cell keeps its deposit's stock.
+				foreach (var resourceAmount in occupant.Settings.Building.ConstructionCost)
+				{
+					ResourceSystem.GetResourceSlot(world, occupant.Position, resourceAmount.Resource.ResourceID)->Clear(world);
+				}
 
 				break;
 			case FieldOccupantState.Complete:
@@ -1513,6 +1517,12 @@ public static unsafe partial class FieldOccupantSystem
 					templateSlot->ChangeProperties(world, proto.Type, proto.Priority, capacity, templateSlot->Amount);
 				}
 			}
+		}
+
+		// A mine's output is its deposit's slot, where the stone still in the ground is held back.
+		if (occupant.HasFunction(BuildingFunction.Mining))
+		{
+			FieldOccupantUtil.HoldUnminedStock(world, occupant);
 		}
 	}
 

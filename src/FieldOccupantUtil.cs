@@ -144,50 +144,74 @@ public static unsafe class FieldOccupantUtil
 	}
 
 	/// <summary>
-	/// A finished mining cycle brings one unit of the deposit (the mining occupant under the
-	/// building) into the building's output slot. Without a deposit left, mining stops.
+	/// The deposit a mine stands on: an occupant of its MiningOccupant settings at the mine's
+	/// position, whose slot is also the mine's output.
 	/// </summary>
-	public static void CompleteMining(World world, FieldOccupant occupant)
+	public static bool FindDeposit(World world, FieldOccupant occupant, out FieldOccupant deposit)
 	{
-		occupant.ClearWork();
 		var depositSettings = occupant.Settings.Building.Mining.MiningOccupant;
-		if (depositSettings == null || depositSettings.Plant.Mining.MiningResource == null)
+		for (var i = 0; i < world.FieldOccupants.Count; i++)
+		{
+			deposit = world.FieldOccupants.GetByIndex(i);
+			if (deposit.Settings == depositSettings && deposit.State != FieldOccupantState.Delete && deposit.Position == occupant.Position)
+			{
+				return true;
+			}
+		}
+
+		deposit = default;
+		return false;
+	}
+
+	/// <summary>
+	/// What of a deposit under a mine is still in the ground is the deposit's Mining work
+	/// (Required; at first all its slot holds). It is held back in the shared slot as reserved
+	/// stock, so transports only take what has been mined.
+	/// </summary>
+	public static void HoldUnminedStock(World world, FieldOccupant occupant)
+	{
+		if (!FindDeposit(world, occupant, out var deposit))
 		{
 			return;
 		}
 
-		var resource = depositSettings.Plant.Mining.MiningResource.ResourceID;
-		var output = world.ResourceSlot(resource, occupant.Position);
-		var footprint = new GridRect(occupant.Position, occupant.Settings.Size);
-		for (var i = 0; i < world.FieldOccupants.Count; i++)
+		var slot = world.ResourceSlot(deposit.Settings.Plant.Mining.MiningResource.ResourceID, deposit.Position);
+		var ground = &deposit.Cold->Work;
+		if (ground->Type != WorkType.Mining)
 		{
-			var deposit = world.FieldOccupants.GetByIndex(i);
-			if (deposit.Settings != depositSettings || deposit.State == FieldOccupantState.Delete || !footprint.Contains(deposit.Position))
-			{
-				continue;
-			}
-
-			var source = world.ResourceSlot(resource, deposit.Position);
-			if (source == output)
-			{
-				// The deposit's stock already lies in the building's slot.
-				return;
-			}
-
-			if (source->FreeResourceAmount > 0)
-			{
-				var added = output->AddResources(world, 1);
-				if (added > 0)
-				{
-					source->TryRemoveUnreservedResources(world, added);
-				}
-
-				return;
-			}
+			ground->Set(WorkType.Mining, EmploymentType.Employed, slot->Amount, 0, WorkUpdateType.Time);
 		}
 
-		occupant.Cold->MiningEnabled = false;
-		FieldOccupantSystem.UpdateBuildingResourceSlots(world, occupant);
+		// Redefining the slot drops its reservations; the hold is taken again.
+		var unheld = Mathf.CeilToInt(ground->Required) - slot->ReservedResources;
+		if (unheld > 0)
+		{
+			slot->ReserveResources(world, deposit.ID, unheld);
+		}
+	}
+
+	/// <summary>
+	/// A finished mining cycle brings one unit of the deposit under the building out of the ground
+	/// into its output. Without a deposit left, mining stops.
+	/// </summary>
+	public static void CompleteMining(World world, FieldOccupant occupant)
+	{
+		occupant.ClearWork();
+		if (!FindDeposit(world, occupant, out var deposit))
+		{
+			occupant.Cold->MiningEnabled = false;
+			FieldOccupantSystem.UpdateBuildingResourceSlots(world, occupant);
+			return;
+		}
+
+		HoldUnminedStock(world, occupant);
+		var ground = &deposit.Cold->Work;
+		if (ground->Required >= 1f)
+		{
+			var slot = world.ResourceSlot(deposit.Settings.Plant.Mining.MiningResource.ResourceID, deposit.Position);
+			ground->Required -= 1f;
+			slot->TryRemoveResourceReservation(world, deposit.ID, 1, slot->Version);
+		}
 	}
 
 	/// <summary>

@@ -31,8 +31,8 @@ public unsafe struct ResourceSlot
     public int FreeStorageAmount => Mathf.Max(0, Capacity - Amount - ReservedStorage);
     public int FutureAmount => Amount + ReservedStorage - ReservedResources;
 
-    /// <summary>What transports may take out of this slot.</summary>
-    public int BucketResourceAmount => Output && !OutputToEatOnly ? FreeResourceAmount : 0;
+    /// <summary>What transports may take out of this slot (nothing at Manual priority: only its owner's workers take from it).</summary>
+    public int BucketResourceAmount => Output && !OutputToEatOnly && Priority != Priority.Manual ? FreeResourceAmount : 0;
     /// <summary>What transports may bring into this slot.</summary>
     public int BucketStorageAmount => Input && Priority > Priority.Disabled ? FreeStorageAmount : 0;
 

@@ -117,6 +117,18 @@ public unsafe class SubTask
         return new SubTask { Type = SubTaskType.CollectPlant, Target = occupant.ID, GridPosition = occupant.Position, Position = occupant.Position.ToVector2 };
     }
 
+    /// <summary>Puts the plantation's chosen seed's plant on the cell (FieldOccupantSystem.PlantSeed).</summary>
+    public static SubTask SpawnOccupant(FieldOccupant plantation, GridPosition cell)
+    {
+        return new SubTask { Type = SubTaskType.SpawnOccupant, Target = plantation.ID, GridPosition = cell, Position = cell.ToVector2 };
+    }
+
+    /// <summary>Gathers inside the building for the duration, then adds the yield (FieldOccupantSystem.GatherResources).</summary>
+    public static SubTask GatherResource(FieldOccupant building, float duration)
+    {
+        return new SubTask { Type = SubTaskType.GatherResource, Target = building.ID, GridPosition = building.Position, Duration = duration, Hidden = true };
+    }
+
     public static SubTask Wait(float duration, bool hidden)
     {
         return new SubTask { Type = SubTaskType.Wait, Duration = duration, Hidden = hidden };

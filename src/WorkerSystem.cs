@@ -256,6 +256,19 @@ public static unsafe class WorkerSystem
                 return ExecuteEat(world, worker, step);
             case SubTaskType.WaitForFollowupTask:
                 return ExecuteWaitForFollowup(world, worker, step);
+            case SubTaskType.SpawnOccupant:
+                return FieldOccupantSystem.PlantSeed(world, step.Target, step.GridPosition) ? StepResult.Done : StepResult.Failed;
+            case SubTaskType.GatherResource:
+                worker.Hidden = step.Hidden;
+                if (world.Time.Time - step.StartTime < step.Duration)
+                {
+                    return StepResult.Running;
+                }
+                if (world.GetFieldOccupant(step.Target, out FieldOccupant gatherer))
+                {
+                    FieldOccupantSystem.GatherResources(world, gatherer);
+                }
+                return StepResult.Done;
             default:
                 return StepResult.Done;
         }
@@ -413,7 +426,14 @@ public static unsafe class WorkerSystem
             return StepResult.Failed;
         }
         plant.Cold->CollectionJobTaken = true;
-        FieldOccupantSystem.StartCollecting(world, plant, worker);
+        // An employer's tool, in use, makes the collecting faster, as it makes production faster.
+        float productivityModifier = 0f;
+        if (world.GetFieldOccupant(worker.Employer, out FieldOccupant employer) && FieldOccupantUtil.UsesTool(employer)
+            && FieldOccupantUtil.UseTool(employer, world, employer.Settings.Building.Tool.ToolConsumptionPerAction))
+        {
+            productivityModifier = employer.Settings.Building.Tool.ToolProductivityGain;
+        }
+        FieldOccupantSystem.StartCollecting(world, plant, worker, productivityModifier);
         return plant.Cold->Work.Type == WorkType.Collect ? StepResult.Done : StepResult.Failed;
     }
 
@@ -529,13 +549,10 @@ public static unsafe class WorkerSystem
                         continue;
                     }
                     ResourceSlot* slot = world.ResourceSlot(stack.Cold->StackedResource, stack.Position);
-                    if (slot->BucketResourceAmount > 0)
+                    SubTask[] tasks = FieldOccupantSystem.CreateStoreHarvestTask(world, worker, slot, stack.Position);
+                    if (tasks != null)
                     {
-                        SubTask[] tasks = JobSystem.CreateRemoveResourceTask(world, worker, slot, stack.Position);
-                        if (tasks != null)
-                        {
-                            return tasks;
-                        }
+                        return tasks;
                     }
                 }
                 return null;
@@ -674,7 +691,8 @@ public static unsafe class WorkerSystem
 
     /// <summary>
     /// The chain the employer gives a worker that has nothing queued: production (or the
-    /// fetching it needs), the building's running employed work, else a short wait inside.
+    /// fetching it needs), collecting, planting, gathering or mining, the building's running
+    /// employed work, else a short wait inside.
     /// </summary>
     private static SubTask[] CreateEmployerTask(World world, Worker worker)
     {
@@ -703,6 +721,15 @@ public static unsafe class WorkerSystem
                 {
                     return production;
                 }
+            }
+            // The staffed work of collecting, planting, gathering and mining buildings.
+            SubTask[] staffed = FieldOccupantSystem.CreateCollectionJob(world, employer, worker)
+                                ?? FieldOccupantSystem.CreatePlantationJob(world, employer, worker)
+                                ?? FieldOccupantSystem.CreateGatheringJob(world, employer, worker)
+                                ?? FieldOccupantSystem.StartMiningOrCreateJob(world, employer, worker);
+            if (staffed != null)
+            {
+                return staffed;
             }
             Work work = employer.Cold->Work;
             if (work.Type != WorkType.None && work.EmploymentType == EmploymentType.Employed && !work.Finished
@@ -1023,6 +1050,7 @@ public static unsafe class WorkerSystem
                     position = step.Position;
                     break;
                 case SubTaskType.Wait:
+                case SubTaskType.GatherResource:
                 case SubTaskType.StartEmployment:
                 case SubTaskType.EndEmployment:
                 case SubTaskType.Eat:

@@ -25,10 +25,15 @@ namespace Game.Tests
             return Village.Data.World;
         }
 
-        /// <summary>The "Monument" research done (the research itself is the research job's), a monument placed and built by the workers at full speed.</summary>
-        private static OccupantSettings BuildMonument(World world, string name)
+        /// <summary>
+        /// The "Monument" research done (the research itself is the research job's) and the stone
+        /// it needs beyond the start stack's in the storage (mining it is the quarry's job), a
+        /// monument placed and built by the workers at full speed.
+        /// </summary>
+        private static unsafe OccupantSettings BuildMonument(World world, string name)
         {
             world.Research.ToggleResearch(Array.Find(Village.Settings.ResearchSettings, r => r.name == "Monument").ID, true);
+            world.ResourceSlot(Array.Find(Village.Settings.Resources, r => r.name == "Stone").ResourceID, new GridPosition(33, 33))->AddResources(world, 20);
             OccupantSettings monument = Village.Setting(name);
             Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, monument, Village.FreeSpot(world, monument, new GridPosition(26, 26))));
             EngineHost.TapKey(KeyCode.Alpha3);

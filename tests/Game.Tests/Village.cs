@@ -160,6 +160,15 @@ namespace Game.Tests
             return cell;
         }
 
+        /// <summary>The game run at full speed (key 3) for so many seconds of game time.</summary>
+        public static void RunFor(World world, double seconds)
+        {
+            EngineHost.TapKey(KeyCode.Alpha3);
+            double end = world.Time.Time + seconds;
+            for (int i = 0; i < 100000 && world.Time.Time < end; i++)
+                Step();
+        }
+
         public static OccupantSettings Setting(string name) => Array.Find(Settings.OccupantSettings, o => o.name == name);
 
         private static void Assert(bool condition, string message)

@@ -1,4 +1,6 @@
 using System;
+using System.Linq;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests
@@ -151,6 +153,104 @@ namespace Game.Tests
             }
 
             Assert.Equal(survivors, StepIntervals(world, 3.2f));
+        }
+
+        /// <summary>
+        /// A quarry built on a stone deposit mines it: over a game day the stock of stone rises and
+        /// the deposit under it holds less, while the deposits without a quarry keep their stone.
+        /// </summary>
+        [Fact]
+        public unsafe void AQuarryMinesTheDepositUnderItAndTheOtherDepositsKeepTheirStone()
+        {
+            World world = Village.Start();
+            OccupantSettings quarry = Village.Setting("Quarry");
+            OccupantSettings deposit = quarry.Building.Mining.MiningOccupant;
+            ResourceID stone = deposit.Plant.Mining.MiningResource.ResourceID;
+            var deposits = Occupants(world, deposit).Select(o => o.Position).ToList();
+
+            Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, quarry, deposits[0]));
+            int stock = ResourceSystem.GetAvailableResourceAmount(world, stone);
+            Village.RunFor(world, Village.Settings.SecondsPerDay);
+
+            Assert.True(ResourceSystem.GetAvailableResourceAmount(world, stone) >= stock + 10, "stone " + ResourceSystem.GetAvailableResourceAmount(world, stone));
+            Assert.InRange(world.ResourceSlot(stone, deposits[0])->Amount, 1, deposit.Plant.Mining.TotalAmount - 10);
+            Assert.All(deposits.Skip(1), d => Assert.Equal(deposit.Plant.Mining.TotalAmount, world.ResourceSlot(stone, d)->Amount));
+        }
+
+        /// <summary>A gatherer's worker gathers berries at its efficiency: by bushes into stock, with no bush in its radius nothing.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AGathererGathersByItsBushesAndNothingWithoutThem(bool bushes)
+        {
+            World world = Village.Start();
+            Village.Data.DebugData.NoWorkerUpkeep = true;
+            OccupantSettings gatherer = Village.Setting("Gatherer");
+            GridPosition cell = Village.FreeSpot(world, gatherer, new GridPosition(38, 31));
+            if (!bushes)
+                foreach (FieldOccupant bush in Occupants(world, gatherer.Building.Gathering.AreaOccupants[0]))
+                    WorldUtil.DeleteOccupant(world, bush);
+            cell = Village.Build(world, gatherer, cell);
+            int berries = Total(world, "Berry");
+
+            Village.RunFor(world, Village.Settings.SecondsPerDay);
+
+            Assert.Equal(bushes, Total(world, "Berry") > berries);
+        }
+
+        /// <summary>A woodcutter's worker cuts the trees around it, none marked, and the wood reaches stock; disabled, it cuts nothing.</summary>
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void AWoodcuttersWorkerCutsTheTreesAroundItUnlessItIsDisabled(bool enabled)
+        {
+            World world = Village.Start();
+            OccupantSettings woodcutter = Village.Setting("Woodcutter");
+            OccupantSettings tree = woodcutter.Building.Collection.CollectTargets[0];
+            GridPosition cell = Village.Build(world, woodcutter, Occupants(world, tree).OrderBy(t => Vector2.Distance(t.Position.ToVector2, new Vector2(33, 33))).First().Position);
+            FieldOccupantSystem.EnableOccupant(world, Village.Occupant(world, cell), enabled);
+            int trees = Occupants(world, tree).Count(t => Vector2.Distance(t.Position.ToVector2, cell.ToVector2) <= woodcutter.Building.Radius);
+            int wood = ResourceSystem.GetAvailableResourceAmount(world, tree.Plant.Collectable.Resources[0].Resource.ResourceID);
+
+            Village.RunFor(world, Village.Settings.SecondsPerDay);
+
+            Assert.Equal(enabled, Occupants(world, tree).Count(t => Vector2.Distance(t.Position.ToVector2, cell.ToVector2) <= woodcutter.Building.Radius) < trees);
+            Assert.Equal(enabled, ResourceSystem.GetAvailableResourceAmount(world, tree.Plant.Collectable.Resources[0].Resource.ResourceID) > wood);
+        }
+
+        /// <summary>A farm's worker plants berry bushes on the free cells of its plot, and harvests them grown into stock.</summary>
+        [Fact]
+        public void AFarmsWorkerPlantsItsPlotAndHarvestsTheGrownBushes()
+        {
+            World world = Village.Start();
+            Village.Data.DebugData.NoWorkerUpkeep = true;
+            world.Research.ToggleResearch(Array.Find(Village.Settings.ResearchSettings, r => r.name == "Farming").ID, true);
+            OccupantSettings farm = Village.Setting("Farm");
+            OccupantSettings bush = farm.Building.Plantation.PlantSettings[0].Occupant;
+            GridPosition cell = Village.FreeSpot(world, farm, new GridPosition(26, 22));
+            WorldUtil.CreateFieldOccupant(world, farm, cell, FieldOccupantState.Complete);
+            Village.Step();
+            Village.ClickOn(Village.Occupant(world, cell));
+            Village.Click("UIRoot/DetailDisplay/SectionContainer/PlotSection/AssignPlotButton");
+            Village.Drag(new GridPosition(cell.X - 3, cell.Y - 3), new GridPosition(cell.X + 4, cell.Y + 4));
+            var bushesBefore = Occupants(world, bush).Select(o => o.Position).ToList();
+            int berries = Total(world, "Berry");
+
+            Village.RunFor(world, Village.Settings.SecondsPerDay);
+
+            Assert.Contains(Occupants(world, bush), o => !bushesBefore.Contains(o.Position));
+            Assert.True(Total(world, "Berry") > berries + 8, "berries " + Total(world, "Berry"));
+        }
+
+        private static System.Collections.Generic.IEnumerable<FieldOccupant> Occupants(World world, OccupantSettings settings) =>
+            Enumerable.Range(0, world.FieldOccupants.Count).Select(i => world.FieldOccupants.GetByIndex(i))
+                .Where(o => o.Settings == settings && o.State != FieldOccupantState.Delete).ToList();
+
+        /// <summary>What the village holds of a resource, in slots and carried.</summary>
+        private static int Total(World world, string resource)
+        {
+            ResourceID id = Array.Find(Village.Settings.Resources, r => r.name == resource).ResourceID;
+            return world.GlobalResources[(int)id].ResourceAmount + world.Workers.Values.Where(w => w.CarryingResource == id).Sum(w => w.CarryAmount);
         }
 
         /// <summary>
