@@ -209,6 +209,9 @@ namespace Player
             EngineHost.SetField(display, "DirectionButton", direction);
             // The display shows and hides the route buttons through their parent.
             display.DirectionTransform = direction.transform;
+            // And the notice why no party can start, and the mission's duration, through theirs.
+            EngineHost.Fill(display).ButtonBlankLabel.transform.SetParent(display.CantStartButtonBlank.transform, false);
+            display.DurationLabel.transform.SetParent(display.ScavengingDetails.transform, false);
             return display;
         }
 

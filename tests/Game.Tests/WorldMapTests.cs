@@ -42,7 +42,7 @@ namespace Game.Tests
 
             Assert.Contains("LocationUiPrefab(Clone)/NameLabel: Camp", screen);
             Assert.Contains(Location + "TitleLabel: Camp", screen);
-            Assert.Contains(Location + "ButtonBlankLabel: No party available", screen);
+            Assert.Contains(Location + "CantStartButtonBlank/ButtonBlankLabel: No party available", screen);
         }
 
         [Fact]
@@ -66,6 +66,8 @@ namespace Game.Tests
             screen = EngineHost.ScreenListing();
             Assert.Contains(Location + "TitleLabel: Ruins", screen);
             Assert.Contains(Location + "DescriptionLabel: Old walls with goods left in them.", screen);
+            Assert.Contains(Location + "ScavengingDetails/DurationLabel: ", screen);
+            Assert.DoesNotContain("ButtonBlankLabel", screen);
             int woodBefore = ResourceSystem.GetAvailableResourceAmount(world, Village.Settings.Resources.Single(r => r.name == "Wood").ResourceID);
 
             Village.Click(Location + "StartExpeditionButton");
@@ -86,7 +88,7 @@ namespace Game.Tests
             // A location is scavenged once; it stays so while it is on the path.
             Village.ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
             Village.ClickOnMap(At(world, ruins).Model.transform.position);
-            Assert.Contains(Location + "ButtonBlankLabel: Already scavenged", EngineHost.ScreenListing());
+            Assert.Contains(Location + "CantStartButtonBlank/ButtonBlankLabel: Already scavenged", EngineHost.ScreenListing());
         }
 
         /// <summary>
@@ -109,7 +111,8 @@ namespace Game.Tests
             Assert.Contains(Location + "DescriptionLabel: Build a horn tower", screen);
             Village.ClickOnMap(At(world, camp).Model.transform.position);
             Assert.Contains(Location + "TitleLabel: Camp", EngineHost.ScreenListing());
-            Assert.Contains(Location + "ButtonBlankLabel: No party available", EngineHost.ScreenListing());
+            Assert.Contains(Location + "CantStartButtonBlank/ButtonBlankLabel: No party available", EngineHost.ScreenListing());
+            Assert.DoesNotContain("DurationLabel", EngineHost.ScreenListing());
             Assert.DoesNotContain(Location + "DirectionButton/", EngineHost.ScreenListing());
             Assert.DoesNotContain(Location + "StartExpeditionButton", EngineHost.ScreenListing());
             Village.ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
