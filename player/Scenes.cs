@@ -93,6 +93,8 @@ namespace Player
             uiRoot.GraphicRaycasters.Add(ui.AddComponent<UnityEngine.UI.GraphicRaycaster>());
             EngineHost.SetField(uiRoot, "BuildingDisplay", BuildBuildingDisplay(ui.transform, settings));
             EngineHost.SetField(uiRoot, "WorldMapLocationDisplay", BuildWorldMapLocationDisplay(ui.transform));
+            // The scavenging parties and the distance travelled show with the world map's UI.
+            EngineHost.SetField(uiRoot, "WorldMapScavengingPartyDisplay", Child<WorldMapScavengingPartyDisplay>(uiRoot.WorldMapUi.transform, "WorldMapScavengingPartyDisplay"));
             EngineHost.SetField(uiRoot, "UserReportPanel", Child<UserReportPanel>(ui.transform, "UserReportPanel"));
             EngineHost.SetField(uiRoot.UserReportPanel, "Config", EngineHost.LoadAsset<EFConfig>("EFConfig"));
             // The loading screen shows the tips of the language file while it is up.

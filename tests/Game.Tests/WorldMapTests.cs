@@ -8,7 +8,7 @@ namespace Game.Tests
     public class WorldMapTests
     {
         private const string Location = "UIRoot/WorldMapLocationDisplay/";
-        private const string Parties = "UIRoot/WorldMapScavengingPartyDisplay/";
+        private const string Parties = "UIRoot/WorldMapUi/WorldMapScavengingPartyDisplay/";
 
         /// <summary>The creature walks on until a scavenging location of the given mission is on the path beyond the next crossroad.</summary>
         private static MapTile WalkUntilLocation(World world, string mission)
@@ -89,6 +89,11 @@ namespace Game.Tests
             Village.ClickOnMap(world.WorldMap.PlayerPosition + new Vector3(0f, 0f, 300f));
             Village.ClickOnMap(At(world, ruins).Model.transform.position);
             Assert.Contains(Location + "CantStartButtonBlank/ButtonBlankLabel: Already scavenged", EngineHost.ScreenListing());
+
+            // The parties and the distance travelled show on the map only.
+            Village.Click(Play.TopBar + "VillageViewButton");
+            Village.Step(60);
+            Assert.DoesNotContain(Parties, EngineHost.ScreenListing());
         }
 
         /// <summary>
