@@ -38,9 +38,14 @@ namespace Player
                 GameObject child = new GameObject(section.Name);
                 child.transform.SetParent(container, false);
                 Component added = child.AddComponent(section);
-                // A worker's workplace button sits in the part the section hides without one.
+                // A worker's workplace button, carried resource and charges sit in the parts the
+                // section hides without them.
                 if (added is WorkerWorkplaceSection workplace)
+                {
                     EngineHost.Fill(workplace).WorkplaceButton.transform.SetParent(workplace.WorkPlaceParent.transform, false);
+                    workplace.CarryingResource.transform.SetParent(workplace.CarryResourceParent.transform, false);
+                    workplace.ChargesDisplay.transform.SetParent(workplace.ChargesParent.transform, false);
+                }
                 // A workplace's worker icons tell their state in a tooltip.
                 if (added is WorkerSection workers)
                 {

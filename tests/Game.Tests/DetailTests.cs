@@ -36,8 +36,9 @@ namespace Game.Tests
 
         /// <summary>
         /// A gatherer's worker section adds a worker with its plus button; its worker icon selects
-        /// that worker, whose workplace button selects the gatherer again. A worker without a
-        /// workplace, clicked next, shows none.
+        /// that worker, whose panel shows the berry it carries only while it carries it, and whose
+        /// workplace button selects the gatherer again. A worker without a workplace, clicked next,
+        /// shows none.
         /// </summary>
         [Fact]
         public void AWorkplaceAndItsWorkerSelectEachOtherThroughTheirButtons()
@@ -53,6 +54,17 @@ namespace Game.Tests
             Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
             bool workerSelected = world.GetWorker(world.Input.SelectedEntity, out Worker worker) && worker.Employer == Village.Occupant(world, cell).ID;
             string workerScreen = Screen();
+            // At full speed until it carries something and has put it down again.
+            EngineHost.TapKey(KeyCode.Alpha3);
+            for (int i = 0; i < 3000 && worker.CarryAmount == 0; i++)
+                Village.Step();
+            Village.Step();
+            string carrying = Screen();
+            for (int i = 0; i < 3000 && worker.CarryAmount > 0; i++)
+                Village.Step();
+            Village.Step();
+            string putDown = Screen();
+            EngineHost.TapKey(KeyCode.Alpha1);
             Village.Click(Sections + "WorkerWorkplaceSection/WorkPlaceParent/WorkplaceButton/SelectBuildingButton");
             EntityID selectedAgain = world.Input.SelectedEntity;
             Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
@@ -64,6 +76,8 @@ namespace Game.Tests
             Assert.Equal(2, target);
             Assert.True(workerSelected);
             Assert.Equal("Gatherer", Play.Text(workerScreen, Sections + "WorkerWorkplaceSection/WorkPlaceParent/WorkplaceButton/BuildingText"));
+            Assert.Equal("Berry", Play.Text(carrying, Sections + "WorkerWorkplaceSection/CarryResourceParent/CarryingResource/NameLabel"));
+            Assert.DoesNotContain("CarryingResource", putDown);
             Assert.Equal(building, selectedAgain);
             Assert.True(unemployedSelected);
             Assert.DoesNotContain("WorkplaceButton", Screen());
