@@ -141,6 +141,9 @@ namespace Player
             ring.NavigationActionX = GameActions.Action.SelectionHorizontal;
             ring.NavigationActionY = GameActions.Action.SelectionVertical;
             ring.ResetAction = GameActions.Action.Cancel;
+            // The research window shows its progress bar through the section it hides without a research.
+            ResearchWindow research = EngineHost.Fill(uiRoot.ResearchWindow);
+            research.ResearchProgressBar.transform.SetParent(research.ResearchProgressSection, false);
             // The decision popup's postpone button is hidden until a decision that can wait shows it.
             EngineHost.Fill(uiRoot.DecisionPopup).PostponeButton.gameObject.SetActive(false);
             // A tutorial's side panel: its content in the main panel, which minimising swaps for the

@@ -22,8 +22,10 @@ namespace Game.Tests
                 "mouse 700 400", "wait 2", "mouseclick 0", "wait 2", "key Alpha3", "waitsec 40", "screen",
                 "click UIRoot/ResearchPopup/CommitButton", "waitsec 8",
                 "click UIRoot/TopBarDisplay/ResearchButton", "wait 2", "screen",
+                "click " + Menu + "TechTreeButton", "wait 2", "click UIRoot/ResearchWindow/BackButton", "wait 2",
                 "waitsec 30", "screen", "click UIRoot/ResearchPopup/CancelButton", "click " + Menu + "MainButton", "wait 2",
-                "click " + Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2", "screen"));
+                "click " + Menu + "CategoryButtonContainer/FoodCategoryButton/Button", "wait 2", "screen",
+                "click " + Menu + "TechTreeButton", "wait 2", "screen"));
 
             var screens = Play.Screens(output);
             Assert.DoesNotContain("BuildingName: Farm", screens[0]);
@@ -36,6 +38,9 @@ namespace Game.Tests
             // Done: the next research is offered and the farm is in the building menu.
             Assert.Contains(Choice + "NameLabel: Cooking", screens[3]);
             Assert.Contains("BuildingName: Farm", screens[4]);
+            // The tech tree shows no progress bar while nothing is researched.
+            Assert.Contains("/Farming/StateLabel: Researched", screens[5]);
+            Assert.DoesNotContain("ResearchProgressBar", screens[5]);
         }
 
         [Fact]
@@ -58,9 +63,9 @@ namespace Game.Tests
             Assert.Contains(Window + "StatusText: No research building", screens[0]);
             // Cooking needs Farming: pressing it queues it and nothing starts until Farming is chosen.
             Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[1]/Cooking/StateLabel: Queued", screens[1]);
-            Assert.DoesNotContain(Window + "ResearchProgressBar", screens[1]);
+            Assert.DoesNotContain("ResearchProgressBar", screens[1]);
             Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[0]/Farming/StateLabel: In progress 0%", screens[2]);
-            Assert.Contains(Window + "ResearchProgressBar/Title: Farming", screens[2]);
+            Assert.Contains(Window + "ResearchProgressSection/ResearchProgressBar/Title: Farming", screens[2]);
             // The creature's category holds the monuments' research, after Cooking.
             Assert.Contains(Window + "ResearchParent/TierContainerPrefab(Clone)[2]/Monument/StateLabel: Locked", screens[3]);
             Assert.DoesNotContain("[exception]", output);
