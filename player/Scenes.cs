@@ -20,6 +20,8 @@ namespace Player
         {
             EngineHost.RegisterScene(StartScreen, BuildStartScreen);
             EngineHost.RegisterScene(Main, BuildMain);
+            EngineHost.OnFilled -= ToggleMark;
+            EngineHost.OnFilled += ToggleMark;
         }
 
         public static void BuildStartScreen()
@@ -54,17 +56,17 @@ namespace Player
             foreach (Component c in new Component[] { panel.DifficultyBackButton, panel.NoSavesToggle, panel.NoVillagerDeathToggle, panel.NoOnbuDeathToggle, panel.AchievementsDisabledLabel })
                 c.transform.SetParent(panel.DifficultyPanel.transform, false);
             foreach (ExposedButton toggle in new[] { panel.TutorialToggle, panel.NoSavesToggle, panel.NoVillagerDeathToggle, panel.NoOnbuDeathToggle })
-            {
-                ToggleMark(toggle);
                 toggle.onClick.AddListener(toggle.Toggle);
-            }
-            ToggleMark(EngineHost.Fill(panel.ModeButtonPrefab).Button);
         }
 
-        /// <summary>The image a toggled button shows, as a text mark on the screen listing.</summary>
-        private static void ToggleMark(ExposedButton button)
+        /// <summary>
+        /// The image a toggled button shows, as a text mark on the screen listing: every button's,
+        /// in the scenes, their prefabs and the copies made of them.
+        /// </summary>
+        private static void ToggleMark(Component component)
         {
-            EngineHost.Fill(button).ToggledImage.AddComponent<TextMeshProUGUI>().text = "on";
+            if (component is ExposedButton button && button.ToggledImage != null && button.ToggledImage.GetComponent<TextMeshProUGUI>() == null)
+                button.ToggledImage.AddComponent<TextMeshProUGUI>().text = "on";
         }
 
         public static void BuildMain()

@@ -388,6 +388,7 @@ namespace UnityEngine
                 made.Clear();
                 foreach (var g in created.ToList())
                     foreach (var comp in g.components.ToList()) if (!(comp is Transform)) AutoFill(comp);
+                EngineHost.RaiseFilled(c);
             }
             finally { suspended--; fillNesting--; made.Clear(); }
             return created;

@@ -16,7 +16,7 @@ namespace Game.Tests
 
         private static string Screen() => EngineHost.ScreenListing();
 
-        /// <summary>The storage shows its title, status buttons and stock; the status buttons set its priority and disable it.</summary>
+        /// <summary>The storage shows its title, status buttons and stock; the status buttons set its priority and disable it, and show which is on.</summary>
         [Fact]
         public void TheStorageShowsItsSectionsAndItsStatusButtonsChangeIt()
         {
@@ -26,12 +26,16 @@ namespace Game.Tests
 
             Village.Click(Sections + "StatusSection/PriorityMiddleButton");
             float priority = world.GetPriority(Village.Occupant(world, Storage).ID);
+            string marked = Screen();
             Village.Click(Sections + "StatusSection/DisableButton");
 
             Assert.Equal("Storage", Play.Text(screen, Sections + "TitleSectionOccupant/Name"));
             Assert.Matches(@"^\d+/50$", Play.Text(screen, Sections + "StorageSection/Grid/Wood/AmountLabel"));
             Assert.Equal(2f, priority);
             Assert.True(Village.Occupant(world, Storage).Disabled);
+            Assert.Equal("on", Play.Text(marked, Sections + "StatusSection/PriorityMiddleButton/ToggledImage"));
+            Assert.Null(Play.Text(marked, Sections + "StatusSection/PriorityHighButton/ToggledImage"));
+            Assert.Equal("on", Play.Text(Screen(), Sections + "StatusSection/DisableButton/ToggledImage"));
         }
 
         /// <summary>
