@@ -20,6 +20,8 @@ namespace Player
         {
             EngineHost.RegisterScene(StartScreen, BuildStartScreen);
             EngineHost.RegisterScene(Main, BuildMain);
+            EngineHost.OnFilled -= ToggleMark;
+            EngineHost.OnFilled += ToggleMark;
         }
 
         public static void BuildStartScreen()
@@ -54,17 +56,17 @@ namespace Player
             foreach (Component c in new Component[] { panel.DifficultyBackButton, panel.NoSavesToggle, panel.NoVillagerDeathToggle, panel.NoOnbuDeathToggle, panel.AchievementsDisabledLabel })
                 c.transform.SetParent(panel.DifficultyPanel.transform, false);
             foreach (ExposedButton toggle in new[] { panel.TutorialToggle, panel.NoSavesToggle, panel.NoVillagerDeathToggle, panel.NoOnbuDeathToggle })
-            {
-                ToggleMark(toggle);
                 toggle.onClick.AddListener(toggle.Toggle);
-            }
-            ToggleMark(EngineHost.Fill(panel.ModeButtonPrefab).Button);
         }
 
-        /// <summary>The image a toggled button shows, as a text mark on the screen listing.</summary>
-        private static void ToggleMark(ExposedButton button)
+        /// <summary>
+        /// The image a toggled button shows, as a text mark on the screen listing: every button's,
+        /// in the scenes, their prefabs and the copies made of them.
+        /// </summary>
+        private static void ToggleMark(Component component)
         {
-            EngineHost.Fill(button).ToggledImage.AddComponent<TextMeshProUGUI>().text = "on";
+            if (component is ExposedButton button && button.ToggledImage != null && button.ToggledImage.GetComponent<TextMeshProUGUI>() == null)
+                button.ToggledImage.AddComponent<TextMeshProUGUI>().text = "on";
         }
 
         public static void BuildMain()
@@ -93,6 +95,8 @@ namespace Player
             uiRoot.GraphicRaycasters.Add(ui.AddComponent<UnityEngine.UI.GraphicRaycaster>());
             EngineHost.SetField(uiRoot, "BuildingDisplay", BuildBuildingDisplay(ui.transform, settings));
             EngineHost.SetField(uiRoot, "WorldMapLocationDisplay", BuildWorldMapLocationDisplay(ui.transform));
+            // The scavenging parties and the distance travelled show with the world map's UI.
+            EngineHost.SetField(uiRoot, "WorldMapScavengingPartyDisplay", Child<WorldMapScavengingPartyDisplay>(uiRoot.WorldMapUi.transform, "WorldMapScavengingPartyDisplay"));
             EngineHost.SetField(uiRoot, "UserReportPanel", Child<UserReportPanel>(ui.transform, "UserReportPanel"));
             EngineHost.SetField(uiRoot.UserReportPanel, "Config", EngineHost.LoadAsset<EFConfig>("EFConfig"));
             // The loading screen shows the tips of the language file while it is up.
@@ -139,6 +143,9 @@ namespace Player
             ring.NavigationActionX = GameActions.Action.SelectionHorizontal;
             ring.NavigationActionY = GameActions.Action.SelectionVertical;
             ring.ResetAction = GameActions.Action.Cancel;
+            // The research window shows its progress bar through the section it hides without a research.
+            ResearchWindow research = EngineHost.Fill(uiRoot.ResearchWindow);
+            research.ResearchProgressBar.transform.SetParent(research.ResearchProgressSection, false);
             // The decision popup's postpone button is hidden until a decision that can wait shows it.
             EngineHost.Fill(uiRoot.DecisionPopup).PostponeButton.gameObject.SetActive(false);
             // A tutorial's side panel: its content in the main panel, which minimising swaps for the
@@ -209,6 +216,9 @@ namespace Player
             EngineHost.SetField(display, "DirectionButton", direction);
             // The display shows and hides the route buttons through their parent.
             display.DirectionTransform = direction.transform;
+            // And the notice why no party can start, and the mission's duration, through theirs.
+            EngineHost.Fill(display).ButtonBlankLabel.transform.SetParent(display.CantStartButtonBlank.transform, false);
+            display.DurationLabel.transform.SetParent(display.ScavengingDetails.transform, false);
             return display;
         }
 

@@ -16,7 +16,7 @@ namespace Game.Tests
 
         private static string Screen() => EngineHost.ScreenListing();
 
-        /// <summary>The storage shows its title, status buttons and stock; the status buttons set its priority and disable it.</summary>
+        /// <summary>The storage shows its title, status buttons and stock; the status buttons set its priority and disable it, and show which is on.</summary>
         [Fact]
         public void TheStorageShowsItsSectionsAndItsStatusButtonsChangeIt()
         {
@@ -26,18 +26,23 @@ namespace Game.Tests
 
             Village.Click(Sections + "StatusSection/PriorityMiddleButton");
             float priority = world.GetPriority(Village.Occupant(world, Storage).ID);
+            string marked = Screen();
             Village.Click(Sections + "StatusSection/DisableButton");
 
             Assert.Equal("Storage", Play.Text(screen, Sections + "TitleSectionOccupant/Name"));
             Assert.Matches(@"^\d+/50$", Play.Text(screen, Sections + "StorageSection/Grid/Wood/AmountLabel"));
             Assert.Equal(2f, priority);
             Assert.True(Village.Occupant(world, Storage).Disabled);
+            Assert.Equal("on", Play.Text(marked, Sections + "StatusSection/PriorityMiddleButton/ToggledImage"));
+            Assert.Null(Play.Text(marked, Sections + "StatusSection/PriorityHighButton/ToggledImage"));
+            Assert.Equal("on", Play.Text(Screen(), Sections + "StatusSection/DisableButton/ToggledImage"));
         }
 
         /// <summary>
         /// A gatherer's worker section adds a worker with its plus button; its worker icon selects
-        /// that worker, whose workplace button selects the gatherer again. A worker without a
-        /// workplace, clicked next, shows none.
+        /// that worker, whose panel shows the berry it carries only while it carries it, and whose
+        /// workplace button selects the gatherer again. A worker without a workplace, clicked next,
+        /// shows none.
         /// </summary>
         [Fact]
         public void AWorkplaceAndItsWorkerSelectEachOtherThroughTheirButtons()
@@ -53,6 +58,17 @@ namespace Game.Tests
             Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
             bool workerSelected = world.GetWorker(world.Input.SelectedEntity, out Worker worker) && worker.Employer == Village.Occupant(world, cell).ID;
             string workerScreen = Screen();
+            // At full speed until it carries something and has put it down again.
+            EngineHost.TapKey(KeyCode.Alpha3);
+            for (int i = 0; i < 3000 && worker.CarryAmount == 0; i++)
+                Village.Step();
+            Village.Step();
+            string carrying = Screen();
+            for (int i = 0; i < 3000 && worker.CarryAmount > 0; i++)
+                Village.Step();
+            Village.Step();
+            string putDown = Screen();
+            EngineHost.TapKey(KeyCode.Alpha1);
             Village.Click(Sections + "WorkerWorkplaceSection/WorkPlaceParent/WorkplaceButton/SelectBuildingButton");
             EntityID selectedAgain = world.Input.SelectedEntity;
             Village.Click(Sections + "WorkerSection/WorkerIconContainer/WorkerIconPrefab(Clone)[0]/Button");
@@ -64,6 +80,8 @@ namespace Game.Tests
             Assert.Equal(2, target);
             Assert.True(workerSelected);
             Assert.Equal("Gatherer", Play.Text(workerScreen, Sections + "WorkerWorkplaceSection/WorkPlaceParent/WorkplaceButton/BuildingText"));
+            Assert.Equal("Berry", Play.Text(carrying, Sections + "WorkerWorkplaceSection/CarryResourceParent/CarryingResource/NameLabel"));
+            Assert.DoesNotContain("CarryingResource", putDown);
             Assert.Equal(building, selectedAgain);
             Assert.True(unemployedSelected);
             Assert.DoesNotContain("WorkplaceButton", Screen());
