@@ -208,9 +208,9 @@ public static unsafe partial class FieldOccupantSystem
             }
 
             if (world.GetFieldOccupant(cell, out var plant) && plant.State == FieldOccupantState.Construction
-                && plant.Cold->Work.Type == WorkType.Plantation && plant.Cold->Work.OpenPositions > 0)
+                && plant.Cold->Work.Type == WorkType.Plantation && !plant.Cold->Work.Finished && plant.Cold->Work.OpenPositions > 0)
             {
-                return new[] { SubTask.Move(plant.Position.ToVector2), SubTask.Work(plant.Position, WorkType.Plantation, AnimationType.Work) };
+                return new[] { SubTask.Move(plant.Position.ToVector2), SubTask.Work(plant.ID, WorkType.Plantation) };
             }
 
             if (WorldUtil.IsGridRegionFree(world, cell, item.Occupant.Size, item.Occupant.Region)

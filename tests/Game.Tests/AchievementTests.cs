@@ -30,10 +30,10 @@ namespace Game.Tests
         /// it needs beyond the start stack's in the storage (mining it is the quarry's job), a
         /// monument placed and built by the workers at full speed.
         /// </summary>
-        private static unsafe OccupantSettings BuildMonument(World world, string name)
+        private static OccupantSettings BuildMonument(World world, string name)
         {
             world.Research.ToggleResearch(Array.Find(Village.Settings.ResearchSettings, r => r.name == "Monument").ID, true);
-            world.ResourceSlot(Array.Find(Village.Settings.Resources, r => r.name == "Stone").ResourceID, new GridPosition(33, 33))->AddResources(world, 20);
+            Village.Store(world, "Stone", 20);
             OccupantSettings monument = Village.Setting(name);
             Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, monument, Village.FreeSpot(world, monument, new GridPosition(26, 26))));
             EngineHost.TapKey(KeyCode.Alpha3);

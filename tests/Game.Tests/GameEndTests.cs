@@ -15,7 +15,8 @@ namespace Game.Tests
 
         /// <summary>
         /// With the "Monument" research of data/ done (set here; the research itself is the
-        /// research job's), the creature's monument is placed and the workers build it; the end
+        /// research job's) and its stone beyond the start stack's stored (mining it is the
+        /// quarry's job), the creature's monument is placed and the workers build it; the end
         /// music plays and the end panel pages through the creature's ending, its Discord button
         /// opens the invite and Continue past the last slide closes it.
         /// </summary>
@@ -24,6 +25,7 @@ namespace Game.Tests
         {
             World world = Village.Start();
             world.Research.ToggleResearch(MonumentResearch.ID, true);
+            Village.Store(world, "Stone", 20);
             OccupantSettings monument = Village.Setting("OnbuMonument");
             Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, monument, Village.FreeSpot(world, monument, new GridPosition(26, 26))));
             EngineHost.TapKey(KeyCode.Alpha3);

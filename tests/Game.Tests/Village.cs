@@ -169,6 +169,10 @@ namespace Game.Tests
                 Step();
         }
 
+        /// <summary>More of a resource in the start storage, as if mined or found before (e.g. a monument's stone).</summary>
+        public static unsafe void Store(World world, string resource, int amount) =>
+            world.ResourceSlot(Array.Find(Settings.Resources, r => r.name == resource).ResourceID, new GridPosition(33, 33))->AddResources(world, amount);
+
         public static OccupantSettings Setting(string name) => Array.Find(Settings.OccupantSettings, o => o.name == name);
 
         private static void Assert(bool condition, string message)
