@@ -204,7 +204,7 @@ public static unsafe class FieldOccupantUtil
 			return;
 		}
 
-		HoldUnminedStock(world, occupant);
+		// The hold was taken when the mine's slots were last defined (UpdateBuildingResourceSlots).
 		var ground = &deposit.Cold->Work;
 		if (ground->Required >= 1f)
 		{

@@ -90,14 +90,12 @@ namespace Game.Tests
             OccupantSettings workshop = Village.Setting("Workshop");
             GridPosition cell = Village.FreeSpot(world, workshop, new GridPosition(26, 24));
             Assert.True(FieldOccupantSystem.TryPlacingOccupant(world, workshop, cell));
-            ResourceSetting tool = Array.Find(Village.Settings.Resources, r => r.name == "Tool");
             int tools = 0;
 
             for (int i = 0; i < 4000 && tools == 0; i++)
             {
                 Village.Step();
-                tools = world.GlobalResources[(int)tool.ResourceID].ResourceAmount
-                        + System.Linq.Enumerable.Sum(world.Workers.Values, w => w.CarryingResource == tool.ResourceID ? w.CarryAmount : 0);
+                tools = Total(world, "Tool");
             }
 
             Assert.Equal(1, Village.Occupant(world, cell).WorkerCount);
