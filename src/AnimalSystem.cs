@@ -330,14 +330,14 @@ public static partial class AnimalSystem
                         default(GridPosition), 20, targetOccSett.Size, targetOccSett.Region,
                         out GridPosition targetPos))
                     {
-                        if (WorldUtil.GetFieldOccupant(world, emptyPosition, out FieldOccupant existingOccupant))
+                        if (WorldUtil.GetFieldOccupant(world, targetPos, out FieldOccupant existingOccupant))
                         {
                             FieldOccupantSystem.InfectOccupant(existingOccupant, world,
                                 FieldOccupantID.None);
                         }
                         else
                         {
-                            WorldUtil.CreateFieldOccupant(world, targetOccSett, emptyPosition,
+                            WorldUtil.CreateFieldOccupant(world, targetOccSett, targetPos,
                                 FieldOccupantState.Complete, false, 0);
                         }
                     }
