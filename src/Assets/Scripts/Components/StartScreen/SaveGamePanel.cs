@@ -159,7 +159,7 @@ namespace Assets.Scripts.Components.StartScreen
             // Runs every frame even while hidden, so button states follow the panel's interactable
             // flag.
             BackButton.interactable = interactable;
-            SaveButton.interactable = interactable;
+            SaveButton.interactable = interactable && !(IsShown() && world.WorldMap.IsRebuilding);
             DeleteButton.interactable = SelectedSave != null && _showDeleteButton && interactable;
         }
 
