@@ -228,7 +228,7 @@ namespace Assets.Scripts.Components.StartScreen
                 _lastDeviceInputType = newInputDeviceType;
                 Game.Settings.UpdateCursorDeviceSpecific();
 
-                if (!StartGamePanel.IsShown() && !LoadGamePanel.IsShown() && !SettingsPanel.IsShown())
+                if (!StartGamePanel.IsShown() && !LoadGamePanel.IsShown() && !SettingsPanel.IsShown() && !CreditsPanel.IsShown())
                 {
                     SelectNavigationObject();
                 }
