@@ -57,9 +57,9 @@ namespace Assets.Scripts.ParticleEffects
                 Vector3 z = Vector3.forward * (Mathf.PerlinNoise(_timer, 1000.0f) - 0.5f + (Mathf.PerlinNoise((_timer + _offset) * OctaveSize, 1500.0f) - 0.5f) * OctaveAmplitude);
                 Vector3 y = 0.2f * Vector3.up * (Mathf.PerlinNoise(_timer, 2000.0f) - 0.5f + (Mathf.PerlinNoise((_timer + _offset) * OctaveSize, 2500.0f) - 0.5f) * OctaveAmplitude);
 
-                // Only the vertical part is scaled by size and falloff; with falloff 4 the factor
+                // All axes are scaled by size and falloff; with falloff 4 the factor
                 // is 1 at birth and 0 at landing.
-                Vector3 wiggle = x + z + y * WiggleSize * (1.0f - Mathf.Pow(1 - percent, WiggleFallOff));
+                Vector3 wiggle = (x + z + y) * WiggleSize * (1.0f - Mathf.Pow(1 - percent, WiggleFallOff));
 
                 // Spores start at the particle system's position and lerp to this transform as
                 // they die.
