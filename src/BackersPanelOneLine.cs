@@ -61,13 +61,14 @@ public class BackersPanelOneLine : PanelBase
 
         try
         {
-            // Read at run time from under Application.dataPath; only a missing file is caught, and
-            // then _backerList stays null.
+            // Read at run time from under Application.dataPath; a missing file or folder is caught, and
+            // then _backerList is left empty.
             _backerList = File.ReadAllLines(Application.dataPath + "/Scripts/Settings/Backers/backers.txt");
         }
-        catch (FileNotFoundException e)
+        catch (IOException e)
         {
             Debug.LogError(e);
+            _backerList = new string[0];
         }
 
         sb = new StringBuilder();
@@ -126,9 +127,10 @@ public class BackersPanelOneLine : PanelBase
         {
             _backerList = File.ReadAllLines(Application.dataPath + "/Scripts/Settings/Backers/backers.txt");
         }
-        catch (FileNotFoundException e)
+        catch (IOException e)
         {
             Debug.LogError(e);
+            _backerList = new string[0];
         }
 
         sb = new StringBuilder();
@@ -171,9 +173,9 @@ public class BackersPanelOneLine : PanelBase
         string sizeBack = "</size>";
 
         sb.AppendLine(sizeFront + text + sizeBack);
-        // Stores the exact characters appended, tags plus text plus a two-char line break, so
+        // Stores the exact characters appended, tags plus text plus the platform line break, so
         // RemoveFirstLine can cut that line off the front.
-        _nameLength.Add(sizeFront.Length + text.Length + sizeBack.Length + 2);
+        _nameLength.Add(sizeFront.Length + text.Length + sizeBack.Length + System.Environment.NewLine.Length);
         _current++;
     }
 
@@ -181,8 +183,7 @@ public class BackersPanelOneLine : PanelBase
     {
         if (sb.Length > 0)
         {
-            // Assumes AppendLine wrote two characters, matching the +2 above; another line ending
-            // would shift the cut.
+            // Uses the length stored in AddLine, which includes the platform line break.
             sb.Remove(0, _nameLength[0]);
             _nameLength.RemoveAt(0);
         }
