@@ -132,10 +132,9 @@ public class BindingPromptPanel : MonoBehaviour
 			}
 			else
 			{
-				// When no keyboard conflict exists, the default struct carries actionId -1, and
-				// the conflict is then ignored.
+				// When no keyboard conflict exists, the conflict is ignored.
 				var conflictInfo = _conflict.conflicts.FirstOrDefault(c => c.controllerType == ControllerType.Keyboard);
-				if (conflictInfo.actionId == -1)
+				if (!_conflict.conflicts.Any(c => c.controllerType == ControllerType.Keyboard))
 				{
 					HelperMethods.SetLocalizedString(Title, PressAnyKeyTerm.ToString());
 					_conflict.responseCallback.Invoke(InputMapper.ConflictResponse.Ignore);
