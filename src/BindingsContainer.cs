@@ -95,21 +95,21 @@ public class BindingsContainer : MonoBehaviour
 		// Button 13 released while a slot is hovered clears that slot's binding.
 		bool removeHover = UISystem.GetButton(13).ReleasedThisFrame(false);
 
-		// RemoveBinding needs the element map to be non-null. An empty slot with no map would
-		// throw here.
-		if (OverrideButtonPrimary.IsHover() && (removeHover ))
+		// RemoveBinding needs the element map to be non-null. Empty slots with no map are
+		// skipped.
+		if (OverrideButtonPrimary.IsHover() && (removeHover ) && PrimaryElementMap != null)
 		{
 			RemoveBinding(PrimaryElementMap);
 			PrimaryBinding.text = "";
 			_parent.SetWasChanged(true);
 		}
-		if (OverrideButtonSecondary.IsHover() && (removeHover ))
+		if (OverrideButtonSecondary.IsHover() && (removeHover ) && SecondaryElementMap != null)
 		{
 			RemoveBinding(SecondaryElementMap);
 			SecondaryBinding.text = "";
 			_parent.SetWasChanged(true);
 		}
-		if (OverrideButtonMouse.IsHover() &&  (removeHover ))
+		if (OverrideButtonMouse.IsHover() &&  (removeHover ) && MouseElementMap != null)
 		{
 			RemoveBinding(MouseElementMap);
 			MouseBinding.text = "";
