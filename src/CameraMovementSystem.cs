@@ -719,6 +719,11 @@ public static class CameraMovementSystem
         var sceneReferences = Game.SceneReferences;
 
         world.CameraMovement.IsInCameraTransition = true;
+        if (world.CameraMovement.IsDraggingWithMouse)
+        {
+            world.CameraMovement.IsDraggingWithMouse = false;
+            UISystem.EnableMouseInteraction(world, true);
+        }
         world.CameraMovement.OriginalPosition = sceneReferences.Camera.transform.position;
         world.CameraMovement.OriginalRotation = sceneReferences.Camera.transform.rotation;
         world.CameraMovement.OriginalZoom = world.CameraMovement.Zoom;

@@ -57,5 +57,18 @@ namespace Game.Tests
             Assert.Equal(64f, Position(screens[0])[0], 1);
             Assert.True(Position(screens[1])[1] < Position(screens[2])[1]);
         }
+
+        /// <summary>A drag with the middle button ends with a view switch: back in the village, moving the mouse leaves the camera where it is.</summary>
+        [Fact]
+        public void ADragHeldThroughAViewSwitchEndsThere()
+        {
+            using var run = new PlayerRun();
+            string output = run.Run(Play.Then(
+                "mouse 960 540", "mousedown 2", "wait 2", "key F2", "wait 90", "mouseup 2", "key F1", "wait 120", "screen",
+                "mouse 700 300", "wait 10", "screen"));
+            List<string> screens = Play.Screens(output);
+
+            Assert.Equal(Play.Camera(screens[0]), Play.Camera(screens[1]));
+        }
     }
 }
