@@ -378,7 +378,10 @@ public class Notifications {
 				// The setting is assigned only when an ID was stored; otherwise Setting stays
 				// null.
 				if(reader.ReadSettingID(out short settingIndex)){
-					data.Setting = Game.Settings.NotificationSettings[indexLookup.NotificationSettings.GetNewIndex(settingIndex)];
+					int newSettingIndex = indexLookup.NotificationSettings.GetNewIndex(settingIndex);
+					if(newSettingIndex >= 0) {
+						data.Setting = Game.Settings.NotificationSettings[newSettingIndex];
+					}
 				}
 				
 				//Info
