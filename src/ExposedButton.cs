@@ -641,7 +641,7 @@ public class ExposedButton : Button
 	/// </summary>
 	public void SetActive(bool value)
 	{
-		if (gameObject.activeInHierarchy == value)
+		if (gameObject.activeSelf == value)
 			return;
 
 		_hover = false;
@@ -666,8 +666,7 @@ public class ExposedButton : Button
 		if (transition != Transition.ColorTint)
 			return;
 
-		// With AdditionalTargetGraphics null but InputAction set, the loop below still reads its
-		// Length.
+		// With AdditionalTargetGraphics null but InputAction set, only the glyph images are tinted.
 		if (AdditionalTargetGraphics != null || InputAction != -1)
 		{
 			Color color = Color.white;
@@ -704,7 +703,7 @@ public class ExposedButton : Button
 				ModifierImage.CrossFadeColor(color, instant ? 0f : colors.fadeDuration, true, true);
 			}
 
-			for (int i = 0; i < AdditionalTargetGraphics.Length; i++)
+			for (int i = 0; AdditionalTargetGraphics != null && i < AdditionalTargetGraphics.Length; i++)
 			{
 				if (AdditionalTargetGraphics[i] != null)
 				{
