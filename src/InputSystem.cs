@@ -70,7 +70,7 @@ public static class InputSystem
         foreach (var raycaster in Game.SceneReferences.UIRoot.GraphicRaycasters)
         {
             _tmpRaycastResults.Clear();
-            if (raycaster.enabled)
+            if (raycaster == canvas && raycaster.enabled)
                 raycaster.Raycast(_tmpEventData, _tmpRaycastResults);
 
             if (_tmpRaycastResults.Count > 0)
