@@ -126,7 +126,7 @@ public class MusicPlayer : MonoBehaviour
                     src.PlayScheduled(UnityEngine.AudioSettings.dspTime + introDuration);
                     // The wait uses real time, which ignores Time.timeScale just as the DSP clock
                     // does, so the fade stays in step with the scheduled start.
-                    StartCoroutine(FadeDelayed(src, introDuration, 1f, music.IntroCrossFadeTime));
+                    StartCoroutine(FadeDelayed(src, introDuration, layer.Volume, music.IntroCrossFadeTime));
                 }
                 else
                 {
@@ -164,9 +164,11 @@ public class MusicPlayer : MonoBehaviour
             {
                 if (audioSource != null)
                 {
-                    audioSource.DOFade(0f, 2f);
-                    new WaitForSecondsRealtime(2f);
-                    audioSource.gameObject.SetActive(false);
+                    audioSource.DOFade(0f, 2f).OnComplete(() =>
+                    {
+                        if (audioSource != null)
+                            audioSource.gameObject.SetActive(false);
+                    });
                     Destroy(audioSource.gameObject, 3f);
                 }
             }

@@ -14,12 +14,15 @@ namespace DG.Tweening.Plugins.Options
 
 namespace DG.Tweening
 {
+    public delegate void TweenCallback();
+
     public abstract class Tween
     {
         internal UnityEngine.Object target;
         internal float duration;
         internal float elapsed;
         internal bool active = true;
+        internal TweenCallback onComplete;
 
         /// <summary>Applies the value at this fraction (0..1, already eased).</summary>
         internal abstract void Apply(float t);
@@ -68,6 +71,7 @@ namespace DG.Tweening
                 {
                     tween.active = false;
                     _tweens.Remove(tween);
+                    tween.onComplete?.Invoke();
                 }
             }
         }
@@ -76,6 +80,15 @@ namespace DG.Tweening
             where TOptions : struct, IPlugOptions where T2 : T1
         {
             return Play(new TweenerCore<T1, T2, TOptions>(target, getter(), endValue, setter, lerp, duration));
+        }
+    }
+
+    public static class TweenSettingsExtensions
+    {
+        public static T OnComplete<T>(this T tween, TweenCallback action) where T : Tween
+        {
+            tween.onComplete = action;
+            return tween;
         }
     }
 

@@ -24,11 +24,12 @@ namespace Game.Tests
             Assert.Equal(0.8f, Music("MeadowWind").volume, 2);
             Assert.False(Music("MeadowLoop").isPlaying);
 
-            // After the 8 s intro the loops play (on the loop flag) and the intro is faded out.
+            // After the 8 s intro the loops play (on the loop flag) at their layers' volumes and the
+            // intro is faded out.
             Village.Step(210);
             Assert.False(Music("MeadowIntro").isPlaying);
             Assert.True(Music("MeadowLoop").isPlaying && Music("MeadowLoop").loop);
-            Assert.Equal(1f, Music("MeadowLoopStrings").volume, 2);
+            Assert.Equal(0.6f, Music("MeadowLoopStrings").volume, 2);
 
             BiomeSetting meadow = world.BiomeTrack.CurrentBiome;
             for (int i = 0; i < 200 && world.BiomeTrack.CurrentBiome == meadow; i++)
