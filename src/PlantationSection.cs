@@ -23,9 +23,10 @@ public class PlantationSection : DetailDisplaySectionOccupant
 		for (var i = 0; i < plantSettings.Length; i++)
 		{
 			var settings = plantSettings[i];
-			// Seeds locked behind unfinished research are left out, so chooser indices differ from
-			// PlantSettings indices; SeedIndex keeps the mapping.
-			if (settings.NeedsResearch && world.Research.IsUnlocked(settings.RequiredResearch) == false) continue;
+			// Seeds locked behind unfinished research are left out unless currently planted, so chooser
+			// indices differ from PlantSettings indices; SeedIndex keeps the mapping.
+			if (settings.NeedsResearch && world.Research.IsUnlocked(settings.RequiredResearch) == false
+				&& occupant.Cold->Plantation_SeedIndex != i) continue;
 			var seedInfo = new SeedInfo(settings.Occupant.Name.ToString(), (byte) i);
 			seeds.Add(seedInfo);
 			if (occupant.Cold->Plantation_SeedIndex == seedInfo.SeedIndex)
@@ -34,7 +35,7 @@ public class PlantationSection : DetailDisplaySectionOccupant
 		}
 
 		SeedChooser.Init("MainScene/DetailDisplay/Plantation/Plant", seeds.ToList());
-		// Stays -1 if the current seed is not among the unlocked ones.
+		// Stays -1 only if the current seed is not in PlantSettings.
 		SeedChooser.SetSelectedIndex(selectSeed);
 		visible = true;
 
