@@ -180,14 +180,20 @@ public abstract class PopUpComponent : CloseableUIComponent
     {
         bool allClosed = true;
         UISystem.CloseAllNonFullPopups(this, world);
+        float previousClose = _lastTimePopUpClosed;
+        float latestClose = previousClose;
         foreach (var popup in PopUps)
         {
             if (popup.gameObject != gameObject && popup.IsShown())
             {
                 if (!popup.Options.HasFlag(PopUpWindowOption.Unclosable))
                 {
+                    _lastTimePopUpClosed = previousClose;
                     if (popup.CanClose())
+                    {
                         popup.Show(world, false);
+                        latestClose = _lastTimePopUpClosed;
+                    }
                     else
                     {
                         // A pop-up already fading out does not stop this one from counting all
@@ -200,6 +206,7 @@ public abstract class PopUpComponent : CloseableUIComponent
                     allClosed = false;
             }
         }
+        _lastTimePopUpClosed = latestClose;
         return allClosed;
     }
 
@@ -214,16 +221,26 @@ public abstract class PopUpComponent : CloseableUIComponent
     public static bool TryCloseAllPopUps(World world)
     {
         bool allClosed = true;
+        float previousClose = _lastTimePopUpClosed;
+        float latestClose = previousClose;
         foreach (var popup in PopUps)
         {
             if (popup.IsShown())
             {
                 if (!popup.Options.HasFlag(PopUpWindowOption.Unclosable))
+                {
+                    _lastTimePopUpClosed = previousClose;
                     popup.Show(world, false);
+                    if (popup.IsShown())
+                        allClosed = false;
+                    else
+                        latestClose = _lastTimePopUpClosed;
+                }
                 else
                     allClosed = false;
             }
         }
+        _lastTimePopUpClosed = latestClose;
         return allClosed;
     }
 
