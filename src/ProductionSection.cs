@@ -64,16 +64,16 @@ public class ProductionSection : DetailDisplaySectionOccupant
             index++;
         }
 
-        // When the stored product was filtered out, this falls back to the first entry's array
-        // index and uses it as a list position. First() throws if every product was filtered out.
+        // When the stored product was filtered out, this falls back to the first list position.
         if (selectedIndex < 0)
-            selectedIndex = products.First().Index;
+            selectedIndex = 0;
 
-        // With one choice or none, the chooser is hidden and the occupant is reset to product 0.
+        // With one choice or none, the chooser is hidden and the occupant is set to the only
+        // visible product, or to product 0 when none is visible.
         if (products.Count <= 1)
         {
             ProductChooser.gameObject.SetActive(false);
-            occupant.Cold->Production_ProductionIndex = 0;
+            occupant.Cold->Production_ProductionIndex = products.Count == 1 ? products[0].Index : (byte) 0;
             return;
         }
 
