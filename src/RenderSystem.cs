@@ -135,7 +135,7 @@ public static class RenderSystem
 
 	/// <summary>
 	/// The set of passes one thread writes into. _pass is the main-thread set that is actually
-	/// drawn. The _passes entries are filled by occupant batches and are never drawn by Render.
+	/// drawn. The _passes entries are filled by occupant batches and are drawn by Render after it.
 	/// </summary>
 	public struct RenderPasses
 	{
@@ -286,10 +286,9 @@ public static class RenderSystem
 		// The thread count is fixed at 8. RenderGrid and RenderOccupants size their work from the
 		// array lengths, not from this constant.
 		var threadCount = 8;
-		// Capacity for one column slice, for example 256 / 8 * 256 = 8192 cells. The integer
-		// division rounds down, so if the width is not a multiple of 8, a slice that ceil(rowCount
-		// / 8) makes wider can hold more cells than this.
-		var batchCount = world.GridWidth / threadCount * world.GridHeight;
+		// Capacity for one column slice, for example 256 / 8 * 256 = 8192 cells. The width is
+		// divided rounding up, so this covers the widest slice that ceil(rowCount / 8) can make.
+		var batchCount = (world.GridWidth + threadCount - 1) / threadCount * world.GridHeight;
 		_threadGroundPass = new GroundPass[threadCount];
 		_renderGridBatchContexts = new GridBatchContext[threadCount];
 		for (var i4 = 0; i4 < _threadGroundPass.Length; i4++)
@@ -407,14 +406,23 @@ public static class RenderSystem
 			RenderGroundPass(_threadGroundPass[i]);
 		}
 
-		// Only the main-thread _pass set is drawn. Occupants batched into _passes in
-		// multi-threaded mode are not submitted here.
+		// The main-thread _pass set is drawn first, then the _passes sets that occupant batches
+		// fill in multi-threaded mode.
 		RenderSinglePass(_pass.PlainPass);
 		RenderSinglePass(_pass.PlainPassID);
 		RenderSinglePass(_pass.BillboardPass);
 		RenderSinglePass(_pass.BillboardPassID);
 		RenderWorkerPass(_pass.WorkerPass);
 		RenderCombinedPass(_pass.CombinedPass);
+		for (var i = 0; i < _passes.Length; i++)
+		{
+			RenderSinglePass(_passes[i].PlainPass);
+			RenderSinglePass(_passes[i].PlainPassID);
+			RenderSinglePass(_passes[i].BillboardPass);
+			RenderSinglePass(_passes[i].BillboardPassID);
+			RenderWorkerPass(_passes[i].WorkerPass);
+			RenderCombinedPass(_passes[i].CombinedPass);
+		}
 
 		_firstFrame = false;
 	}
@@ -761,12 +769,12 @@ public static class RenderSystem
 				{
 					var color = Game.Settings.InteractionModeSettings.DestructionToolPassiveColor;
 					var settings = Game.Settings.InteractionModeSettings.DestructionToolPassiveImage;
-					// This calls the main-thread sprite path on _pass from inside
-					// RenderSingleOccupant, which can run on pool threads.
-					AddSpriteMainThread(_pass.PlainPass, settings,
-										gridPosition.ToWorldPosition +
-										Vector3.up * Game.Settings.RenderLayerSettings.RoadDeconstructionSpriteYOffset, 1f,
-										false, default(Color32), CreateSubtractRGBOffset(color), default(Color32));
+					// Written into this batch's own pass, since RenderSingleOccupant can run on
+					// pool threads.
+					AddSprite(pass.PlainPass, settings,
+							  gridPosition.ToWorldPosition +
+							  Vector3.up * Game.Settings.RenderLayerSettings.RoadDeconstructionSpriteYOffset, 1f,
+							  false, CreateSubtractRGBOffset(color), default(Color32), occupant->ID, false, false, false);
 				}
 			}
 
@@ -1025,7 +1033,7 @@ public static class RenderSystem
 		{
 			var setting = Game.Settings.IconSettings.BubbleIcons[(byte) worker.CurrentSpeechBubble];
 			// Keeps drawing a timed bubble until ShowDuration has passed. The sound effect is
-			// played again on every frame it is drawn here.
+			// played only when the bubble starts, above.
 			if (!setting.AlwaysShow &&
 				bubble == worker.CurrentSpeechBubble &&
 				world.Time.Time - worker.LastSpeechBubbleDisplayTime < setting.ShowDuration
@@ -1040,10 +1048,6 @@ public static class RenderSystem
 									workerPosition + iconSettings.SpeechBubbleIconOffset, scale, false, outlineColor: Color.clear,
 									hsvOffset: CreateSubtractRGBOffset(setting.ForegroundColor),
 									idColor: idColor);
-				if (setting.SoundFX != null)
-				{
-					AudioSystem.PlaySoundEffect(setting.SoundFX, WorldUtil.ToWorldPosition(worker.Position));
-				}
 			}
 		}
 	}
