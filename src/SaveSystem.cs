@@ -474,7 +474,7 @@ public class SaveSystem
 
     /// <summary>
     /// Attempts to load save file.
-    /// Loads the corresponding ".tmp" file if it exists. Otherwise it loads the actual file, and if that fails it tries the ".bak" file.
+    /// Loads the corresponding ".tmp" file only if the actual file is missing. Otherwise it loads the actual file, and if that fails it tries the ".bak" file.
     /// </summary>
     public static byte[] SecureLoad(string filePath, out bool success, out Exception exception)
     {
@@ -482,8 +482,8 @@ public class SaveSystem
         try
         {
             exception = null;
-            // An existing temp file is preferred over the main file, as the doc comment describes.
-            if (File.Exists(filePath + ".tmp"))
+            // A temp file is used only when the main file is missing, as the doc comment describes.
+            if (!File.Exists(filePath) && File.Exists(filePath + ".tmp"))
             {
                 exception = null;
                 bytes = ReadFile(filePath + ".tmp");
