@@ -41,6 +41,7 @@ public class Statistics
             Mean = newMean;
             _lastSaveSum = sum;
             _lastResetTime = 0;
+            _reduce = _duration > 0 ? Mathf.Max(sum / (_duration * _reduceFactor), 1f) : 1f;
         }
         public void Add(int value, double time) => Data.Add(new AmountTimeStat(value, time));
         public void Add(float value, double time) => Data.Add(new AmountTimeStat(value, time));
@@ -267,6 +268,7 @@ public class Statistics
         public void Update()
         {
             float NewSum = 0;
+            Count = Data.Length;
             for (int i = 0; i < Data.Length; i++)
             {
                 AmountTimeStat store = Data[i];
