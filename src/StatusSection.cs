@@ -141,21 +141,21 @@ public partial class StatusSection : DetailDisplaySectionOccupant
             AudioSystem.PlaySoundEffect(oldState ? audioSettings.EnableBuildingSound : audioSettings.DisableBuildingSound, pos);
         }
 
-        if (DeconstructButton.Pressed() || (DeconstructButton.interactable && UISystem.GetButton(BoundAction.Back).ReleasedThisFrame()))
+        if (DeconstructButton.Pressed() || (DeconstructButton.isActiveAndEnabled && DeconstructButton.interactable && UISystem.GetButton(BoundAction.Back).ReleasedThisFrame()))
         {
             FieldOccupantSystem.DestroyBuilding(world, occupant);
 
             AudioSystem.PlaySoundEffect(audioSettings.BuildingDeconstructionSound, pos);
         }
 
-        if (CollectButton.Pressed() || (CollectButton.interactable && UISystem.GetButton(BoundAction.Harvest).ReleasedThisFrame()))
+        if (CollectButton.Pressed() || (CollectButton.isActiveAndEnabled && CollectButton.interactable && UISystem.GetButton(BoundAction.Harvest).ReleasedThisFrame()))
         {
             FieldOccupantSystem.MarkForCollection(world, occupant);
 
             AudioSystem.PlaySoundEffect(audioSettings.HarvestSelectSound, pos);
         }
 
-        if (CancelButton.Pressed() || (CancelButton.interactable && UISystem.GetButton(BoundAction.UnSelect).ReleasedThisFrame()))
+        if (CancelButton.Pressed() || (CancelButton.isActiveAndEnabled && CancelButton.interactable && UISystem.GetButton(BoundAction.UnSelect).ReleasedThisFrame()))
         {
             if (_isBuilding)
             {
