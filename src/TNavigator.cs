@@ -116,6 +116,7 @@ public abstract class TNavigator<T> : MonoBehaviour where T : MonoBehaviour
 
     public virtual void Init()
     {
+        _firstselectedId = -1;
         if (FirstSelected != null)
         {
             // If FirstSelected appears more than once, the last match is used.
