@@ -180,6 +180,7 @@ public class TutorialObjectiveResourceProduce : TutorialObjective
     [NonSerialized] private bool _init;
     [NonSerialized] private int  _currentAmount;
     [NonSerialized] private int  _totalAmount;
+    [NonSerialized] private bool _hasBaseline;
 
     public ENumberComparisonType ComparisonType = ENumberComparisonType.EqualOrGreaterThan;
 
@@ -198,6 +199,7 @@ public class TutorialObjectiveResourceProduce : TutorialObjective
         _init = false;
         _currentAmount = 0;
         _totalAmount = 0;
+        _hasBaseline = false;
     }
 
     public override bool IsFulfilled(World world)
@@ -209,6 +211,13 @@ public class TutorialObjectiveResourceProduce : TutorialObjective
         
         var prevAmount = _currentAmount;
         _currentAmount = res.FreeResourceAmount;
+
+        if (!_hasBaseline)
+        {
+            // The first poll after Init only records the starting stock.
+            _hasBaseline = true;
+            prevAmount = _currentAmount;
+        }
 
         var diff = _currentAmount - prevAmount;
         
@@ -518,7 +527,7 @@ public class TutorialObjectiveUiComponent : TutorialObjective
         {
             // Looks up a public field on UIRoot by name through reflection. UiComponentReference
             // must match a field name exactly.
-            var reference = Game.SceneReferences.UIRoot.GetType().GetField(UiComponentReference).GetValue(Game.SceneReferences.UIRoot);
+            var reference = Game.SceneReferences.UIRoot.GetType().GetField(UiComponentReference)?.GetValue(Game.SceneReferences.UIRoot);
 
             if (!(reference is CloseableUIComponent uiComponent))
             {
