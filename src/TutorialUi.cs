@@ -168,6 +168,7 @@ public class TutorialUi : MonoBehaviour
             yield return true;
         }
 
+        _showCoroutine = null;
         if (!show) Destroy(gameObject);
     }
 
