@@ -74,7 +74,7 @@ public class ValueChooser : Selectable
             }
         }
 
-        SetSelectedIndex(0);
+        SetSelectedIndex(_values.Count > 0 ? 0 : -1);
 
         // Arrow buttons are hidden when there is only one value or none to cycle.
         bool interactable = _values.Count > 1;
