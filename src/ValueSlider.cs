@@ -30,6 +30,7 @@ public class ValueSlider : Selectable
 
     private float _timeDiff;
     private float _delay = 0.3f;
+    private float _axisRemainder;
 
     private void Settings_OnLanguageChange()
     {
@@ -141,17 +142,20 @@ public class ValueSlider : Selectable
 
                 _wasChanged = true;
                 Slider.ForcePressedState(true);
-                // The first frame of a push moves by a fixed 0.01; after 0.3 seconds the value
-                // moves continuously at the axis strength per second.
+                // The first frame of a push moves by a fixed 0.01 (1 for whole numbers); after 0.3
+                // seconds the value moves continuously at the axis strength per second.
                 if (_timeDiff <= 0)
                 {
-                    SetValue(Slider.value + Mathf.Sign(axis) * 0.01f);
+                    _axisRemainder = 0f;
+                    SetValue(Slider.value + Mathf.Sign(axis) * (Slider.wholeNumbers ? 1f : 0.01f));
                 }
 
                 _timeDiff += Time.unscaledDeltaTime;
                 if (_timeDiff >= _delay)
                 {
-                    SetValue(Slider.value + axis * Time.unscaledDeltaTime);
+                    var target = Slider.value + _axisRemainder + axis * Time.unscaledDeltaTime;
+                    SetValue(target);
+                    _axisRemainder = Slider.wholeNumbers ? Mathf.Clamp(target - Slider.value, -0.5f, 0.5f) : 0f;
                 }
             }
             else
