@@ -13,7 +13,7 @@ public class AnimalInteractionDisplay : UIComponent
     /// <summary>
     /// Action ID for cancel, which gives the gamepad focus back.
     /// </summary>
-    private const int CancelActionId = 13;
+    private const int CancelActionId = GameActions.Action.Reset;
 
     public AnimalHornCommandButton HornCommandPrefab;
     public Transform HornCommandParent;

@@ -92,8 +92,8 @@ public class BindingsContainer : MonoBehaviour
 			return;
         }
 
-		// Button 13 released while a slot is hovered clears that slot's binding.
-		bool removeHover = UISystem.GetButton(13).ReleasedThisFrame(false);
+		// Reset released while a slot is hovered clears that slot's binding.
+		bool removeHover = UISystem.GetButton(GameActions.Action.Reset).ReleasedThisFrame(false);
 
 		// RemoveBinding needs the element map to be non-null. Empty slots with no map are
 		// skipped.

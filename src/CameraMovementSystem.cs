@@ -413,11 +413,10 @@ public static class CameraMovementSystem
         SceneReferences sceneReferences = Game.SceneReferences;
         Vector3 inputDir = Vector3.zero;
         var wasDragging = cameraMovement.IsDraggingWithMouse;
-        // Raw Rewired action ids are used here instead of named InputActionData constants.
-        ButtonData secondaryDragButton = UISystem.GetButton(53);
-        ButtonData dragButton = UISystem.GetButton(51);
-        ButtonData buildingButton = UISystem.GetButton(54);
-        bool stopForcedMovingPressed = inputAllowed && (UISystem.GetButton(49).Pressed(false) || UISystem.GetButton(63).Pressed(false));
+        ButtonData secondaryDragButton = UISystem.GetButton(GameActions.Action.MiddleClick);
+        ButtonData dragButton = UISystem.GetButton(GameActions.Action.Click);
+        ButtonData buildingButton = UISystem.GetButton(GameActions.Action.RightClick);
+        bool stopForcedMovingPressed = inputAllowed && (UISystem.GetButton(GameActions.Action.NavigateX).Pressed(false) || UISystem.GetButton(GameActions.Action.NavigateY).Pressed(false));
         InteractionState currentState = world.StateManager.GetCurrentState();
         // The player counts as using a gamepad when that device is active, or when the current
         // interaction state ignores mouse drag while the drag button is held, so mouse drag

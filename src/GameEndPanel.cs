@@ -126,7 +126,7 @@ public class GameEndPanel : PopUpComponent
             UpdateSlides();
 
             // If pressed down trigger
-            float axisRaw = UISystem.GetAxis(76);
+            float axisRaw = UISystem.GetAxis(GameActions.Action.SelectionRSVertical);
             // Only a gamepad scrolls the slide here; the position moves by delta × -axis ×
             // multiplier each frame.
             if (axisRaw != 0 && UISystem.GetCurrentInputDeviceType() == InputDeviceType.Gamepad && _slideScrollRect != null)

@@ -258,7 +258,7 @@ public class GlossaryDisplay : PopUpComponent
             return;
         }
 
-        var a = UISystem.GetAxis(76);
+        var a = UISystem.GetAxis(GameActions.Action.SelectionRSVertical);
         // A gamepad axis scrolls the detail pane directly. The speed scales with unscaled delta
         // time, so scrolling still works while the popup has the game paused. For example, a = 1,
         // dt = 0.016 and a multiplier of 1000 move the content by -16 units in one frame.

@@ -52,11 +52,11 @@ public class NotificationLogPanel : UIComponent
 
         if (_hasFocus)
         {
-            if (UISystem.GetButton(13).ReleasedThisFrame())
+            if (UISystem.GetButton(GameActions.Action.Reset).ReleasedThisFrame())
             {
                 SetLogFocus(world, false);
             }
-            float axisRaw = UISystem.GetAxis(66);
+            float axisRaw = UISystem.GetAxis(GameActions.Action.SelectionVertical);
             if (axisRaw != 0)
             {
                 ScrollRect.content.localPosition = new Vector3(

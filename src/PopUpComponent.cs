@@ -87,7 +87,7 @@ public abstract class PopUpComponent : CloseableUIComponent
             Navigator.UpdateUI();
         }
 
-        if((UISystem.GetButton(13).ReleasedThisFrame()) && CanClose())
+        if((UISystem.GetButton(GameActions.Action.Reset).ReleasedThisFrame()) && CanClose())
         {
             Show(world, false);
         }

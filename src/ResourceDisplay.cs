@@ -10,7 +10,7 @@ public class ResourceDisplay : UIComponent
     /// <summary>
     /// Action ID for cancel, used to release focus from the resource bar.
     /// </summary>
-    private const int CancelActionId = 13;
+    private const int CancelActionId = GameActions.Action.Reset;
 
     public ResourceBox ResourceBoxPrefab;
 

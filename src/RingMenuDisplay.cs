@@ -150,7 +150,7 @@ public class RingMenuDisplay : PopUpComponent
 				SetSelected(null, string.Empty);
 			}
             
-			ButtonData buttt = UISystem.GetButton(25);
+			ButtonData buttt = UISystem.GetButton(GameActions.Action.OpenRingMenu);
 
 			// If button 25 is not held at the moment of opening, the hold-and-release quick select
 			// is disabled for this opening. Selection then confirms on the next release.
@@ -261,7 +261,7 @@ public class RingMenuDisplay : PopUpComponent
 			}
 		}
 
-		ButtonData gamepadRingMenu = UISystem.GetButton(25);
+		ButtonData gamepadRingMenu = UISystem.GetButton(GameActions.Action.OpenRingMenu);
 		bool doAction = false;
 
 		// Quick mode: the menu button is held while a sector is selected. Releasing it then
@@ -356,8 +356,8 @@ public class RingMenuDisplay : PopUpComponent
             }
 			else
             {
-				// Button 51 is marked as pressed before the action runs.
-				UISystem.GetButton(51).Pressed(true);
+				// Click is marked as pressed before the action runs.
+				UISystem.GetButton(GameActions.Action.Click).Pressed(true);
 				performAction(world, world.CameraMovement.CameraMode);
 			}
         }

@@ -990,10 +990,10 @@ public static class UISystem
         if (GetCurrentInputDeviceType() == InputDeviceType.Gamepad && EventSystem.current.currentSelectedGameObject != null)
         {
             TMP_InputField inputField = EventSystem.current.currentSelectedGameObject.GetComponent<TMP_InputField>();
-            // The action 70 release is only read while a gamepad has an input field selected and
+            // The Special2 release is only read while a gamepad has an input field selected and
             // the on-screen keyboard is closed. That keeps the keyboard from being opened again
             // while it is up.
-            if (inputField != null && !IsOnScreenKeyboardOpen() && GetButton(70).ReleasedThisFrame(true))
+            if (inputField != null && !IsOnScreenKeyboardOpen() && GetButton(GameActions.Action.Special2).ReleasedThisFrame(true))
             {
                 TMP_Text placeholder = inputField.placeholder != null ? inputField.placeholder.GetComponent<TMP_Text>() : null;
                 // The placeholder text is preferred as the keyboard description, and the field's

@@ -13,7 +13,7 @@ namespace Assets.Scripts.Components.StartScreen
         /// <summary>
         /// Action ID for cancel, which skips the intro like the skip button.
         /// </summary>
-        private const int CancelActionId = 13;
+        private const int CancelActionId = GameActions.Action.Reset;
 
         public GameObject Panel;
         public ExposedButton SkipButton;

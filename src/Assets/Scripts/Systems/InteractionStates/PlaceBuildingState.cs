@@ -57,7 +57,7 @@ namespace Assets.Scripts.Systems.InteractionStates
                 return;
             }
 
-            if (!UISystem.GetButton(70).Pressed() && !_multibuilding)
+            if (!UISystem.GetButton(GameActions.Action.Special2).Pressed() && !_multibuilding)
             {
                 world.StateManager.ChangeInteractionMode(world, InteractionMode.Standard);
             }
