@@ -614,7 +614,7 @@ public static unsafe partial class FieldOccupantSystem
 				}
 				else
 				{
-					UpdateBuildingResourceSlots(world, occupant, true); //Validate to switch off possible unselected recipes (see #3602)
+					UpdateBuildingResourceSlots(world, occupant, true); //Validate to switch off possible unselected recipes
 				}
 
 				if (occupant.HasFunction(BuildingFunction.Housing))

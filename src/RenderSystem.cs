@@ -325,9 +325,9 @@ public static class RenderSystem
 
 		_groundPass.Cleanup();
 		_pass.Cleanup();
-		foreach (var passse in _passes)
+		foreach (var pass in _passes)
 		{
-			passse.Cleanup();
+			pass.Cleanup();
 		}
 
 		_indexBuffer.Dispose();
@@ -1143,8 +1143,7 @@ public static class RenderSystem
 			case InteractionMode.Cheat_PaintGround:
 				if (input.IsHovering)
 				{
-					var bm = input.PaintBrushSize;
-					var iterator = WorldIterators.GridRect(world, gridPosition, bm);
+					var iterator = WorldIterators.GridRect(world, gridPosition, input.PaintBrushSize);
 					foreach (var brushPosition in iterator)
 					{
 						AddSpriteMainThread(_pass.PlainPass, Game.Settings.InteractionModeSettings.PlacementImage,

@@ -150,11 +150,11 @@ public class RingMenuDisplay : PopUpComponent
 				SetSelected(null, string.Empty);
 			}
             
-			ButtonData buttt = UISystem.GetButton(GameActions.Action.OpenRingMenu);
+			ButtonData gamepadRingMenu = UISystem.GetButton(GameActions.Action.OpenRingMenu);
 
-			// If button 25 is not held at the moment of opening, the hold-and-release quick select
+			// If OpenRingMenu is not held at the moment of opening, the hold-and-release quick select
 			// is disabled for this opening. Selection then confirms on the next release.
-			if (!buttt.PressedThisFrame()  && !buttt.Pressed())
+			if (!gamepadRingMenu.PressedThisFrame()  && !gamepadRingMenu.Pressed())
             {
 				fastmodelost = true;
 

@@ -111,8 +111,7 @@ public class UserReportPanel : PopUpComponent
                 {
                     var files = Directory.GetFiles(dir);
                     _unsentSubmitting++;
-                    IEnumerator cor = SendUnsentReport(dir, files, new Report());
-                    StartCoroutine(cor);
+                    StartCoroutine(SendUnsentReport(dir, files, new Report()));
                 }
             }
         }
