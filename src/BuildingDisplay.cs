@@ -146,7 +146,7 @@ public class BuildingDisplay : CloseableUIComponent
     {
         if (FocusImage != null && FocusImage.sprite == null)
         {
-            FocusImage.sprite = UISystem.GetDeivceInputGlyph((int) GameActions.Action.Focus);
+            FocusImage.sprite = UISystem.GetDeivceInputGlyph(GameActions.Action.Focus);
         }
 
         // The glyph is fetched lazily once the player is ready, since it depends on the player's
@@ -241,7 +241,7 @@ public class BuildingDisplay : CloseableUIComponent
         }
 
         // Unpinned, the in-game menu button closes the building menu.
-        if (!GetPinned() && UISystem.GetButton((int)GameActions.Action.InGameMenu).ReleasedThisFrame(false))
+        if (!GetPinned() && UISystem.GetButton(GameActions.Action.InGameMenu).ReleasedThisFrame(false))
         {
             UISystem.ShowBuildingPanel(world, false);
         }
@@ -254,7 +254,7 @@ public class BuildingDisplay : CloseableUIComponent
         var toolSelected = false;
 
         if (WorkerManagementButton.Pressed()
-            || UISystem.GetButton((int) GameActions.Action.ToggleWorkerManagement).ReleasedThisFrame(true))
+            || UISystem.GetButton(GameActions.Action.ToggleWorkerManagement).ReleasedThisFrame(true))
         {
             // Worker management and tech tree also mark a tool as selected, which drops back to
             // standard interaction below.
@@ -263,7 +263,7 @@ public class BuildingDisplay : CloseableUIComponent
         }
 
         if (TechTreeButton.Pressed()
-            || UISystem.GetButton((int)GameActions.Action.ToggleTechTree).ReleasedThisFrame(true))
+            || UISystem.GetButton(GameActions.Action.ToggleTechTree).ReleasedThisFrame(true))
         {
             UISystem.ShowTechTree(world, !Game.SceneReferences.UIRoot.ResearchWindow.IsShown());
             toolSelected = true;
@@ -271,7 +271,7 @@ public class BuildingDisplay : CloseableUIComponent
 
         // Pressing a tool that is already active turns it off through toolSelected; pressing an
         // inactive one switches to it.
-        if (DestroyToolButton.Pressed() || UISystem.GetButton((int)GameActions.Action.ToolDestroy).ReleasedThisFrame(true))
+        if (DestroyToolButton.Pressed() || UISystem.GetButton(GameActions.Action.ToolDestroy).ReleasedThisFrame(true))
         {
             if (!DestroyToolButton.IsToggled())
             {
@@ -286,7 +286,7 @@ public class BuildingDisplay : CloseableUIComponent
 
         // Destroy is checked independently, but only one of repair, harvest, priority or disable
         // is handled per frame.
-        if (RepairToolButton.Pressed() || UISystem.GetButton((int)GameActions.Action.ToolRepair).ReleasedThisFrame(true))
+        if (RepairToolButton.Pressed() || UISystem.GetButton(GameActions.Action.ToolRepair).ReleasedThisFrame(true))
         {
             if (!RepairToolButton.IsToggled())
             {
@@ -298,7 +298,7 @@ public class BuildingDisplay : CloseableUIComponent
                 toolSelected = true;
             }
         }
-        else if (HarvestToolButton.Pressed() || UISystem.GetButton((int)GameActions.Action.ToolHarvest).ReleasedThisFrame(true))
+        else if (HarvestToolButton.Pressed() || UISystem.GetButton(GameActions.Action.ToolHarvest).ReleasedThisFrame(true))
         {
             if (!HarvestToolButton.IsToggled())
             {
@@ -310,7 +310,7 @@ public class BuildingDisplay : CloseableUIComponent
                 toolSelected = true;
             }
         }
-        else if (PriorityToolButton.Pressed() || UISystem.GetButton((int)GameActions.Action.ToolPriority).ReleasedThisFrame(true))
+        else if (PriorityToolButton.Pressed() || UISystem.GetButton(GameActions.Action.ToolPriority).ReleasedThisFrame(true))
         {
             if (!PriorityToolButton.IsToggled())
             {
@@ -322,7 +322,7 @@ public class BuildingDisplay : CloseableUIComponent
                 toolSelected = true;
             }
         }
-        else if (DisableToolButton.Pressed() || UISystem.GetButton((int)GameActions.Action.ToolDisable).ReleasedThisFrame(true))
+        else if (DisableToolButton.Pressed() || UISystem.GetButton(GameActions.Action.ToolDisable).ReleasedThisFrame(true))
         {
             if (!DisableToolButton.IsToggled())
             {
@@ -337,7 +337,7 @@ public class BuildingDisplay : CloseableUIComponent
         
         if (toolSelected 
             || (!world.Input.HasStartSelection 
-                && UISystem.GetButton((int)GameActions.Action.InGameMenu).ReleasedThisFrame(false)
+                && UISystem.GetButton(GameActions.Action.InGameMenu).ReleasedThisFrame(false)
                 && !PopUpComponent.AnyPopUpOpen()))
         {
             // On gamepad with the menu closed, leaving the tool is not done here.

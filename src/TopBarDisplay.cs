@@ -498,7 +498,7 @@ public class TopBarDisplay : UIComponent
         for (int px = 0; px < rpixels.Length; px++)
         {
             // px is a flat row-major index: column = px % width, row = px / width.
-            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * ((float)Mathf.Floor(px / targetWidth)));
+            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();

@@ -243,7 +243,7 @@ public class WorldMapLocationDisplay : CloseableUIComponent
             NotYetScavengedPanel.SetActive(false);
 
             // MissionId indexes the global mission list, so it must lie within ScavengingMissions.
-            ScavengingMission mission = Game.Settings.ScavengingMissions[(int)_selectedLocation.Tile.MissionId];
+            ScavengingMission mission = Game.Settings.ScavengingMissions[_selectedLocation.Tile.MissionId];
 
             float time = FieldOccupantSystem.CalculateMissionDuration(world, mission, _selectedLocation.transform.position);
             DurationLabel.text = TimeSystem.GetTimeString(time);
