@@ -9,8 +9,7 @@ namespace Rewired
 {
     public struct ElementAssignmentConflictInfo
     {
-        int _actionIdPlusOne;
-        public int actionId { get => _actionIdPlusOne - 1; internal set => _actionIdPlusOne = value + 1; }
+        public int actionId { get; internal set; }
         public int elementIdentifierId { get; internal set; }
         public ControllerType controllerType { get; internal set; }
         internal ActionElementMap elementMap { get; set; }
