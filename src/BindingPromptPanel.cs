@@ -59,8 +59,8 @@ public class BindingPromptPanel : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Index 0 is primary, 1 is secondary, and any other value is the mouse map. The chosen map
-	/// must be non-null because its controllerMap is read.
+	/// Index 0 is primary, 1 is secondary, and any other value is the mouse map. A slot without a
+	/// map gets a new binding in the controller map of the primary.
 	/// </summary>
 	public void ShowAndSet(bool show, int index, BindingsContainer binding)
 	{
@@ -95,7 +95,7 @@ public class BindingPromptPanel : MonoBehaviour
 			actionElementMapToReplace = toMap,
 			actionId = binding.KeyBind.Action.id,
 			actionRange = binding.KeyBind.ActionRange,
-			controllerMap = toMap.controllerMap
+			controllerMap = (toMap ?? binding.PrimaryElementMap).controllerMap
 		});
 	}
 

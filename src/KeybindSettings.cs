@@ -63,12 +63,16 @@ public class KeybindSettings
                 // A missing or unparsable first line counts as a version mismatch.
                 if (int.TryParse(reader.ReadLine(), out int SettingsVersion) && SettingsVersion == Version)
                 {
+                    var keys = new List<string>();
+                    while(!reader.EndOfStream)
+                    {
+                        keys.Add(reader.ReadLine());
+                    }
                     foreach (var player in ReInput.players.Players)
                     {
                         player.controllers.maps.ClearMaps(ControllerType.Keyboard, true);
-                        while(!reader.EndOfStream)
+                        foreach (var key in keys)
                         {
-                            var key = reader.ReadLine();
                             player.controllers.maps.AddMapFromJson(ControllerType.Keyboard, 0, key);
                         }
                     }

@@ -15,7 +15,7 @@ using UnityEngine.UI;
 /// Bug and feedback form. It captures a screenshot, gathers the save, settings, controls, log and
 /// system details, and posts a card with attachments. When StoreLocal is set or the upload fails,
 /// it writes the report to a "feedback-" folder instead, and those folders are resent on the next
-/// Init.
+/// Init that uploads.
 /// </summary>
 public class UserReportPanel : PopUpComponent
 {
@@ -83,14 +83,13 @@ public class UserReportPanel : PopUpComponent
         Show(false);
         _hidden = false;
 
-        // _trello stays null when StoreLocal is set, yet CheckForUnsentReports below still starts
-        // uploads that use it.
+        // With StoreLocal set there is no upload client, so saved folders wait for a start that
+        // uploads.
         if (!Config.StoreLocal)
         {
             InitTrelloAPI();
+            CheckForUnsentReports();
         }
-
-        CheckForUnsentReports();
     }
 
     /// <summary>

@@ -104,6 +104,12 @@ namespace Game.Tests
             Assert.Contains("Kept until the next start", File.ReadAllText(Path.Combine(folder, "report.txt")));
             Assert.False(Directory.Exists(Path.Combine(data, "Trello")));
 
+            // A start that still stores locally keeps the folder and leaves the form free to use.
+            Village.Start();
+            Village.Step(10);
+            Assert.True(Directory.Exists(folder));
+            Assert.False(Object.FindObjectOfType<UIRoot>().UserReportPanel.IsSubmitting());
+
             // The next start, with the upload configured (the loaded asset is the one object of the run).
             panel.Config.StoreLocal = false;
             Village.Start();

@@ -31,10 +31,13 @@ namespace Game.Tests
         {
             using var run = new PlayerRun();
             string controls = Path.Combine(run.PersistentDataPath, "controls.json");
-            string output = run.Run(Concat(OpenControls, "screen", "click " + Rows + "Pause/OverrideButtonPrimary", "wait 1", "key K", "wait 2", "screen",
+            string output = run.Run(Concat(OpenControls, "screen", "click " + Rows + "Pause/OverrideButtonPrimary", "wait 1", "key K", "wait 2",
+                "click " + Rows + "Reset/OverrideButtonSecondary", "wait 1", "key L", "wait 2", "screen",
                 "click " + Panel + "ApplyButton", "wait 1"));
             Assert.Contains(Rows + "Pause/PrimaryBinding: Space", output);
             Assert.Contains(Rows + "Pause/PrimaryBinding: K", PlayerRun.LastScreen(output));
+            // Reset has no second key, so its empty slot takes one into the map of its first.
+            Assert.Contains(Rows + "Reset/SecondaryBinding: L", PlayerRun.LastScreen(output));
             Assert.Contains("\"actionId\":4,\"elementIdentifierId\":107", File.ReadAllText(controls));
 
             output = run.Run(Concat(OpenControls, "screen", "click " + Panel + "DefaultButton", "click " + Panel + "ConfirmationDialog/YesButton",
